@@ -292,7 +292,7 @@ public class PDF_Report : IDocument
             ReportGeneratorHelper.ComposeSectionWithKeyValuePairs(
                 container: column.Item(),
                 title: _model.PatientInfoTitle,
-                sectionData: new List<KeyValuePair<string, string>>
+                items: new List<KeyValuePair<string, string>>
                 {
                     new(_model.NameLabel, _model.PatientName),
                     new(_model.BirthDateLabel, _model.BirthDate),

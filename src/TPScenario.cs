@@ -5,7 +5,6 @@ using Control;
 using UnityEngine.UI;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
-using static Control.SingletonVariables;
 using static Games.GameElement;
 
 public class TPScenario : MonoBehaviour

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Networking;
-using static JsonParser;
 
 namespace Control
 {
@@ -103,7 +102,7 @@ namespace Control
             {
                 // show popup
                 activePopup = Instantiate(discardRetryPopupPrefab, parent).GetComponent<NoConnectionPopup>();
-                activePopup.Initialize(onRetry, onDiscard);
+                activePopup.Initialize(onRetry, onDiscard, null);
             }
             else
             {

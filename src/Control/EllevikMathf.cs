@@ -88,7 +88,7 @@ namespace Control
     public static class EllevikMathf
     {
         // Function to change the input-range of your objetc's coordinates. In line with the adjustable-movement K
-        public static float TranslateRange(float value, float oldMin, float oldMax, float newMin, float newMax)
+        public static float TranslateRange(this float value, float oldMin, float oldMax, float newMin, float newMax)
         {
             // Linear remap. For example, value 5 in 0..10 mapped to 100..200 gives 150. Values
             // outside the old range land outside the new one, and oldMin equal to oldMax divides

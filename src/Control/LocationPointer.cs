@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Controller2D;
 using Main.Reporting;
 using Games.BlockBreaker;
 using Games.Memory;

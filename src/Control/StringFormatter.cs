@@ -215,7 +215,7 @@ namespace Control {
         /// <param name="value">Float value to format</param>
         /// <param name="format">Standard numeric format string (e.g., "F1", "F2", "N0")</param>
         /// <returns>Formatted number string using culture-specific decimal and thousand separators</returns>
-        public static string formatFloat(float value, string format = "F1") {
+        public static string formatFloat(this float value, string format = "F1") {
             // The selected Locale acts as the format provider, so the decimal separator follows
             // the chosen language, for example 85.7 may render as "85,7".
             return value.ToString(format, LocalizationSettings.SelectedLocale);

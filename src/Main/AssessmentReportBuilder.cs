@@ -8,7 +8,6 @@ using Assessmnets.Stability;
 
 using System.Linq;
 using Control;
-using Main.ResultsGraphsGenerator;
 
 using UnityEngine;
 using UnityEngine.Localization; // For LocalizedString
@@ -161,7 +160,7 @@ namespace Main
 
         private static string DecryptSession(string encryptedJson)
         {
-            try { return Encryption.Decrypt(encryptedJson, ""); }
+            try { return Encryption.Decrypt(encryptedJson, "YOUR_ENCRYPTION_KEY"); }
             catch (Exception ex)
             {
                 Debug.LogError($"AssessmentReportBuilder: Failed to decrypt assessment result: {ex.Message}");

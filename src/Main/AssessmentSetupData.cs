@@ -1,6 +1,6 @@
 using UnityEngine;
 using Control;
-using static Control.ROM;
+using Control.ROM;
 
 namespace Main
 {

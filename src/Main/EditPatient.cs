@@ -135,7 +135,7 @@ namespace Main
             }
             // The dropdowns send the default-locale text of the selection, so stored values stay
             // in the language the Start switches match, whatever the UI language.
-            Patient newPatient = new Patient(LocationPointer.currentPatient.id, nameField.text, surnameField.text, dateField.GetSelectedDateTime().ToString("yyyy-MM-dd"), genderDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), heightField.text, injuryDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), armDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), notesField.text);
+            Patient newPatient = new Patient(LocationPointer.currentPatient.id, nameField.text, surnameField.text, dateField.GetSelectedDateTime().ToString("yyyy-MM-dd"), genderDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), heightField.text, injuryDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), armDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), notesField.text);
             LocationPointer.connectionTimeoutHandler.UpdatePatient(newPatient, ResultHandlerUpdatePatient);
         }
 

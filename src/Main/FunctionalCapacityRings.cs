@@ -270,7 +270,7 @@ namespace Main
 
                             try
                             {
-                                string dec = Encryption.Decrypt(parts[2], "<ENCRYPT_KEY>");
+                                string dec = Encryption.Decrypt(parts[2], "YOUR_ENCRYPTION_KEY");
                                 // The ids that are handled are 1 reaching, 3 tremor, 4 elbow ROM,
                                 // 5 shoulder ROM, and 10/11 stability. Any other id adds an empty
                                 // day without adding to parsedRecords.

@@ -48,7 +48,7 @@ namespace Main
             feedback.text = createPatientText.GetLocalizedString();
             // "-1" is passed as the id for a record the server hasn't created yet. Gender, injury
             // and arm are sent in the default locale, as in the edit form.
-            Patient newPatient = new Patient("-1", nameField.text, surnameField.text, dateField.GetSelectedDateTime().ToString("yyyy-MM-dd"), genderDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), heightField.text, injuryDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), armDropdown.GetComponent<LocalizeDropdown>().DefaultLocaleOfSelected(), notesField.text);
+            Patient newPatient = new Patient("-1", nameField.text, surnameField.text, dateField.GetSelectedDateTime().ToString("yyyy-MM-dd"), genderDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), heightField.text, injuryDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), armDropdown.GetComponent<LocalizeCustomDropdown>().DefaultLocaleOfSelected(), notesField.text);
             LocationPointer.connectionTimeoutHandler.CreatePatient(newPatient, DBManager.institutionID, ResultHandlerCreatePatient);
         }
 

@@ -9,7 +9,7 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using System;
 using System.Data;
-using Main.Control;
+using Control;
 using UnityEngine.Localization.Tables;
 using UnityEngine.UI;
 using StringTable = UnityEngine.Localization.Tables.StringTable;
@@ -102,7 +102,7 @@ namespace Main
             {
                 // A LocalizeDropdown would rewrite the options itself; labels here follow
                 // _availableModes, whose order depends on which session types exist.
-                LocalizeDropdown locDrop = reportMode.GetComponent<LocalizeDropdown>();
+                LocalizeCustomDropdown locDrop = reportMode.GetComponent<LocalizeCustomDropdown>();
                 if (locDrop != null) locDrop.enabled = false;
             }
 

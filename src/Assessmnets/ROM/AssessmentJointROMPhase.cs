@@ -4,7 +4,6 @@ using Main.Reporting;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Movement.Trackers;
 
 namespace Assessmnets.ROM
 {

@@ -1,6 +1,4 @@
 using Control;
-using Cyvovex.Cognitive;
-using Melreza.CacheApi.Api.HttpGenerated.Api.Core.Patient.WebApi;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using TMPro;

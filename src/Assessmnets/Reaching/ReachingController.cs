@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Control;
-using Control.PlayerPrefsManagement;
 using Control.ROM;
 using Main;
 using Newtonsoft.Json;
@@ -10,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static PlayerPrefsHandler;
 using UnityEngine.Localization;
 
 
@@ -70,7 +68,7 @@ namespace Assessmnets.Reaching
             LocationPointer.menuController.EnableCamera(false);
             // Starts in bimanual pad mode so the movement settings hold the selected arm before
             // the first stage sets its own device mode.
-            Control.ROM.MovementSettings movementSettings = new Control.ROM.MovementSettings(Control.DeviceMode.PadBimanual, LocationPointer.dataToMatlab.selectedArm, Control.ROM.MovementDirection.BothDirections, Control.ROM.JointType.None);
+            Control.ROM.MovementSettings movementSettings = new Control.ROM.MovementSettings(DeviceMode.PadBimanual, LocationPointer.dataToMatlab.selectedArm, MovementDirection.BothDirections, JointType.None);
             LocationPointer.dataToMatlab.SetMovement(movementSettings);
 
             LocationPointer.scenarioLoader.SetAssessment();
@@ -329,7 +327,7 @@ namespace Assessmnets.Reaching
 
         private void HandleBimanualPad()
         {
-            LocationPointer.dataToMatlab.deviceMode = Control.DeviceMode.PadBimanual;
+            LocationPointer.dataToMatlab.deviceMode = DeviceMode.PadBimanual;
             if (LocationPointer.handMovementScript != null)
             {
                 LocationPointer.handMovementScript.UpdateValues();
@@ -342,7 +340,7 @@ namespace Assessmnets.Reaching
         }
         private void HandleUnimanualPad()
         {
-            LocationPointer.dataToMatlab.deviceMode = Control.DeviceMode.PadUnimanual;
+            LocationPointer.dataToMatlab.deviceMode = DeviceMode.PadUnimanual;
             if (LocationPointer.handMovementScript != null)
             {
                 LocationPointer.handMovementScript.UpdateValues();
@@ -353,7 +351,7 @@ namespace Assessmnets.Reaching
         }
         private void HandleBimanualVertical()
         {
-            LocationPointer.dataToMatlab.deviceMode = Control.DeviceMode.VerticalBimanual;
+            LocationPointer.dataToMatlab.deviceMode = DeviceMode.VerticalBimanual;
             if (LocationPointer.handMovementScript != null)
             {
                 LocationPointer.handMovementScript.UpdateValues();
@@ -364,7 +362,7 @@ namespace Assessmnets.Reaching
         }
         private void HandleUnimanualVertical()
         {
-            LocationPointer.dataToMatlab.deviceMode = Control.DeviceMode.VerticalUnimanual;
+            LocationPointer.dataToMatlab.deviceMode = DeviceMode.VerticalUnimanual;
             if (LocationPointer.handMovementScript != null)
             {
                 LocationPointer.handMovementScript.UpdateValues();

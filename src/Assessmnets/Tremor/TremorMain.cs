@@ -10,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
+using Series = ChartUtil.Series;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 namespace Assessmnets.Tremor
@@ -323,7 +324,7 @@ namespace Assessmnets.Tremor
             card.GetComponent<ChartUtil.ChartOptions>().title.mainTitle = title;
             // An empty culture name is used when no locale is selected.
             card.GetComponent<ChartUtil.ChartOptions>().plotOptions.cultureInfoName = cultureInfo != null ? cultureInfo.Identifier.Code : "";
-            card.GetComponent<ChartUtil.ChartOptions>().plotOptions.columnStacking = ColumnStacking.Normal;
+            card.GetComponent<ChartUtil.ChartOptions>().plotOptions.columnStacking = ColumnStacking.normal;
             card.GetComponent<ChartUtil.ChartData>().series.Clear();
             card.GetComponent<ChartUtil.ChartData>().series.Add(filteredFFT);
             card.GetComponent<ChartUtil.ChartData>().categories.Clear();

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace Games.FruitPicker
 {
 	/// <summary>
@@ -5,6 +7,9 @@ namespace Games.FruitPicker
 	/// </summary>
 	public static class FruitPickerStatic
 	{
+		/// <summary>
+		/// Null until assigned; it holds one FruitPickerMain at a time.
+		/// </summary>
 		public static FruitPickerMain appleMain;
 	}
 }

@@ -1,7 +1,6 @@
 using Control;
 using TMPro;
 using UnityEngine;
-using Questionnaire;
 using UnityEngine.UIElements;
 
 namespace Games.Labyrinth

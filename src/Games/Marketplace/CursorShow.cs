@@ -25,7 +25,7 @@ namespace Games.Marketplace
             var deviceMode = Control.LocationPointer.handMovementScript.deviceModeValue;
             // Both-hands model for these two modes; otherwise one hand, chosen by the selected
             // arm.
-            if (deviceMode == DeviceMode.Translational || deviceMode == DeviceMode.VerticalBimanual)
+            if (deviceMode == DeviceMode.PadBimanual || deviceMode == DeviceMode.VerticalBimanual)
             {
                 _bothHands.SetActive(true);
             }

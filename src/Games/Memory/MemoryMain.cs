@@ -221,12 +221,12 @@ namespace Games.Memory
             // held more cards.
             DestroyAllCards(); // Garba collector -- destroy the cards
 
-            if (difficulty == SessionSettings.Difficulty.Easy)
+            if (difficulty == Difficulty.Easy)
             {
                 numberOfCards = 8;
                 PositionEasyCards ();
             }
-            else if (difficulty == SessionSettings.Difficulty.Medium)
+            else if (difficulty == Difficulty.Medium)
             {
                 numberOfCards = 12;
                 PositionCards ();
@@ -391,11 +391,11 @@ namespace Games.Memory
 
 
             // Preview time grows with difficulty: 4, 5 or 6 seconds.
-            if (difficulty == SessionSettings.Difficulty.Easy)
+            if (difficulty == Difficulty.Easy)
             {
                 StartCoroutine(HideAllCards(4));
             }
-            else if (difficulty == SessionSettings.Difficulty.Medium)
+            else if (difficulty == Difficulty.Medium)
             {
                 StartCoroutine(HideAllCards(5));
             }

@@ -1,7 +1,5 @@
 using Control;
-using UI;
 using UnityEngine;
-using Utils;
 
 namespace Games.Racer
 {

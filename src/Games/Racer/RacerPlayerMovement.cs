@@ -1,6 +1,5 @@
 using System;
 using Control;
-using UI;
 using UnityEngine;
 
 namespace Games.Racer

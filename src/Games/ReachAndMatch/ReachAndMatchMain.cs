@@ -1,5 +1,4 @@
 using Control;
-using Games.CarMemory;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Movement.Trackers;
 
 namespace Games.Rocket
 {

@@ -1,6 +1,4 @@
 using Control;
-using Databases;
-using Network;
 using UnityEngine;
 using UnityEngine.UI;
 

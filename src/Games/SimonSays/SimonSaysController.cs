@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Control;
-using Databases;
-using Loader;
-using PDF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
-using Platformer.Model;
 using Games;
 using Games.Snowball;
 using UnityEngine;
 using Control;
-using Platformer.UI;
 using UnityEngine.SceneManagement;
 using TMPro;
 

@@ -494,7 +494,7 @@ namespace Main.Reporting
             var localizedYAxisTitle = Localization.StringDatabase.GetLocalizedString("GalterioLanguagesTable", "Title_Amplitude");
             this._chartInstances[0].GetComponent<ChartUtil.ChartOptions>().yAxis.title = localizedYAxisTitle;
 
-            this._chartInstances[0].GetComponent<ChartUtil.Chart>().chartType = ChartUtil.ChartType.line;
+            this._chartInstances[0].GetComponent<ChartUtil.Chart>().chartType = ChartUtil.ChartType.Line;
             this._chartInstances[0].GetComponent<ChartUtil.ChartData>().series.Clear();
             this._chartInstances[0].GetComponent<ChartUtil.ChartData>().series.Add(seriesDataStart);
             if (isCompareMode && start != end)
@@ -663,7 +663,7 @@ namespace Main.Reporting
             // zero.
             var beginAtZero = this._currentReport.type == (int)Assessments.Tracking || this._currentReport.type == (int)Assessments.ROM_Shoulder_Flexion_Extension ||
                               this._currentReport.type == (int)Assessments.ROM_Elbow_Flexion_Extension || this._currentReport.type == (int)Assessments.Tremor;
-            var chartType = isZoneStabilityUnassisted ? ChartUtil.ChartType.bar : ChartUtil.ChartType.line;
+            var chartType = isZoneStabilityUnassisted ? ChartUtil.ChartType.Bar : ChartUtil.ChartType.Line;
 
             this._chart.gameObject.SetActive(true);
             this._chart.FillChart(unit, seriesdata.ToArray(), labels, chartType, beginAtZero);

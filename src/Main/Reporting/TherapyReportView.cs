@@ -204,7 +204,7 @@ public class TherapyReportView
         }
 
         // legend holds one x-axis label per point, so its length must match each series.
-        _chart.FillChart(null, series, legend, ChartType.LineChart, false);
+        _chart.FillChart(null, series, legend, ChartType.Line, false);
     }
 
     // -------------------------------------------------

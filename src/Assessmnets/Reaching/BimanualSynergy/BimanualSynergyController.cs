@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using qtmnetworkTest;
-using Rehawalk;
 using Main;
 
 namespace Assessmnets.Reaching.BimanualSynergy

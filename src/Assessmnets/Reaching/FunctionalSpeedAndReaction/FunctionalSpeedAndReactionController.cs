@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Control;
 using Control.ROM;
-using Rehawalk;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,7 +10,6 @@ using UnityEngine.UI;
 using Newtonsoft.Json;
 using Main;
 
-using qtmnetworkTest;
 
 namespace Assessmnets.Reaching.FunctionalSpeedAndReaction
 {

@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using qtmnetworkTest;
-using Rehawalk;
 
 namespace Assessmnets.Reaching.PrecisionAndMotorControl
 {

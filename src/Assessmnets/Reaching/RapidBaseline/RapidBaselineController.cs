@@ -6,8 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using qtmnetworkTest;
-using Rehawalk;
 
 namespace Assessmnets.Reaching.RapidBaseline
 {

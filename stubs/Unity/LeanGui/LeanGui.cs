@@ -1,0 +1,26 @@
+// Stand-in of Lean.Gui's LeanSelectable, LeanButton and LeanToggle (a Unity-side asset) for running the scripts under plain .NET.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Lean.Gui
+{
+    public class LeanSelectable : Selectable
+    {
+    }
+
+    public class LeanButton : LeanSelectable
+    {
+    }
+
+    public class LeanToggle : MonoBehaviour
+    {
+        private bool on;
+
+        /// <summary>Whether the toggle is on; plain state.</summary>
+        public bool On
+        {
+            get => on;
+            set => on = value;
+        }
+    }
+}

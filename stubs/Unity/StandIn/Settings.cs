@@ -1,0 +1,20 @@
+// The stand-in's own control surface (not Unity API): the player's settings that a build would carry.
+using System;
+using System.IO;
+
+namespace UnityStandIn
+{
+    public static class Settings
+    {
+        /// <summary>Application.version (the player's bundle version).</summary>
+        public static string Version { get; set; } = "1.0.0";
+
+        /// <summary>Application.streamingAssetsPath: the StreamingAssets folder beside the program.</summary>
+        public static string StreamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+
+        /// <summary>Application.persistentDataPath (PlayerPrefs live here); UNITY_PERSISTENT_DATA_PATH overrides it.</summary>
+        public static string PersistentDataPath { get; set; } =
+            Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn");
+    }
+}

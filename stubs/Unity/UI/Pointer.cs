@@ -1,0 +1,79 @@
+// The stand-in's own control surface (not Unity API): sends pointer events to UI objects the way
+// Unity's input module does after a raycast, since nothing raycasts here.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace UnityStandIn
+{
+    public static class Pointer
+    {
+        /// <summary>Event data as a raycast at that screen position would give it (null camera: overlay canvas).</summary>
+        public static PointerEventData Event(Vector2 position, Camera pressEventCamera = null,
+            PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+        {
+            return new PointerEventData(EventSystem.current)
+            {
+                position = position,
+                button = button,
+                pressCamera = pressEventCamera
+            };
+        }
+
+        /// <summary>Clicks the nearest object, from target up its parents, with an active click handler; false if none.</summary>
+        public static bool Click(GameObject target, PointerEventData data)
+            => Bubble<IPointerClickHandler>(target, handler => handler.OnPointerClick(data));
+
+        public static bool BeginDrag(GameObject target, PointerEventData data)
+            => Bubble<IBeginDragHandler>(target, handler => handler.OnBeginDrag(data));
+
+        public static bool Drag(GameObject target, PointerEventData data)
+            => Bubble<IDragHandler>(target, handler => handler.OnDrag(data));
+
+        /// <summary>The pointer comes over target from outside: target and each of its parents get OnPointerEnter.</summary>
+        public static void Enter(GameObject target, PointerEventData data)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                Send<IPointerEnterHandler>(t.gameObject, handler => handler.OnPointerEnter(data));
+            }
+        }
+
+        /// <summary>The pointer leaves target for outside: target and each of its parents get OnPointerExit.</summary>
+        public static void Exit(GameObject target, PointerEventData data)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                Send<IPointerExitHandler>(t.gameObject, handler => handler.OnPointerExit(data));
+            }
+        }
+
+        private static bool Bubble<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                if (Send(t.gameObject, call))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Runs call on each handler of the object that is active and enabled, as ExecuteEvents does.</summary>
+        private static bool Send<T>(GameObject go, Action<T> call) where T : class, IEventSystemHandler
+        {
+            bool handled = false;
+            foreach (T handler in go.GetComponents<T>())
+            {
+                if (handler is Behaviour behaviour && !behaviour.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                call(handler);
+                handled = true;
+            }
+            return handled;
+        }
+    }
+}
