@@ -61,6 +61,10 @@ public class LocalizeCustomDropdown : MonoBehaviour
     //Returns selected language string in default locale(english)
     public string DefaultLocaleOfSelected()
     {
+        if (!tmpDropdown)
+        {
+            tmpDropdown = GetComponent<TMP_Dropdown>();
+        }
         // The English override is set on the selected entry and stays set, so later lookups of
         // that entry also return English.
         dropdownOptions[tmpDropdown.value].LocaleOverride = LocalizationSettings.AvailableLocales.GetLocale(SystemLanguage.English);

@@ -40,10 +40,8 @@ namespace Control
             {
                 _threadReceive = new Thread(StartReceive);
                 _threadReceive.IsBackground = true;
-                _threadReceive.Start();
-                // The flag is set after Start, so the thread may briefly see false; ReadData then
-                // exits at once without looping.
                 _isReceivingThreadRunning = true;
+                _threadReceive.Start();
             }
             catch (Exception err)
             {
@@ -54,8 +52,8 @@ namespace Control
             {
                 _threadSend = new Thread(StartSend);
                 _threadSend.IsBackground = true;
-                _threadSend.Start();
                 _isSendingThreadRunning = true;
+                _threadSend.Start();
             }
             catch (Exception err)
             {
