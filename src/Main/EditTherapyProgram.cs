@@ -125,7 +125,8 @@ namespace Main
             // The scenario is matched by its enum integer as text, so enum value 7 matches "7".
             string searchPrefix = ((int)scenario).ToString();
 
-            foreach (string session in _patientSessionHistory)
+            // The server lists sessions oldest first, so they are read from the end.
+            foreach (string session in Enumerable.Reverse(_patientSessionHistory))
             {
                 if (string.IsNullOrWhiteSpace(session))
                     continue;
@@ -145,9 +146,8 @@ namespace Main
                     {
                         duration = durationValue;
                     }
-                    // The first matching session wins, so the order of the history decides what
-                    // counts as last used. An invalid difficulty or a non-positive duration keeps
-                    // that field's default.
+                    // The newest matching session wins. An invalid difficulty or a non-positive
+                    // duration keeps that field's default.
                     return;
                 }
             }

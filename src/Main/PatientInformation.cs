@@ -154,9 +154,7 @@ namespace Main
             if (result == null)
             {
                 Debug.LogError("PatientInformation: ResultHandlerListTherapySessions received null result.");
-                // Hour_String is appended to both numbers, so the default reads as two zero
-                // amounts with the same unit.
-                if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Hour_String").GetLocalizedString(); // Default
+                if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Minute_String").GetLocalizedString(); // Default
                 if (mostPlayed != null) mostPlayed.text = _stringTable.GetEntry("Patient_Info_Error").GetLocalizedString();
                 return;
             }
@@ -169,7 +167,7 @@ namespace Main
             if (therapySessions == null || therapySessions.Length == 0 || (therapySessions.Length == 1 && string.IsNullOrEmpty(therapySessions[0])))
             {
                 Debug.Log("PatientInformation Parser: No therapy sessions found or empty result.");
-                if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Hour_String").GetLocalizedString(); // Default
+                if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Minute_String").GetLocalizedString(); // Default
                 if (mostPlayed != null) mostPlayed.text = "-";
                 return;
             }
@@ -184,7 +182,7 @@ namespace Main
                 if (therapySessions.Length == 0)
                 { // Check again if array became empty
                     Debug.Log("PatientInformation Parser: No therapy sessions after trimming empty element.");
-                    if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Hour_String").GetLocalizedString();
+                    if (totalTime != null) totalTime.text = "0" + _stringTable.GetEntry("Hour_String").GetLocalizedString() + " 0" + _stringTable.GetEntry("Minute_String").GetLocalizedString();
                     if (mostPlayed != null) mostPlayed.text = "-";
                     return;
                 }

@@ -25,7 +25,7 @@ namespace Main
         private List<GameObject> _column;
 
         //List of all buttons in the panel, is saved in order to change its selectables depending on the number of devices
-        List<TherapyScenarioButton> _scenarioButtonsList;
+        List<TherapyScenarioButton> _scenarioButtonsList = new List<TherapyScenarioButton>();
         private int _columnCounter = -1;
 
         // Start is called before the first frame update

@@ -4,10 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Control;
-using Lean.Gui;
 using Main;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.Localization;
 using UnityEngine.UI;
 using UnityStandIn;
@@ -52,9 +52,10 @@ namespace Tests.Support
     /// The MainMenu scene's objects the online screens reach: MenuController with a MenuMapping per
     /// screen (each prefab holding the screen's component and the UI objects its fields point
     /// at) and the licence popup; ConnectionTimeoutHandler with its loading and no-connection
-    /// popups; DatabaseConnection, CurrentPatient, DataFromMatlab and DataToMatlab.
+    /// popups; DatabaseConnection, CurrentPatient, DataFromMatlab, DataToMatlab and
+    /// ScenarioInformation (MenuScreens.cs has the Main and therapy screens' prefabs).
     /// </summary>
-    public class MenuFixture
+    public partial class MenuFixture
     {
         public const string InstitutionId = "1";
         public const string InstitutionName = "Rehab Clinic North";
@@ -66,6 +67,8 @@ namespace Tests.Support
 
         public MenuController Menu { get; private set; }
         public DataFromMatlab Device { get; private set; }
+        /// <summary>The mixer asset the menu and the settings card's volume slider point at.</summary>
+        public AudioMixer Mixer { get; } = Media.Mixer("MainMixer");
 
         public MenuFixture()
         {
@@ -81,8 +84,10 @@ namespace Tests.Support
                 Map(MenusList.NewPatient, MenusList.Patients, go => PatientForm(go.AddComponent<NewPatient>(), "addPatientButton", Ui<Button>(go, "Add"),
                     "createPatientText", Key("Patient_Creating"))),
                 Map(MenusList.EditPatient, MenusList.Patients, go => PatientForm(go.AddComponent<EditPatient>(), "confirmDeletePatientPopUpPrefab", deletePopup)),
+                Map(MenusList.Main, MenusList.Patients, MainScreen),
                 Map(MenusList.TherapyPrograms, MenusList.Main, TherapyProgramList),
-                Map(MenusList.TherapyEdit, MenusList.TherapyPrograms, go => EditTherapyProgram(go, deletePopup))
+                Map(MenusList.TherapyEdit, MenusList.TherapyPrograms, go => EditTherapyProgram(go, deletePopup)),
+                Map(MenusList.TherapyScenarios, MenusList.Main, TherapyScenarios)
             };
             GameObject licensePopup = Engine.Prefab("LicensePopUp", p => Wire(p.AddComponent<LicensePopUp>(), "licenseText", Ui<TextMeshProUGUI>(p, "Text"),
                 "closeButton", Ui<Button>(p, "Close"), "downloadButton", Ui<Button>(p, "Download")));
@@ -95,7 +100,8 @@ namespace Tests.Support
             {
                 GameObject canvas = new GameObject("MainMenu");
                 Menu = canvas.AddComponent<MenuController>();
-                Wire(Menu, "menuMappings", menus, "licensePopUp", licensePopup, "logoImage", Child(canvas, "Logo"));
+                Wire(Menu, "menuMappings", menus, "licensePopUp", licensePopup, "logoImage", Child(canvas, "Logo"),
+                    "mainMenuAudioListener", canvas.AddComponent<AudioListener>(), "_audioMixer", Mixer);
                 GameObject managers = new GameObject("Managers");
                 Wire(managers.AddComponent<ConnectionTimeoutHandler>(), "loadingPopupPrefab", loadingPopup,
                     "logoutRetryPopupPrefab", NoConnectionPopup("LogoutRetryPopup", "logoutButton", "retryButton"),
@@ -105,6 +111,7 @@ namespace Tests.Support
                 managers.AddComponent<CurrentPatient>();
                 Device = managers.AddComponent<DataFromMatlab>();
                 managers.AddComponent<DataToMatlab>();
+                Wire(managers.AddComponent<ScenarioInformation>(), "_scenarioIcons", new Texture[23]);
             });
             Engine.Step();
         }
@@ -271,6 +278,7 @@ namespace Tests.Support
 
         private static void TherapyProgramList(GameObject go)
         {
+            go.AddComponent<NewTherapyPrgoram>();
             Wire(go.AddComponent<TherapyProgramList>(),
                 "therapyProgram", Engine.Prefab("TherapyProgram", p => Wire(p.AddComponent<TherapyProgramButton>(), "tName", Ui<TextMeshProUGUI>(p, "Name"),
                     "galterioMode", Ui<TextMeshProUGUI>(p, "Mode"), "galterioModeIcon", Ui<Image>(p, "Icon"), "galterioIcons", new Sprite[6],
@@ -281,17 +289,6 @@ namespace Tests.Support
                 "searchField", Ui<TMP_InputField>(go, "Search"),
                 "addTherapyProgramButton", Ui<Button>(go, "Add"),
                 "loading", Child(go, "Loading"));
-        }
-
-        private static void EditTherapyProgram(GameObject go, GameObject deletePopup)
-        {
-            Wire(go.AddComponent<EditTherapyProgram>(),
-                "GalterioModeImage", Ui<Image>(go, "ModeIcon"), "confirmDeleteTPPopUpPrefab", deletePopup,
-                "tittleName", Ui<TMP_InputField>(go, "Name"), "tittleMode", Ui<TextMeshProUGUI>(go, "Mode"),
-                "random", Ui<LeanToggle>(go, "Random"), "pause", Ui<LeanToggle>(go, "Pause"),
-                "verticalTeLayout", Child(go, "Games"), "therapyScenario", Engine.Prefab("TherapyScenario", null),
-                "scrollEnding", Engine.Prefab("ScrollEnding", null), "galterioIcons", new Sprite[6],
-                "StartButton", Ui<Button>(go, "Start"), "SaveButton", Ui<Button>(go, "Save"), "galterioModeText", ModeNames(7));
         }
 
         private static List<LocalizedString> ModeNames(int count)

@@ -71,7 +71,7 @@ namespace Main.Reporting
             _staticChartDataComponent.categories?.Clear();
         }
 
-        public void FillChart(string yAxisTitle, Series[] dataSeries, List<string> categoryLabels, ChartType chartType = ChartType.Bar, bool force0to10 = false)
+        public void FillChart(string yAxisTitle, Series[] dataSeries, List<string> categoryLabels, ChartType chartType = ChartType.Bar, bool beginAtZero = false)
         {
             // Clears first so series and categories from the previous report are not appended to.
             Clear();
@@ -107,7 +107,7 @@ namespace Main.Reporting
             }
 
             AdjustChartWidth();
-            UpdateCharts(force0to10);
+            UpdateCharts(beginAtZero);
         }
 
         private void AdjustChartWidth()
@@ -120,7 +120,7 @@ namespace Main.Reporting
             _chartContent.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, finalWidth);
         }
 
-        private void UpdateCharts(bool force0to10)
+        private void UpdateCharts(bool beginAtZero)
         {
             // max and min value of the chart, show == false entries will not be counted
             float maxVal = float.MaxValue;
@@ -157,10 +157,10 @@ namespace Main.Reporting
                 }
             }
 
-            if (force0to10)
+            if (beginAtZero)
             {
-                ConfigureAxisValues(_dynamicChartOptionsComponent, _dynamicChartDataComponent, false, 0, 10);
-                ConfigureAxisValues(_staticChartOptionsComponent, _staticChartDataComponent, false, 0, 10);
+                ConfigureAxisValues(_dynamicChartOptionsComponent, _dynamicChartDataComponent, false, 0, maxVal);
+                ConfigureAxisValues(_staticChartOptionsComponent, _staticChartDataComponent, false, 0, maxVal);
             }
             else if (!valueFoundInChart)
             {
