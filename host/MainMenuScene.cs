@@ -1,10 +1,11 @@
 // The start's part of the engine: the objects of the "MainMenu" scene (managers, menu canvas, device
-// status) and the menu prefabs, with the serialized fields the start and the device jobs read.
+// status, menu camera) and the menu prefabs, with the serialized fields the start, the device jobs and the games read.
 using System.Collections.Generic;
 using Control;
 using Main;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Localization;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using UnityStandIn;
@@ -24,7 +25,7 @@ namespace Host
             GameObject managers = new GameObject("Managers");
             managers.AddComponent<LicenseController>();
             managers.AddComponent<DatabaseConnection>();
-            managers.AddComponent<ConnectionTimeoutHandler>();
+            Fields.Set(managers.AddComponent<ConnectionTimeoutHandler>(), "loadingPopupPrefab", LoadingPopup());
             managers.AddComponent<CurrentPatient>();
             managers.AddComponent<ScenarioInformation>();
             managers.AddComponent<AssessmentInformation>();
@@ -45,6 +46,12 @@ namespace Host
             Fields.Set(menus, "logoImage", Child(canvas, "Logo"));
             Fields.Set(menus, "backButton", ButtonChild(canvas, "Back Button").gameObject);
             Fields.Set(menus, "licensePopUp", LicensePopUp());
+            // The menu's camera, listener and mixer: a game turns them off while it plays.
+            GameObject camera = new GameObject("Menu Camera");
+            camera.AddComponent<Camera>();
+            Fields.Set(menus, "menuCamera", camera);
+            Fields.Set(menus, "mainMenuAudioListener", camera.AddComponent<AudioListener>());
+            Fields.Set(menus, "_audioMixer", Media.Mixer("Master"));
             DeviceStatusCard(canvas);
         }
 
@@ -117,6 +124,22 @@ namespace Host
                 Fields.Set(popup, "licenseText", Child(go, "License Text").AddComponent<TextMeshProUGUI>());
                 Fields.Set(popup, "closeButton", ButtonChild(go, "Close Button"));
                 Fields.Set(popup, "downloadButton", ButtonChild(go, "Download Button"));
+            });
+        }
+
+        /// <summary>The popup ConnectionTimeoutHandler shows while a request loads or saves.</summary>
+        private static GameObject LoadingPopup()
+        {
+            return Engine.Prefab("Loading Popup", go =>
+            {
+                LoadingTextController loading = go.AddComponent<LoadingTextController>();
+                Fields.Set(loading, "visibleContentParent", Child(go, "Content"));
+                Fields.Set(loading, "overlayText", Child(go, "Text").AddComponent<TextMeshProUGUI>());
+                for (int phase = 1; phase <= 3; phase++)
+                {
+                    Fields.Set(loading, "loadPhase" + phase + "Key", new LocalizedString("GalterioLanguagesTable", "Loading_Phase_" + phase));
+                    Fields.Set(loading, "savePhase" + phase + "Key", new LocalizedString("GalterioLanguagesTable", "Saving_Phase_" + phase));
+                }
             });
         }
 

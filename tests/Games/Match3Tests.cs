@@ -1,26 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Control;
 using Control.Games;
-using Control.Positioning;
-using Games;
 using Games.Match3;
-using TMPro;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandIn;
+using WebApi;
 using Xunit;
 using Match3Cursor = Games.Match3.Cursor;
 
 namespace Tests.Games
 {
     /// <summary>
-    /// The Match3 scene started as the program starts a single game (ScenarioLoader.SetGame, the
-    /// range-of-motion screen's forward button), played through the cursor's dwell presses.
+    /// The Match3 scene started as the program starts a single game (PlayTest.StartGame), played
+    /// through the cursor's dwell presses; the round ends on the overlay's timer.
     /// </summary>
-    public class Match3Tests : EngineTest
+    public class Match3Tests : PlayTest
     {
         /// <summary>
         /// Rows from the top, kinds 1-4 (Easy): no row or column of three yet. Swapping (1,2) and
@@ -75,6 +71,12 @@ namespace Tests.Games
             Assert.False(HasThreeInALine(refilled));
             Assert.True(main.score >= 60);
             Assert.Equal(main.score, (int)main.GetComponentInChildren<GameUI>().gameOverlay.score);
+
+            // The overlay's timer ends the round; the session is saved with that score.
+            int score = main.score;
+            TherapySessionRow session = EndRound();
+            Assert.Equal(((int)TherapyScenarios.Match3, score, 30, 30, PatientId, ClinicianId),
+                (session.ScenarioId, session.Score, session.SetTime, session.TimePlayed, session.PatientId, session.ClinicianId));
             Assert.Empty(Logs.Errors);
         }
 
@@ -101,31 +103,7 @@ namespace Tests.Games
         /// </summary>
         private NodePiece[,] StartWithLayout()
         {
-            Engine.Build(() =>
-            {
-                GameObject controller = new GameObject("Controller");
-                controller.AddComponent<DataFromMatlab>();
-                controller.AddComponent<DataToMatlab>();
-            });
-            Engine.Build(() =>
-            {
-                new GameObject("HandMovement").AddComponent<HandMovementScript>();
-                // The main menu's controller; a game uses only its sound and camera switches.
-                GameObject menu = new GameObject("Menu");
-                menu.SetActive(false);
-                MenuController menuController = menu.AddComponent<MenuController>();
-                Fields.Set(menuController, "_audioMixer", Media.Mixer("Mixer"));
-                Fields.Set(menuController, "mainMenuAudioListener", menu.AddComponent<AudioListener>());
-                LocationPointer.menuController = menuController;
-                new GameObject("ScenarioLoader").AddComponent<ScenarioLoader>();
-            });
-            Scenes.Register(SceneNames.Match3, BuildScene);
-
-            LocationPointer.scenarioLoader.SetGame(new GameElement(TherapyScenarios.Match3, 600, Difficulty.Easy, JointType.None, 0));
-            Assert.True(Engine.RunUntil(() => main != null && main.GetComponentInChildren<GameUI>() != null));
-            RangeOfMotionSetter romSetter = main.GetComponentInChildren<GameUI>().romSetter;
-            Fields.Get<Button>(romSetter, "_forwardButton").onClick.Invoke();
-            Engine.Step();
+            main = StartGame<Match3Main>(TherapyScenarios.Match3, 30, Difficulty.Easy, 0, BuildScene);
 
             // The known layout, given through the board's own nodes.
             Node[,] nodes = Fields.Get<Node[,]>(main, "_board");
@@ -162,9 +140,9 @@ namespace Tests.Games
             });
 
             GameObject canvas = new GameObject("Canvas");
-            board = Child(canvas, "Board").GetComponent<RectTransform>();
-            killedBoard = Child(canvas, "KilledBoard").GetComponent<RectTransform>();
-            GameObject cursorObject = Child(canvas, "Cursor");
+            board = MenuFixture.Child(canvas, "Board").GetComponent<RectTransform>();
+            killedBoard = MenuFixture.Child(canvas, "KilledBoard").GetComponent<RectTransform>();
+            GameObject cursorObject = MenuFixture.Child(canvas, "Cursor");
             cursorObject.AddComponent<Image>();
             cursorObject.AddComponent<CircleCollider2D>();
             cursor = cursorObject.AddComponent<Match3Cursor>();
@@ -174,53 +152,10 @@ namespace Tests.Games
             {
                 layout.rows[y].row = new bool[5];
             }
-            var sprites = new Sprite[4];
-            for (int i = 0; i < sprites.Length; i++)
-            {
-                sprites[i] = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
-            }
 
-            GameObject game = new GameObject("Match3");
-            main = game.AddComponent<Match3Main>();
-            Fields.Set(main, "_gameUIPrefab", GameUIPrefab());
-            Fields.Set(main, "_audioListener", game.AddComponent<AudioListener>());
-            Fields.Set(main, "_boardLayout", layout);
-            Fields.Set(main, "_pieces", sprites);
-            Fields.Set(main, "_gameBoard", board);
-            Fields.Set(main, "_killedBoard", killedBoard);
-            Fields.Set(main, "_nodePiece", piecePrefab);
-            Fields.Set(main, "_killedPiece", killedPrefab);
-            Fields.Set(main, "_cursor", cursor);
-        }
-
-        /// <summary>
-        /// The in-game UI prefab: the overlay with its time and score texts, and the
-        /// range-of-motion screen with its two setters and two buttons.
-        /// </summary>
-        private static GameObject GameUIPrefab()
-        {
-            return Engine.Prefab("GameUI", ui =>
-            {
-                GameUI gameUI = ui.AddComponent<GameUI>();
-                GameObject overlayObject = Child(ui, "Overlay");
-                gameUI.gameOverlay = overlayObject.AddComponent<GameOverlay>();
-                Fields.Set(gameUI.gameOverlay, "_timeTMP", Child(overlayObject, "Time").AddComponent<TextMeshProUGUI>());
-                Fields.Set(gameUI.gameOverlay, "_scoreTMP", Child(overlayObject, "Score").AddComponent<TextMeshProUGUI>());
-
-                GameObject romObject = Child(ui, "ROM");
-                gameUI.romSetter = romObject.AddComponent<RangeOfMotionSetter>();
-                Fields.Set(gameUI.romSetter, "_positionRomSetter", Child(romObject, "Position"));
-                Fields.Set(gameUI.romSetter, "_rotationSetter", Child(romObject, "Rotation"));
-                Fields.Set(gameUI.romSetter, "_backButton", Child(romObject, "Back").AddComponent<Button>());
-                Fields.Set(gameUI.romSetter, "_forwardButton", Child(romObject, "Forward").AddComponent<Button>());
-            });
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
+            Match3Main game = GameController<Match3Main>("Match3");
+            MenuFixture.Wire(game, "_boardLayout", layout, "_pieces", Sprites(4), "_gameBoard", board, "_killedBoard", killedBoard,
+                "_nodePiece", piecePrefab, "_killedPiece", killedPrefab, "_cursor", cursor);
         }
 
         /// <summary>
@@ -229,16 +164,11 @@ namespace Tests.Games
         /// </summary>
         private void Press(NodePiece piece)
         {
-            Send("OnCollisionEnter2D", Collisions.With2D(piece.gameObject));
+            Send(cursor, "OnCollisionEnter2D", Collisions.With2D(piece.gameObject));
             Image fill = cursor.GetComponent<Image>();
             Engine.Step();
             Assert.True(Engine.RunUntil(() => fill.fillAmount == 1f));
-            Send("OnCollisionExit2D");
-        }
-
-        private void Send(string message, params object[] arguments)
-        {
-            typeof(Match3Cursor).GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cursor, arguments);
+            Send(cursor, "OnCollisionExit2D");
         }
 
         private (int, int) CellAt(Vector2 position)

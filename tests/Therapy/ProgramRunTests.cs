@@ -1,0 +1,124 @@
+using System.Linq;
+using Control;
+using Control.Games;
+using Games;
+using Games.Dots;
+using Games.GermBuster;
+using Main;
+using Tests.Support;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandIn;
+using WebApi;
+using Xunit;
+using static Tests.Support.MenuFixture;
+
+namespace Tests.Therapy
+{
+    /// <summary>T4: a therapy program started from the program list runs its games and returns to the list.</summary>
+    public class ProgramRunTests : PlayTest
+    {
+        /// <summary>Dots (Easy) then GermBuster (Hard, circle pattern), 30 s each, vertical unimanual.</summary>
+        private static ProgramRow Program(string name, string random) => new ProgramRow
+        {
+            PatientId = PatientId, Name = name, Scenarios = "7,12", Difficulties = "0,2", Times = "0.,0.", SecondSettings = "-1,2", Joints = "8,8",
+            GalterioMode = "3", Random = random, Pause = "0"
+        };
+
+        [Fact]
+        public void ProgramRunsItsGamesInOrderSavesEachResultAndReturnsToTheList()
+        {
+            WebApiFixture.Seed(new StoreData { TherapyPrograms = { Program("In order", "0"), Program("Shuffled", "1") } });
+            Scenes.Register(SceneNames.Dots, DotsScene);
+            Scenes.Register(SceneNames.GermBuster, GermBusterScene);
+            AddMenu(MenusList.TherapyPrograms, ProgramList);
+            Menus.ButtonNextMenu(MenusList.TherapyPrograms);
+            TherapyProgramButton[] cards = null;
+            RunUntil(() => (cards = Menus.GetComponentsInChildren<TherapyProgramButton>()).Length == 2, "the program list");
+
+            cards[0].StartTrainingProgram();
+            DotsMain dots = LoadedGame<DotsMain>();
+            Assert.False(Menus.gameObject.activeSelf);
+            StartRound(dots);
+            RunUntil(() => Fields.Get<GameObject>(Overlay(dots), "_gameOverScreenBlocker").activeSelf, "the end window");
+            Assert.Equal("Continue", Fields.Get<TextMeshProUGUI>(Overlay(dots), "_exitButtonText").text);
+            TherapySessionRow first = EndRound();
+            // The program does not pause between games: the next one plays without the ROM screen.
+            GermBusterMain germs = LoadedGame<GermBusterMain>();
+            Assert.False(germs.GetComponentInChildren<GameUI>(true).romSetter.gameObject.activeSelf);
+            TherapySessionRow second = EndRound();
+
+            Assert.Equal(new[] { ((int)TherapyScenarios.Dots, 0, -1), ((int)TherapyScenarios.GermBuster, 2, 2) },
+                new[] { first, second }.Select(s => (s.ScenarioId, s.Difficulty, s.SecondSetting)));
+            Assert.All(new[] { first, second }, s => Assert.Equal((PatientId, ClinicianId, 30, 30, 0, (int)DeviceMode.VerticalUnimanual),
+                (s.PatientId, s.ClinicianId, s.SetTime, s.TimePlayed, s.Score, s.DeviceMode)));
+            RunUntil(() => Menus.gameObject.activeSelf && !Fields.Get<bool>(Menus, "actionInProgress"), "the menu");
+            Assert.Equal(MenusList.TherapyPrograms, ActiveMenu);
+            Assert.Equal(1, SceneManager.sceneCount);
+
+            // Shuffled: the same two games, each played once, each saved.
+            cards[1].StartTrainingProgram();
+            StartRound(LoadedGame<AbstractGameController>());
+            EndRound();
+            LoadedGame<AbstractGameController>();
+            EndRound();
+            Assert.Equal(new[] { (int)TherapyScenarios.Dots, (int)TherapyScenarios.GermBuster }, Sessions.Skip(2).Select(s => s.ScenarioId).OrderBy(id => id));
+            RunUntil(() => Menus.gameObject.activeSelf, "the menu");
+            Assert.Empty(Logs.Errors);
+        }
+
+        private static GameOverlay Overlay(AbstractGameController game) => game.GetComponentInChildren<GameUI>().gameOverlay;
+
+        /// <summary>The TherapyPrograms screen: the patient's program cards in columns.</summary>
+        private static void ProgramList(GameObject go)
+        {
+            string[] modes = { "Bimanual_Pad", "Unimanual_Pad", "Bimanual_Vertical", "Unimanual_Vertical", "Support_Sphere", "Isolated_Joint" };
+            Wire(go.AddComponent<TherapyProgramList>(),
+                "therapyProgram", Engine.Prefab("TherapyProgram", p => Wire(p.AddComponent<TherapyProgramButton>(), "tName", Ui<TextMeshProUGUI>(p, "Name"),
+                    "galterioMode", Ui<TextMeshProUGUI>(p, "Mode"), "galterioModeIcon", Ui<Image>(p, "Icon"), "galterioIcons", new Sprite[6],
+                    "startTherapyProgramButton", Ui<Button>(p, "Start"), "galterioModeText", modes.Select(m => Key("Galterio_Mode_" + m)).ToList())),
+                "therapyProgramColumn", Engine.Prefab("TherapyProgramColumn", null), "_noTherapyProgrammsText", Hidden(go, "NoPrograms"),
+                "verticalTpLayout", Child(go, "Columns"), "searchField", Ui<TMP_InputField>(go, "Search"), "addTherapyProgramButton", Ui<Button>(go, "Add"));
+        }
+
+        /// <summary>The Dots scene: the cursor (trail, sound, DotsCursor) and the dot prefab.</summary>
+        private static void DotsScene()
+        {
+            DotsMain dots = GameController<DotsMain>("Dots");
+            dots.cursor = new GameObject("Cursor");
+            dots.cursor.AddComponent<TrailRenderer>();
+            dots.cursor.AddComponent<AudioSource>();
+            Fields.Set(dots.cursor.AddComponent<DotsCursor>(), "_dotsMain", dots);
+            dots.pointPrefab = Engine.Prefab("Point", p =>
+            {
+                p.AddComponent<SpriteRenderer>();
+                p.AddComponent<DotsPoint>();
+            });
+        }
+
+        /// <summary>The GermBuster scene: target, cursor and background sphere sprites, the four background viruses.</summary>
+        private static void GermBusterScene()
+        {
+            GermBusterMain germs = GameController<GermBusterMain>("GermBuster");
+            germs.target = SpriteObject("Target");
+            germs.cursor = SpriteObject("Cursor");
+            germs.backsphere = SpriteObject("Sphere");
+            germs.target_sprites = Sprites(2);
+            germs.cursor_sprites = Sprites(2);
+            germs.backsphere_sprites = Sprites(5);
+            germs.backViruses = new GameObject("Viruses");
+            germs.backVirus = Enumerable.Range(0, 4).Select(i => Child(germs.backViruses, "Virus " + i)).ToArray();
+            germs.VirusParticlePrefab = Engine.Prefab("Particles", null);
+            germs.VirusParticleFinalPrefab = Engine.Prefab("Final Particles", null);
+        }
+
+        private static GameObject SpriteObject(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.AddComponent<SpriteRenderer>();
+            return go;
+        }
+    }
+}
