@@ -27,12 +27,12 @@ namespace Tests.Reports
             {
                 AssessmentSessions =
                 {
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
-                    Assessment(Assessments.Reaching, "2025-03-01 10:00:00", Reaching(5, 6, 4, 7, 8, 6, 6)),
-                    Assessment(Assessments.Stability_Unassisted, "2025-03-01 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(50, 2, 25, 25, 25, 25) }),
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(120f, 3f)),
-                    Assessment(Assessments.Reaching, "2025-03-10 10:00:00", Reaching(6, 7, 5, 8, 9, 7, 7)),
-                    Assessment(Assessments.Stability_Unassisted, "2025-03-10 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1, 25, 25, 25, 25) })
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
+                    Assessment(global::Assessments.Reaching, "2025-03-01 10:00:00", Reaching(5, 6, 4, 7, 8, 6, 6)),
+                    Assessment(global::Assessments.Stability_Unassisted, "2025-03-01 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(50, 2, 25, 25, 25, 25) }),
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(120f, 3f)),
+                    Assessment(global::Assessments.Reaching, "2025-03-10 10:00:00", Reaching(6, 7, 5, 8, 9, 7, 7)),
+                    Assessment(global::Assessments.Stability_Unassisted, "2025-03-10 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1, 25, 25, 25, 25) })
                 }
             });
             GameObject go = null;

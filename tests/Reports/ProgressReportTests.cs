@@ -36,12 +36,12 @@ namespace Tests.Reports
                 },
                 AssessmentSessions =
                 {
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
-                    Assessment(Assessments.Reaching, "2025-03-01 10:00:00", Enumerable.Range(0, 4).Select(i => Reach(i)).ToList()),
-                    Assessment(Assessments.Tremor, "2025-03-02 10:00:00", new Series { data = Enumerable.Range(0, 16).Select(hz => new Data { x = hz, value = 0.2f }).ToList() }),
-                    Assessment(Assessments.Stability_Assisted, "2025-03-02 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(64, 2.5f, 40, 30, 20, 10) }),
-                    Assessment(Assessments.Rapid_Baseline, "2025-03-03 11:00:00", Reach(0.5f)),
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(121f, 3f))
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
+                    Assessment(global::Assessments.Reaching, "2025-03-01 10:00:00", Enumerable.Range(0, 4).Select(i => Reach(i)).ToList()),
+                    Assessment(global::Assessments.Tremor, "2025-03-02 10:00:00", new Series { data = Enumerable.Range(0, 16).Select(hz => new Data { x = hz, value = 0.2f }).ToList() }),
+                    Assessment(global::Assessments.Stability_Assisted, "2025-03-02 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(64, 2.5f, 40, 30, 20, 10) }),
+                    Assessment(global::Assessments.Rapid_Baseline, "2025-03-03 11:00:00", Reach(0.5f)),
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(121f, 3f))
                 }
             });
             ReportGenerator generator = null;

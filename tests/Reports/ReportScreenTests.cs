@@ -31,14 +31,14 @@ namespace Tests.Reports
                 },
                 AssessmentSessions =
                 {
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
-                    Assessment(Assessments.Reaching, "2025-03-01 10:00:00", Reaching(1)),
-                    Assessment(Assessments.Tremor, "2025-03-02 10:00:00", Tremor(1)),
-                    Assessment(Assessments.Stability_Assisted, "2025-03-02 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(55, 2.5f, 40, 30, 20, 10) }),
-                    Assessment(Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(120.5f, 3f)),
-                    Assessment(Assessments.Reaching, "2025-03-10 10:00:00", Reaching(2)),
-                    Assessment(Assessments.Tremor, "2025-03-11 10:00:00", Tremor(2)),
-                    Assessment(Assessments.Stability_Assisted, "2025-03-12 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1.5f, 25, 25, 25, 25) })
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-01 09:30:00", new AssessmentROMData(90f, 5f)),
+                    Assessment(global::Assessments.Reaching, "2025-03-01 10:00:00", Reaching(1)),
+                    Assessment(global::Assessments.Tremor, "2025-03-02 10:00:00", Tremor(1)),
+                    Assessment(global::Assessments.Stability_Assisted, "2025-03-02 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(55, 2.5f, 40, 30, 20, 10) }),
+                    Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(120.5f, 3f)),
+                    Assessment(global::Assessments.Reaching, "2025-03-10 10:00:00", Reaching(2)),
+                    Assessment(global::Assessments.Tremor, "2025-03-11 10:00:00", Tremor(2)),
+                    Assessment(global::Assessments.Stability_Assisted, "2025-03-12 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1.5f, 25, 25, 25, 25) })
                 }
             });
         }

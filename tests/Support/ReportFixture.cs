@@ -56,7 +56,7 @@ namespace Tests.Support
         };
 
         /// <summary>An assessment session whose result_data is the result serialized as the assessment controllers do.</summary>
-        public static AssessmentSessionRow Assessment(Assessments type, string date, object result) => new AssessmentSessionRow
+        public static AssessmentSessionRow Assessment(global::Assessments type, string date, object result) => new AssessmentSessionRow
         {
             PatientId = 1, ClinicianId = 1, AssessmentId = (int)type, DateTime = date, ResultData = JsonConvert.SerializeObject(result)
         };

@@ -238,6 +238,7 @@ namespace Assessmnets.Tremor
         {
             // removing high HFF components
             int highestIndex = 0;
+            int firstBin = 0;
             List<global::ChartUtil.Data> FFTDataList = new List<global::ChartUtil.Data>();
             // Only the first 1096 bins, about half of 2193, are used, which covers 0 to the 25 Hz
             // Nyquist limit.
@@ -263,8 +264,8 @@ namespace Assessmnets.Tremor
 
                 if (isSaved)
                 {
-                    // average it
-                    FFTDataList[index].value = (FFTDataList[index].value + absFFT[i]) / 2;
+                    // average it: running mean over the bins merged so far
+                    FFTDataList[index].value += (absFFT[i] - FFTDataList[index].value) / (i - firstBin + 1);
                 }
                 else
                 {
@@ -274,6 +275,7 @@ namespace Assessmnets.Tremor
                     newData.value = absFFT[i];
 
                     FFTDataList.Add(newData);
+                    firstBin = i;
                 }
             }
             reportCard.SetActive(true);
