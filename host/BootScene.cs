@@ -8,7 +8,8 @@ namespace Host
     public static class BootScene
     {
         /// <summary>
-        /// Registers and loads the boot scene: one "Controller" object with the device link on it.
+        /// Registers and loads the boot scene: one "Control" object with the device link on it
+        /// (not "Controller": the SimonSays and Coloring scenes find their own controller by that name).
         /// Its Controller keeps it across loads and loads "MainMenu" in its Start (the first frame).
         /// </summary>
         public static GameObject Create()
@@ -16,7 +17,7 @@ namespace Host
             GameObject controller = null;
             Scenes.Register(SceneNames.Control, () =>
             {
-                controller = new GameObject("Controller");
+                controller = new GameObject("Control");
                 controller.AddComponent<Controller>();
                 controller.AddComponent<MatlabCommunication>();
                 controller.AddComponent<DataFromMatlab>();

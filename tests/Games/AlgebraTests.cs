@@ -103,6 +103,5 @@ namespace Tests.Games
             }).ToArray();
         }
 
-        private static AudioClip Clip(string name) => AudioClip.Create(name, 4410, 1, 44100, false);
     }
 }

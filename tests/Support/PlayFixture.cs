@@ -225,6 +225,9 @@ namespace Tests.Support
             receiver.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(receiver, arguments);
         }
 
+        /// <summary>A silent clip of that length (some games wait out a clip's length).</summary>
+        protected static AudioClip Clip(string name, float seconds = 0.1f) => AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
+
         /// <summary>Plain sprites for a scene's sprite arrays.</summary>
         protected static Sprite[] Sprites(int count)
         {

@@ -229,9 +229,7 @@ namespace Games.Sup
 
         public void ObjectMissed()
         {
-            // A missed object still goes through UpdateScore and so also adds 25 points.
             missed_objects++;
-            UpdateScore();
         }
 
         void SpawnWind()

@@ -162,13 +162,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = new List<T>();
-            CollectInChildren(this, found, includeInactive);
+            CollectInChildren(this, found, includeInactive, true);
             return found.ToArray();
         }
 
-        private static void CollectInChildren<T>(GameObject go, List<T> found, bool includeInactive)
+        /// <summary>The object searched from is searched even when inactive (or a prefab); its children only when active.</summary>
+        private static void CollectInChildren<T>(GameObject go, List<T> found, bool includeInactive, bool root = false)
         {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!includeInactive && !root && !go.activeInHierarchy)
             {
                 return;
             }
