@@ -1,19 +1,8 @@
 // Stand-in of UnityEngine.AudioListener (Unity's engine API) for running the scripts under plain .NET.
 namespace UnityEngine
 {
+    /// <summary>Hears nothing; the scripts only enable and disable it.</summary>
     public class AudioListener : Behaviour
     {
-        static AudioListener()
-        {
-            UnityStandIn.Engine.Resetting += () =>
-            {
-                volume = 1f;
-                pause = false;
-            };
-        }
-
-        public static float volume { get; set; } = 1f;
-
-        public static bool pause { get; set; }
     }
 }

@@ -1,18 +1,13 @@
 // Stand-in of UnityEngine.AudioSource (Unity's engine API) for running the scripts under plain .NET.
 using System;
 using UnityEngine.Audio;
-using UnityStandIn;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// A silent source that keeps its settings. Play makes isPlaying true until Stop or Pause (the clip's length
-    /// is not timed); every Play, PlayOneShot and PlayClipAtPoint is recorded in UnityStandIn.Media.Played.
-    /// </summary>
+    /// <summary>A silent source that keeps its settings; playing a disabled source or a null clip warns, as in Unity.</summary>
     public class AudioSource : Behaviour
     {
         private float volumeValue = 1f;
-        [NonSerialized] private bool playing;
 
         public AudioClip clip { get; set; }
 
@@ -22,55 +17,25 @@ namespace UnityEngine
             set => volumeValue = Mathf.Clamp01(value);
         }
 
-        public float pitch { get; set; } = 1f;
-
         public bool loop { get; set; }
 
         public bool playOnAwake { get; set; } = true;
 
-        public bool mute { get; set; }
-
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-        /// <summary>True from Play until Stop or Pause, while the source is enabled on an active object.</summary>
-        public bool isPlaying
-        {
-            get
-            {
-                if (playing && !isActiveAndEnabled)
-                {
-                    playing = false;
-                }
-                return playing;
-            }
-        }
-
-        private bool CanPlay()
+        private void WarnIfDisabled()
         {
             if (!isActiveAndEnabled)
             {
                 Debug.LogWarning("Can not play a disabled audio source");
-                return false;
             }
-            return true;
         }
 
-        public void Play()
+        public void Play() => WarnIfDisabled();
+
+        public void Stop()
         {
-            if (!CanPlay())
-            {
-                return;
-            }
-            playing = clip != null;
-            if (playing)
-            {
-                Media.Record(this, clip, volume);
-            }
         }
-
-        public void Stop() => playing = false;
-
-        public void Pause() => playing = false;
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
@@ -81,10 +46,7 @@ namespace UnityEngine
                 Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
                 return;
             }
-            if (CanPlay())
-            {
-                Media.Record(this, clip, volume * volumeScale);
-            }
+            WarnIfDisabled();
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
@@ -95,7 +57,6 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException(nameof(clip));
             }
-            Media.Record(null, clip, volume);
         }
     }
 }

@@ -38,7 +38,6 @@ namespace ChartUtil
                 }
                 return options;
             }
-            set => options = value;
         }
 
         public ChartData chartData
@@ -51,7 +50,6 @@ namespace ChartUtil
                 }
                 return data;
             }
-            set => data = value;
         }
 
         private void Start()

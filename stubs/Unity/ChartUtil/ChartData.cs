@@ -20,8 +20,7 @@ namespace ChartUtil
     {
         public string name;
         public bool show = true;
-        /// <summary>Index into ChartOptions.plotOptions.dataColor; may be negative or past the end
-        /// (see UnityStandIn.ChartColors.Of).</summary>
+        /// <summary>Index into ChartOptions.plotOptions.dataColor.</summary>
         public int colorIndex;
         public List<Data> data = new List<Data>();
     }

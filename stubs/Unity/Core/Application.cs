@@ -8,10 +8,11 @@ namespace UnityEngine
     {
         public static bool isPlaying => true;
 
-        /// <summary>The player's version; the stand-in reads it from UnityStandIn.Settings.</summary>
-        public static string version => UnityStandIn.Settings.Version;
+        /// <summary>The player's bundle version.</summary>
+        public static string version => "1.0.0";
 
-        public static string streamingAssetsPath => UnityStandIn.Settings.StreamingAssetsPath;
+        /// <summary>The StreamingAssets folder beside the program.</summary>
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static string persistentDataPath
         {
@@ -23,12 +24,9 @@ namespace UnityEngine
             }
         }
 
-        public static event Action quitting;
-
         public static void Quit()
         {
             Loop.Quit();
-            quitting?.Invoke();
             UnityStandIn.Engine.RequestQuit();
         }
 
@@ -37,19 +35,14 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
+        LandscapeLeft = 3
     }
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
+        public static int width { get; } = 1920;
 
-        public static int height { get; internal set; } = 1080;
+        public static int height { get; } = 1080;
 
         public static bool fullScreen { get; set; }
 

@@ -68,7 +68,6 @@ namespace UnityEngine
         {
             var clone = new GameObject(source.name);
             clone.tag = source.tag;
-            clone.layer = source.layer;
             if (!source.activeSelf)
             {
                 clone.SetActive(false);

@@ -19,21 +19,11 @@ namespace UnityEngine
             set => owner.name = value;
         }
 
-        public string tag
-        {
-            get => owner.tag;
-            set => owner.tag = value;
-        }
+        public string tag => owner.tag;
 
         public bool CompareTag(string tag) => owner.CompareTag(tag);
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
-        public Component GetComponent(string type) => owner.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
@@ -46,8 +36,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-
-        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -105,20 +93,12 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public void Invoke(string methodName, float time) => Invokes.Schedule(this, methodName, time, -1f);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Schedule(this, methodName, time, repeatRate);
 
-        public void CancelInvoke() => Invokes.Cancel(this, null);
-
-        public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-
-        public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
+        public void CancelInvoke() => Invokes.Cancel(this);
     }
 }

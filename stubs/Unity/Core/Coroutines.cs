@@ -12,7 +12,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal float resumeTime;
@@ -21,7 +20,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
     }
@@ -63,11 +61,8 @@ namespace UnityEngine
 
         public WaitForSecondsRealtime(float time)
         {
-            waitTime = time;
             endTime = Time.unscaledTime + time;
         }
-
-        public float waitTime { get; set; }
 
         public override bool keepWaiting => Time.unscaledTime < endTime;
     }
@@ -82,18 +77,6 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
     }
 
     internal static class Coroutines
@@ -220,17 +203,6 @@ namespace UnityEngine
             if (coroutine != null && ReferenceEquals(coroutine.owner, owner))
             {
                 Finish(coroutine);
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in running.ToArray())
-            {
-                if (ReferenceEquals(coroutine.owner, owner) && ReferenceEquals(coroutine.routine, routine))
-                {
-                    Finish(coroutine);
-                }
             }
         }
 

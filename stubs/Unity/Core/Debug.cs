@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -18,8 +17,6 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
 
         public static void Log(object message) => Write(LogType.Log, message);
-
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
 
         public static void LogWarning(object message) => Write(LogType.Warning, message);
 

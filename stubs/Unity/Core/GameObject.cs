@@ -14,24 +14,12 @@ namespace UnityEngine
         private bool activeSelfFlag = true;
         private string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             base.name = name;
             sceneData = SceneRegistry.SceneForNewObject;
             AttachComponent(new RectTransform());
             Loop.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform => (Transform)components[0];
@@ -58,8 +46,6 @@ namespace UnityEngine
             get => tagName;
             set => tagName = value ?? "Untagged";
         }
-
-        public int layer { get; set; }
 
         public Scene scene => new Scene(transform.root.gameObject.sceneData);
 
@@ -92,7 +78,7 @@ namespace UnityEngine
             AttachComponent(component);
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (required != null && !required.IsAbstract && GetComponent(required) == null)
                     {
@@ -134,12 +120,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
         }
 
         public T[] GetComponents<T>()

@@ -9,7 +9,6 @@ namespace UnityEngine
         private sealed class Entry
         {
             internal MonoBehaviour target;
-            internal string methodName;
             internal MethodInfo method;
             internal float time;
             internal float repeatRate;
@@ -25,14 +24,10 @@ namespace UnityEngine
                 Debug.LogError($"Trying to Invoke method: {target.GetType().Name}.{methodName} couldn't be called.");
                 return;
             }
-            entries.Add(new Entry { target = target, methodName = methodName, method = method, time = Time.time + delay, repeatRate = repeatRate });
+            entries.Add(new Entry { target = target, method = method, time = Time.time + delay, repeatRate = repeatRate });
         }
 
-        internal static void Cancel(MonoBehaviour target, string methodName)
-            => entries.RemoveAll(e => ReferenceEquals(e.target, target) && (methodName == null || e.methodName == methodName));
-
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-            => entries.Exists(e => ReferenceEquals(e.target, target) && e.methodName == methodName);
+        internal static void Cancel(MonoBehaviour target) => entries.RemoveAll(e => ReferenceEquals(e.target, target));
 
         internal static void Run()
         {

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -64,11 +63,13 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> gameObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        /// <summary>The behaviours whose Start has not run yet, in the order they were added.</summary>
+        private static readonly List<MonoBehaviour> unstarted = new List<MonoBehaviour>();
         private static readonly List<(Object target, float time)> destroyQueue = new List<(Object, float)>();
         private static readonly List<GameObject> deferredAwake = new List<GameObject>();
         private static int deferDepth;
 
-        /// <summary>Hooks of other stand-in modules (input, tweens), run once a frame.</summary>
+        /// <summary>Hooks of other stand-in modules (canvases and web requests; tweens), run once a frame.</summary>
         internal static event Action FrameStarted;
         internal static event Action AfterUpdate;
 
@@ -122,6 +123,7 @@ namespace UnityEngine
             }
             behaviour.messages = new Messages(behaviour);
             behaviours.Add(behaviour);
+            unstarted.Add(behaviour);
             if (behaviour.gameObject.activeInHierarchy)
             {
                 if (Deferring)
@@ -280,12 +282,13 @@ namespace UnityEngine
             {
                 Deactivate(behaviour);
                 Coroutines.StopAll(behaviour);
-                Invokes.Cancel(behaviour, null);
+                Invokes.Cancel(behaviour);
                 if (behaviour.awakeCalled)
                 {
                     Call(behaviour, behaviour.messages.OnDestroy);
                 }
                 behaviours.Remove(behaviour);
+                unstarted.Remove(behaviour);
             }
             component.isDestroyed = true;
             if (!(component is Transform))
@@ -321,11 +324,12 @@ namespace UnityEngine
             while (any)
             {
                 any = false;
-                foreach (MonoBehaviour behaviour in behaviours.ToArray())
+                foreach (MonoBehaviour behaviour in unstarted.ToArray())
                 {
-                    if (!behaviour.startCalled && Runs(behaviour))
+                    if (Runs(behaviour))
                     {
                         behaviour.startCalled = true;
+                        unstarted.Remove(behaviour);
                         any = true;
                         Call(behaviour, behaviour.messages.Start);
                     }
@@ -390,6 +394,7 @@ namespace UnityEngine
             }
             gameObjects.Clear();
             behaviours.Clear();
+            unstarted.Clear();
             destroyQueue.Clear();
             deferredAwake.Clear();
             deferDepth = 0;

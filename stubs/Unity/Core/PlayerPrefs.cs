@@ -10,15 +10,15 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static Dictionary<string, object> values;
-        private static string loadedFrom;
 
         private static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
 
+        /// <summary>Read from the file on first use after a start or UnityStandIn.Engine.Reset.</summary>
         private static Dictionary<string, object> Values
         {
             get
             {
-                if (values == null || loadedFrom != FilePath)
+                if (values == null)
                 {
                     Load();
                 }
@@ -29,12 +29,12 @@ namespace UnityEngine
         private static void Load()
         {
             values = new Dictionary<string, object>();
-            loadedFrom = FilePath;
-            if (!File.Exists(loadedFrom))
+            string path = FilePath;
+            if (!File.Exists(path))
             {
                 return;
             }
-            foreach (string line in File.ReadAllLines(loadedFrom, Encoding.UTF8))
+            foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
             {
                 string[] parts = line.Split('\t');
                 if (parts.Length != 3)
@@ -97,12 +97,6 @@ namespace UnityEngine
             }
             File.WriteAllLines(FilePath, lines, Encoding.UTF8);
         }
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key) => Values.Remove(key);
-
-        public static void DeleteAll() => Values.Clear();
 
         public static int GetInt(string key) => GetInt(key, 0);
 

@@ -132,7 +132,6 @@ namespace UnityEngine
             {
                 Active = Loaded.Count > 0 ? Loaded[0] : null;
             }
-            SceneManager.RaiseUnloaded(new Scene(scene));
         }
 
         internal static void Reset()

@@ -18,14 +18,6 @@ namespace UnityEngine
 
         public static float unscaledTime { get; private set; }
 
-        public static float realtimeSinceStartup => unscaledTime;
-
-        public static float timeSinceLevelLoad => time;
-
-        public static float fixedTime { get; private set; }
-
-        public static int frameCount { get; private set; }
-
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta * scale;
 
         public static float unscaledDeltaTime => frameDelta;
@@ -40,7 +32,6 @@ namespace UnityEngine
 
         internal static void BeginFrame(float delta)
         {
-            frameCount++;
             frameDelta = Math.Max(0f, delta);
             unscaledTime += frameDelta;
             time += frameDelta * scale;
@@ -54,7 +45,6 @@ namespace UnityEngine
                 return false;
             }
             fixedAccumulator -= fixedDeltaTime;
-            fixedTime += fixedDeltaTime;
             inFixedStep = true;
             return true;
         }
@@ -70,8 +60,6 @@ namespace UnityEngine
             inFixedStep = false;
             time = 0f;
             unscaledTime = 0f;
-            fixedTime = 0f;
-            frameCount = 0;
         }
     }
 }

@@ -10,15 +10,10 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
     /// <summary>Runtime listeners only; an Instantiate clone starts with none, as in Unity.</summary>
     [Serializable]
     public abstract class UnityEventBase
     {
-        public abstract void RemoveAllListeners();
-
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]
@@ -30,7 +25,7 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
-        public override void RemoveAllListeners() => listeners.Clear();
+        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -48,35 +43,13 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-
-        public override void RemoveAllListeners() => listeners.Clear();
+        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> listener in listeners.ToArray())
             {
                 listener(arg0);
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        [NonSerialized] private readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
-
-        public override void RemoveAllListeners() => listeners.Clear();
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> listener in listeners.ToArray())
-            {
-                listener(arg0, arg1);
             }
         }
     }

@@ -14,13 +14,7 @@ namespace Lean.Gui
 
     public class LeanToggle : MonoBehaviour
     {
-        private bool on;
-
         /// <summary>Whether the toggle is on; plain state.</summary>
-        public bool On
-        {
-            get => on;
-            set => on = value;
-        }
+        public bool On { get; set; }
     }
 }

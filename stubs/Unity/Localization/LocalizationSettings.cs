@@ -41,7 +41,7 @@ namespace UnityEngine.Localization.Settings
 
         /// <summary>Already done: the tables load on first use.</summary>
         public static AsyncOperationHandle<LocalizationSettings> InitializationOperation =>
-            new AsyncOperationHandle<LocalizationSettings>(instance, AsyncOperationStatus.Succeeded);
+            new AsyncOperationHandle<LocalizationSettings>(instance);
 
         /// <summary>English until set; back to English on UnityStandIn.Engine.Reset.</summary>
         public static Locale SelectedLocale
@@ -123,9 +123,9 @@ namespace UnityEngine.Localization.Settings
         {
         }
 
-        /// <summary>No asset tables ship with the scripts: the handle is done, failed, with a null Result.</summary>
+        /// <summary>No asset tables ship with the scripts: the handle is done, with a null result.</summary>
         public AsyncOperationHandle<TObject> GetLocalizedAssetAsync<TObject>(string tableReference, string tableEntryReference, Locale locale = null)
             where TObject : Object =>
-            new AsyncOperationHandle<TObject>(null, AsyncOperationStatus.Failed);
+            new AsyncOperationHandle<TObject>(null);
     }
 }

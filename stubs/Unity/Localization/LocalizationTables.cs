@@ -34,14 +34,14 @@ namespace UnityStandIn
             }
         }
 
-        /// <summary>The table an empty TableReference means (the project's default string table).</summary>
-        public static string DefaultTable { get; set; } = "GalterioLanguagesTable";
+        /// <summary>The table an empty table reference means (the project's default string table).</summary>
+        private const string DefaultTable = "GalterioLanguagesTable";
 
         /// <summary>Code of the locale selected at start and after a reset.</summary>
-        public const string StartupLocale = "en";
+        internal const string StartupLocale = "en";
 
         /// <summary>Forgets the tables and locales read so far, so the files are read again on next use.</summary>
-        public static void Forget()
+        private static void Forget()
         {
             lock (gate)
             {

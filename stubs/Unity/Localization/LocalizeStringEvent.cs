@@ -1,64 +1,16 @@
 // Stand-in of UnityEngine.Localization.Components.LocalizeStringEvent (Unity's Localization package) for running the scripts under plain .NET.
-using UnityEngine.Localization.Events;
-
 namespace UnityEngine.Localization.Components
 {
-    /// <summary>Raises OnUpdateString with its string's text when enabled, when the entry changes and when
-    /// the selected locale changes (a scene wires OnUpdateString to a text's setter).</summary>
+    /// <summary>The string reference of a localized text. Nothing is wired to its update event here, so setting
+    /// the entry only records it.</summary>
     public class LocalizeStringEvent : MonoBehaviour
     {
-        private LocalizedString m_StringReference = new LocalizedString();
-        private UnityEventString m_UpdateString = new UnityEventString();
-
-        public LocalizedString StringReference
-        {
-            get => m_StringReference;
-            set
-            {
-                m_StringReference = value;
-                if (isActiveAndEnabled)
-                {
-                    RefreshString();
-                }
-            }
-        }
-
-        public UnityEventString OnUpdateString
-        {
-            get => m_UpdateString;
-            set => m_UpdateString = value;
-        }
+        public LocalizedString StringReference { get; set; } = new LocalizedString();
 
         public void SetEntry(string entryName)
         {
-            m_StringReference ??= new LocalizedString();
-            m_StringReference.TableEntryReference = entryName;
-            if (isActiveAndEnabled)
-            {
-                RefreshString();
-            }
+            StringReference ??= new LocalizedString();
+            StringReference.TableEntryReference = entryName;
         }
-
-        public void RefreshString()
-        {
-            if (m_StringReference == null || string.IsNullOrEmpty(m_StringReference.TableEntryReference))
-            {
-                return;
-            }
-            m_UpdateString?.Invoke(m_StringReference.GetLocalizedString());
-        }
-
-        private void OnEnable()
-        {
-            Settings.LocalizationSettings.SelectedLocaleChanged += OnSelectedLocaleChanged;
-            RefreshString();
-        }
-
-        private void OnDisable()
-        {
-            Settings.LocalizationSettings.SelectedLocaleChanged -= OnSelectedLocaleChanged;
-        }
-
-        private void OnSelectedLocaleChanged(Locale locale) => RefreshString();
     }
 }

@@ -21,12 +21,6 @@ namespace UnityEngine.Localization
             m_TableEntryReference = tableEntryReference ?? "";
         }
 
-        public string TableReference
-        {
-            get => m_TableReference;
-            set => m_TableReference = value ?? "";
-        }
-
         public string TableEntryReference
         {
             get => m_TableEntryReference;

@@ -11,20 +11,12 @@ namespace UnityEngine.Localization.Tables
 
         internal StringTable(string collectionName, Locale locale, Dictionary<string, string> values)
         {
-            TableCollectionName = collectionName;
-            Locale = locale;
             name = collectionName + "_" + locale.Identifier.Code;
             foreach (KeyValuePair<string, string> pair in values)
             {
-                entries[pair.Key] = new StringTableEntry(this, pair.Key, pair.Value ?? "");
+                entries[pair.Key] = new StringTableEntry(pair.Value ?? "");
             }
         }
-
-        internal Locale Locale { get; }
-
-        public string TableCollectionName { get; }
-
-        public LocaleIdentifier LocaleIdentifier => Locale.Identifier;
 
         /// <summary>The entry of that key, or null when the table has none (as in Unity).</summary>
         public StringTableEntry GetEntry(string key) =>
@@ -33,25 +25,14 @@ namespace UnityEngine.Localization.Tables
 
     public class StringTableEntry
     {
-        internal StringTableEntry(StringTable table, string key, string value)
+        internal StringTableEntry(string value)
         {
-            Table = table;
-            Key = key;
             Value = value;
         }
-
-        public StringTable Table { get; }
-
-        public string Key { get; }
 
         /// <summary>The raw text, placeholders unformatted.</summary>
         public string Value { get; set; }
 
         public string GetLocalizedString() => Value;
-
-        /// <summary>The text formatted with the arguments ({0}, {1}... as string.Format) in the table locale's culture.</summary>
-        public string GetLocalizedString(params object[] args) => GetLocalizedString((IList<object>)args);
-
-        public string GetLocalizedString(IList<object> args) => UnityStandIn.LocalizationTables.Format(Value, Table.Locale, args);
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         Italian = 21,
         Portuguese = 28,
         Slovenian = 33,
-        Spanish = 34,
-        Unknown = 43
+        Spanish = 34
     }
 }

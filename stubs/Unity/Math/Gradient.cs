@@ -42,18 +42,6 @@ namespace UnityEngine
             new GradientAlphaKey(1f, 1f),
         };
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])_colorKeys.Clone();
-            set => _colorKeys = SortedColors(value);
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])_alphaKeys.Clone();
-            set => _alphaKeys = SortedAlphas(value);
-        }
-
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
             _colorKeys = SortedColors(colorKeys);

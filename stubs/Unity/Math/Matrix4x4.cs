@@ -12,14 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get => this[row + column * 4];
@@ -79,8 +71,6 @@ namespace UnityEngine
 
         public static Matrix4x4 zero => new Matrix4x4();
 
-        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
         /// <summary>Translation, then rotation, then scale: M = T * R * S.</summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -111,8 +101,6 @@ namespace UnityEngine
         public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 
         public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
         /// <summary>General inverse; the zero matrix when singular, as Unity.</summary>
         public Matrix4x4 inverse
@@ -168,47 +156,6 @@ namespace UnityEngine
             }
             return r;
         }
-
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 v)
-        {
-            return new Vector4(
-                lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
-                lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
-                lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
-                lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
-        }
-
-        /// <summary>Full projective transform of a point (divides by w).</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float px = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float py = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float pz = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float pw = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            pw = 1f / pw;
-            return new Vector3(px * pw, py * pw, pz * pw);
-        }
-
-        /// <summary>Affine transform of a point (ignores the bottom row).</summary>
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        /// <summary>Transforms a direction (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !lhs.Equals(rhs);
 
         public bool Equals(Matrix4x4 other)
         {

@@ -3,40 +3,15 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>Shared pseudo-random source; thread-safe (one lock), seedable with InitState.</summary>
+    /// <summary>Shared pseudo-random source; thread-safe (System.Random.Shared).</summary>
     public static class Random
     {
-        private static readonly object Gate = new object();
-        private static System.Random _rng = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            lock (Gate)
-            {
-                _rng = new System.Random(seed);
-            }
-        }
-
-        /// <summary>Uniform in [0, 1], both ends included.</summary>
-        public static float value
-        {
-            get
-            {
-                lock (Gate)
-                {
-                    return NextInclusive();
-                }
-            }
-        }
+        private static System.Random Rng => System.Random.Shared;
 
         /// <summary>Uniform in [minInclusive, maxInclusive].</summary>
         public static float Range(float minInclusive, float maxInclusive)
         {
-            float t;
-            lock (Gate)
-            {
-                t = NextInclusive();
-            }
+            float t = (float)(Rng.Next() / (double)(int.MaxValue - 1));
             return minInclusive + (maxInclusive - minInclusive) * t;
         }
 
@@ -48,11 +23,7 @@ namespace UnityEngine
                 return minInclusive;
             }
             long span = Math.Abs((long)maxExclusive - minInclusive);
-            long offset;
-            lock (Gate)
-            {
-                offset = _rng.NextInt64(span);
-            }
+            long offset = Rng.NextInt64(span);
             return minInclusive < maxExclusive ? (int)(minInclusive + offset) : (int)(minInclusive - offset);
         }
 
@@ -61,12 +32,8 @@ namespace UnityEngine
         {
             get
             {
-                double r, a;
-                lock (Gate)
-                {
-                    r = Math.Sqrt(_rng.NextDouble());
-                    a = _rng.NextDouble() * 2.0 * Math.PI;
-                }
+                double r = Math.Sqrt(Rng.NextDouble());
+                double a = Rng.NextDouble() * 2.0 * Math.PI;
                 return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
             }
         }
@@ -76,20 +43,13 @@ namespace UnityEngine
         {
             get
             {
-                double u1, u2, u3;
-                lock (Gate)
-                {
-                    u1 = _rng.NextDouble();
-                    u2 = _rng.NextDouble() * 2.0 * Math.PI;
-                    u3 = _rng.NextDouble() * 2.0 * Math.PI;
-                }
+                double u1 = Rng.NextDouble();
+                double u2 = Rng.NextDouble() * 2.0 * Math.PI;
+                double u3 = Rng.NextDouble() * 2.0 * Math.PI;
                 double s1 = Math.Sqrt(1.0 - u1);
                 double s2 = Math.Sqrt(u1);
                 return new Quaternion((float)(s1 * Math.Sin(u2)), (float)(s1 * Math.Cos(u2)), (float)(s2 * Math.Sin(u3)), (float)(s2 * Math.Cos(u3)));
             }
         }
-
-        // Caller holds Gate.
-        private static float NextInclusive() => (float)(_rng.Next() / (double)(int.MaxValue - 1));
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine.Networking
     {
         public string text { get; internal set; }
 
-        public byte[] data { get; internal set; }
-
         public void Dispose()
         {
         }
@@ -21,7 +19,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -31,13 +28,11 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
         private static readonly List<UnityWebRequest> inFlight = new List<UnityWebRequest>();
-        private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         private WWWForm form;
         private UnityWebRequestAsyncOperation operation;
         private volatile bool finishedOnThread;
@@ -54,9 +49,9 @@ namespace UnityEngine.Networking
             downloadHandler = new DownloadHandler();
         }
 
-        public string url { get; set; }
+        public string url { get; }
 
-        public string method { get; set; }
+        public string method { get; }
 
         /// <summary>Seconds before the request is given up with a ConnectionError; 0 waits for ever.</summary>
         public int timeout { get; set; }
@@ -67,19 +62,13 @@ namespace UnityEngine.Networking
 
         public long responseCode { get; private set; }
 
-        public bool isDone { get; private set; }
-
         public DownloadHandler downloadHandler { get; set; }
-
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
 
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST") { form = formData };
 
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            operation = new UnityWebRequestAsyncOperation();
             lock (inFlight)
             {
                 inFlight.Add(this);
@@ -99,14 +88,9 @@ namespace UnityEngine.Networking
                 {
                     message.Content = new FormUrlEncodedContent(form.fields);
                 }
-                foreach (KeyValuePair<string, string> header in headers)
-                {
-                    message.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                }
                 using HttpResponseMessage response = await client.SendAsync(message, cancel.Token);
                 byte[] body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
                 responseCode = (long)response.StatusCode;
-                downloadHandler.data = body;
                 downloadHandler.text = System.Text.Encoding.UTF8.GetString(body);
                 if (responseCode >= 400)
                 {
@@ -136,24 +120,24 @@ namespace UnityEngine.Networking
             finishedOnThread = true;
         }
 
+        /// <summary>Completes the requests whose answer has come. The flag is read once per request: one that finishes
+        /// while this runs stays in flight until the next frame.</summary>
         private static void CompleteFinished()
         {
             List<UnityWebRequest> done;
             lock (inFlight)
             {
                 done = inFlight.FindAll(r => r.finishedOnThread);
-                inFlight.RemoveAll(r => r.finishedOnThread);
+                foreach (UnityWebRequest request in done)
+                {
+                    inFlight.Remove(request);
+                }
             }
             foreach (UnityWebRequest request in done)
             {
-                request.isDone = true;
                 Interlocked.Decrement(ref Loop.PendingIo);
                 request.operation.Complete();
             }
-        }
-
-        public void Abort()
-        {
         }
 
         public void Dispose()

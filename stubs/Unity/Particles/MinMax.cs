@@ -4,64 +4,27 @@ namespace UnityEngine
 {
     public sealed partial class ParticleSystem
     {
-        /// <summary>A value that is a constant here (curves are not needed): constant and constantMax are the same.</summary>
+        /// <summary>A value that is a constant here (curves are not needed), read as constantMax.</summary>
         public struct MinMaxCurve
         {
-            private float constantValue;
+            private readonly float constantValue;
 
             public MinMaxCurve(float constant)
             {
                 constantValue = constant;
             }
 
-            public float constant
-            {
-                get => constantValue;
-                set => constantValue = value;
-            }
-
-            public float constantMax
-            {
-                get => constantValue;
-                set => constantValue = value;
-            }
+            public float constantMax => constantValue;
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
-        /// <summary>A colour or a gradient.</summary>
+        /// <summary>A particle colour; nothing draws it, so it is not kept.</summary>
         public struct MinMaxGradient
         {
-            private Color colorValue;
-            private Gradient gradientValue;
-
             public MinMaxGradient(Color color)
             {
-                colorValue = color;
-                gradientValue = null;
             }
-
-            public MinMaxGradient(Gradient gradient)
-            {
-                colorValue = Color.white;
-                gradientValue = gradient;
-            }
-
-            public Color color
-            {
-                get => colorValue;
-                set => colorValue = value;
-            }
-
-            public Gradient gradient
-            {
-                get => gradientValue;
-                set => gradientValue = value;
-            }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-
-            public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
     }
 }

@@ -1,27 +1,20 @@
 // Stand-in of UnityEngine.ParticleSystem (Unity's engine API) for running the scripts under plain .NET.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>
     /// A particle system that emits nothing and keeps its settings. The modules are structs that write through
     /// to their system, as in Unity: `var main = ps.main; main.duration = 2f;` changes ps.
-    /// Play makes isPlaying true until Stop; Simulate leaves the system paused until Play.
     /// </summary>
     public sealed partial class ParticleSystem : Component
     {
         private float duration = 5f;
-        private bool loop = true;
         private MinMaxCurve startLifetime = 5f;
         private MinMaxCurve startSize = 1f;
-        private MinMaxGradient startColor = Color.white;
+        private MinMaxGradient startColor;
         private float simulationSpeed = 1f;
         private bool emissionEnabled = true;
         private Vector3 shapeScale = Vector3.one;
         private bool externalForcesEnabled;
-        [NonSerialized] private bool playing;
-
-        public bool isPlaying => playing;
 
         public MainModule main => new MainModule(this);
 
@@ -31,16 +24,22 @@ namespace UnityEngine
 
         public ExternalForcesModule externalForces => new ExternalForcesModule(this);
 
-        public void Play() => playing = true;
+        public void Play()
+        {
+        }
 
-        public void Stop() => playing = false;
+        public void Stop()
+        {
+        }
 
         public void Clear()
         {
         }
 
-        /// <summary>Runs the system ahead by t seconds (nothing to compute here) and pauses it.</summary>
-        public void Simulate(float t) => playing = false;
+        /// <summary>Runs the system ahead by t seconds: nothing to compute here.</summary>
+        public void Simulate(float t)
+        {
+        }
 
         public struct MainModule
         {
@@ -55,12 +54,6 @@ namespace UnityEngine
             {
                 get => system.duration;
                 set => system.duration = value;
-            }
-
-            public bool loop
-            {
-                get => system.loop;
-                set => system.loop = value;
             }
 
             public MinMaxCurve startLifetime

@@ -6,14 +6,12 @@ namespace UnityEngine
 {
     /// <summary>
     /// A 2D collider. Nothing collides on its own, but bounds and ClosestPoint follow the shape placed by the
-    /// transform (position, rotation, lossy scale) and the offset, as the scripts do their own bounce maths with them.
-    /// A collider without a shape of its own counts as the point at its offset.
+    /// transform (position, rotation, lossy scale), as the scripts do their own bounce maths with them.
+    /// A collider without a shape of its own counts as the point at its position.
     /// </summary>
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-
-        public Vector2 offset { get; set; }
 
         public Bounds bounds => ShapeBounds();
 
@@ -22,13 +20,9 @@ namespace UnityEngine
 
         internal Vector3 WorldPoint(Vector2 local) => transform.TransformPoint(new Vector3(local.x, local.y, 0f));
 
-        internal virtual Bounds ShapeBounds()
-        {
-            Vector3 center = WorldPoint(offset);
-            return new Bounds(center, Vector3.zero);
-        }
+        internal virtual Bounds ShapeBounds() => new Bounds(WorldPoint(Vector2.zero), Vector3.zero);
 
-        internal virtual Vector2 ShapeClosestPoint(Vector2 position) => WorldPoint(offset);
+        internal virtual Vector2 ShapeClosestPoint(Vector2 position) => WorldPoint(Vector2.zero);
     }
 
     public class CircleCollider2D : Collider2D
@@ -45,12 +39,12 @@ namespace UnityEngine
         internal override Bounds ShapeBounds()
         {
             float r = WorldRadius();
-            return new Bounds(WorldPoint(offset), new Vector3(2f * r, 2f * r, 0f));
+            return new Bounds(WorldPoint(Vector2.zero), new Vector3(2f * r, 2f * r, 0f));
         }
 
         internal override Vector2 ShapeClosestPoint(Vector2 position)
         {
-            Vector2 center = WorldPoint(offset);
+            Vector2 center = WorldPoint(Vector2.zero);
             float r = WorldRadius();
             Vector2 away = position - center;
             float distance = away.magnitude;
@@ -73,7 +67,7 @@ namespace UnityEngine
             Vector3 max = new Vector3(float.MinValue, float.MinValue, 0f);
             for (int i = 0; i < 4; i++)
             {
-                Vector2 corner = offset + new Vector2((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y);
+                Vector2 corner = new Vector2((i & 1) == 0 ? -half.x : half.x, (i & 2) == 0 ? -half.y : half.y);
                 Vector3 p = WorldPoint(corner);
                 min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), 0f);
                 max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), 0f);
@@ -88,8 +82,8 @@ namespace UnityEngine
         {
             Vector3 local = transform.InverseTransformPoint(new Vector3(position.x, position.y, transform.position.z));
             Vector2 half = size * 0.5f;
-            float x = Mathf.Clamp(local.x, offset.x - half.x, offset.x + half.x);
-            float y = Mathf.Clamp(local.y, offset.y - half.y, offset.y + half.y);
+            float x = Mathf.Clamp(local.x, -half.x, half.x);
+            float y = Mathf.Clamp(local.y, -half.y, half.y);
             if (x == local.x && y == local.y)
             {
                 return position;

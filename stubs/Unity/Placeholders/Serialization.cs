@@ -7,13 +7,5 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        private readonly string oldNameValue;
-
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-            oldNameValue = oldName;
-        }
-
-        public string oldName => oldNameValue;
     }
 }

@@ -18,11 +18,9 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
 
         /// <summary>Vertical field of view in degrees, for a perspective camera.</summary>
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
 
-        public float nearClipPlane { get; set; } = 0.3f;
-
-        public float farClipPlane { get; set; } = 1000f;
+        public float nearClipPlane { get; } = 0.3f;
 
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 
@@ -32,7 +30,7 @@ namespace UnityEngine
 
         public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
-        /// <summary>Width over height: the pixel size's unless set; ResetAspect goes back to that.</summary>
+        /// <summary>Width over height: the pixel size's unless set.</summary>
         public float aspect
         {
             get => aspectSet ? aspectValue : (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight);
@@ -42,8 +40,6 @@ namespace UnityEngine
                 aspectSet = true;
             }
         }
-
-        public void ResetAspect() => aspectSet = false;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera", or null.</summary>
         public static Camera main

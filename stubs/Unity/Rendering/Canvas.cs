@@ -1,19 +1,12 @@
-// Stand-in of UnityEngine.Canvas, UnityEngine.RenderMode and UnityEngine.RectTransformUtility (Unity's engine API) for running the scripts under plain .NET.
+// Stand-in of UnityEngine.Canvas and UnityEngine.RectTransformUtility (Unity's engine API) for running the scripts under plain .NET.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     /// <summary>
-    /// The root of a UI tree. As in Unity, a root canvas drawn over the screen (overlay, or camera mode without
-    /// a camera) drives its RectTransform to cover the screen: size Screen.width x Screen.height, centred at
+    /// The root of a UI tree, drawn over the screen (screen-space overlay, the only mode here). As in Unity, a root
+    /// canvas drives its RectTransform to cover the screen: size Screen.width x Screen.height, centred at
     /// (width/2, height/2, 0), so one world unit is one screen pixel. This happens at the start of each frame,
     /// in ForceUpdateCanvases and when rootCanvas is read.
     /// </summary>
@@ -41,10 +34,6 @@ namespace UnityEngine
                 all.Add(this);
             }
         }
-
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-
-        public Camera worldCamera { get; set; }
 
         public bool isRootCanvas => FindParentCanvas() == null;
 
@@ -100,13 +89,7 @@ namespace UnityEngine
 
         private void DriveRectTransform()
         {
-            if (isDestroyed || owner == null || !(transform is RectTransform rt) || rt.root.gameObject.isAsset)
-            {
-                return;
-            }
-            bool overScreen = renderMode == RenderMode.ScreenSpaceOverlay
-                || (renderMode == RenderMode.ScreenSpaceCamera && worldCamera == null);
-            if (!overScreen || !isRootCanvas)
+            if (isDestroyed || owner == null || !(transform is RectTransform rt) || rt.root.gameObject.isAsset || !isRootCanvas)
             {
                 return;
             }

@@ -11,9 +11,8 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
     }
 
-    /// <summary>A camera's own skybox material; nothing is drawn.</summary>
+    /// <summary>A camera's own skybox; nothing is drawn.</summary>
     public sealed class Skybox : Behaviour
     {
-        public Material material { get; set; }
     }
 }

@@ -42,7 +42,6 @@ namespace UnityEngine
             public Texture texture;
         }
 
-        private Shader shaderValue;
         private List<Property> properties = new List<Property>();
 
         private Material()
@@ -51,7 +50,6 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            shaderValue = shader;
             name = shader != null ? shader.name : "";
             SetColor("_Color", Color.white);
         }
@@ -62,7 +60,6 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException(nameof(source));
             }
-            shaderValue = source.shaderValue;
             name = source.name;
             properties = new List<Property>(source.properties);
         }
@@ -71,12 +68,6 @@ namespace UnityEngine
         internal static Material Default(string materialName, string shaderName)
         {
             return new Material(Shader.Find(shaderName)) { name = materialName };
-        }
-
-        public Shader shader
-        {
-            get => shaderValue;
-            set => shaderValue = value;
         }
 
         /// <summary>The "_Color" property.</summary>
@@ -101,11 +92,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => SetVector(name, new Vector4(value, 0f, 0f, 0f));
 
-        public float GetFloat(string name) => Find(name, out Property p) ? p.value.x : 0f;
-
         public void SetInt(string name, int value) => SetFloat(name, value);
-
-        public int GetInt(string name) => (int)GetFloat(name);
 
         public void SetColor(string name, Color value) => SetVector(name, value);
 

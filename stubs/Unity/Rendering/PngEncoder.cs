@@ -78,7 +78,8 @@ namespace UnityEngine
             stream.Write(crcBytes);
         }
 
-        private static uint UpdateCrc(uint crc, byte[] data)
+        /// <summary>Runs the CRC-32 (PNG's, also Animator.StringToHash's) over the bytes.</summary>
+        internal static uint UpdateCrc(uint crc, byte[] data)
         {
             foreach (byte b in data)
             {

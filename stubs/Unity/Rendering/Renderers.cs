@@ -22,16 +22,6 @@ namespace UnityEngine
 
         public int sortingOrder { get; set; }
 
-        public Material sharedMaterial
-        {
-            get => sharedMaterialValue;
-            set
-            {
-                sharedMaterialValue = value;
-                materialIsInstance = false;
-            }
-        }
-
         public Material material
         {
             get
@@ -44,7 +34,6 @@ namespace UnityEngine
                 }
                 return sharedMaterialValue;
             }
-            set => sharedMaterial = value;
         }
 
         /// <summary>World-space box around what is drawn.</summary>

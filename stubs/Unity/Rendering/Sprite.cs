@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public Texture2D texture => textureValue;
 
-        public Rect rect => rectValue;
-
-        public float pixelsPerUnit => pixelsPerUnitValue;
-
         /// <summary>Size is the rect over pixels per unit (z 0); the pivot sits at the origin.</summary>
         public Bounds bounds
         {

@@ -1,22 +1,9 @@
 // Stand-in of UnityEngine.TextAsset (Unity's engine API) for running the scripts under plain .NET.
 namespace UnityEngine
 {
-    /// <summary>A text file asset.</summary>
+    /// <summary>A text file asset; none ship with the scripts, so it is always empty.</summary>
     public class TextAsset : Object
     {
-        private string textValue;
-
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            textValue = text ?? "";
-        }
-
-        public string text => textValue;
-
-        public override string ToString() => textValue;
+        public string text => "";
     }
 }

@@ -10,16 +10,12 @@ namespace UnityEngine
         ARGB32 = 5
     }
 
-    /// <summary>Base of every texture: a size; nothing is drawn.</summary>
+    /// <summary>Base of every texture; nothing is drawn.</summary>
     public class Texture : Object
     {
         protected Texture()
         {
         }
-
-        public virtual int width => 0;
-
-        public virtual int height => 0;
     }
 
     /// <summary>
@@ -53,9 +49,9 @@ namespace UnityEngine
             formatValue = textureFormat;
         }
 
-        public override int width => widthValue;
+        public int width => widthValue;
 
-        public override int height => heightValue;
+        public int height => heightValue;
 
         private bool HasAlpha => formatValue != TextureFormat.RGB24;
 
@@ -147,8 +143,8 @@ namespace UnityEngine
         /// <summary>The render target ReadPixels reads from; null means the screen.</summary>
         public static RenderTexture active { get; set; }
 
-        public override int width => widthValue;
+        public int width => widthValue;
 
-        public override int height => heightValue;
+        public int height => heightValue;
     }
 }

@@ -13,12 +13,10 @@ namespace UnityStandIn
         private static volatile bool quitRequested;
 
         /// <summary>Delta time of one frame in the stepping methods.</summary>
-        public static float FrameTime { get; set; } = 1f / 60f;
+        public static float FrameTime { get; } = 1f / 60f;
 
         /// <summary>Other stand-in modules (input, tweens, localization) forget their state here.</summary>
         public static event Action Resetting;
-
-        public static bool QuitRequested => quitRequested;
 
         internal static void RequestQuit() => quitRequested = true;
 

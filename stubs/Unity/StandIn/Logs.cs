@@ -39,8 +39,6 @@ namespace UnityStandIn
 
         public static List<string> Errors => Entries.Where(e => e.type == LogType.Error || e.type == LogType.Exception).Select(e => e.message).ToList();
 
-        public static bool Contains(string text) => Entries.Any(e => e.message.Contains(text));
-
         public static void Clear()
         {
             lock (gate)

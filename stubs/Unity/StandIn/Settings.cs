@@ -6,12 +6,6 @@ namespace UnityStandIn
 {
     public static class Settings
     {
-        /// <summary>Application.version (the player's bundle version).</summary>
-        public static string Version { get; set; } = "1.0.0";
-
-        /// <summary>Application.streamingAssetsPath: the StreamingAssets folder beside the program.</summary>
-        public static string StreamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-
         /// <summary>Application.persistentDataPath (PlayerPrefs live here); UNITY_PERSISTENT_DATA_PATH overrides it.</summary>
         public static string PersistentDataPath { get; set; } =
             Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")

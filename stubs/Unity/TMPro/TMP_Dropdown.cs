@@ -1,5 +1,5 @@
 // Stand-in of TMPro.TMP_Dropdown (TextMeshPro's API) for running the scripts under plain .NET.
-// The list is never shown; options, value, caption and onValueChanged behave as in TextMeshPro.
+// Neither the list nor a caption is shown; options, value and onValueChanged behave as in TextMeshPro.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,15 +22,7 @@ namespace TMPro
                 this.text = text;
             }
 
-            public OptionData(string text, Sprite image)
-            {
-                this.text = text;
-                this.image = image;
-            }
-
             public string text { get; set; }
-
-            public Sprite image { get; set; }
         }
 
         [Serializable]
@@ -42,17 +34,11 @@ namespace TMPro
         private int current;
         private DropdownEvent changed = new DropdownEvent();
 
-        public TMP_Text captionText { get; set; }
-
-        /// <summary>The live list; assigning it refreshes the caption.</summary>
+        /// <summary>The live list.</summary>
         public List<OptionData> options
         {
             get => optionList;
-            set
-            {
-                optionList = value ?? new List<OptionData>();
-                RefreshShownValue();
-            }
+            set => optionList = value ?? new List<OptionData>();
         }
 
         public DropdownEvent onValueChanged
@@ -61,7 +47,7 @@ namespace TMPro
             set => changed = value;
         }
 
-        /// <summary>Setting a different value, with options present, clamps it to the options, refreshes the caption
+        /// <summary>Setting a different value, with options present, clamps it to the options
         /// and fires onValueChanged with the clamped value.</summary>
         public int value
         {
@@ -71,20 +57,12 @@ namespace TMPro
 
         public void SetValueWithoutNotify(int input) => SetValue(input, false);
 
+        /// <summary>No caption is shown, so there is nothing to refresh.</summary>
         public void RefreshShownValue()
         {
-            OptionData shown = optionList.Count > 0 && current >= 0 ? optionList[Mathf.Clamp(current, 0, optionList.Count - 1)] : null;
-            if (captionText != null)
-            {
-                captionText.text = shown?.text ?? "";
-            }
         }
 
-        public void AddOptions(List<OptionData> options)
-        {
-            optionList.AddRange(options);
-            RefreshShownValue();
-        }
+        public void AddOptions(List<OptionData> options) => optionList.AddRange(options);
 
         public void AddOptions(List<string> options)
         {
@@ -92,7 +70,6 @@ namespace TMPro
             {
                 optionList.Add(new OptionData(option));
             }
-            RefreshShownValue();
         }
 
         /// <summary>Empties the list and resets value to 0 without firing onValueChanged.</summary>
@@ -100,7 +77,6 @@ namespace TMPro
         {
             optionList.Clear();
             current = 0;
-            RefreshShownValue();
         }
 
         private void SetValue(int input, bool notify)
@@ -110,7 +86,6 @@ namespace TMPro
                 return;
             }
             current = Mathf.Clamp(input, 0, optionList.Count - 1);
-            RefreshShownValue();
             if (notify)
             {
                 changed.Invoke(current);

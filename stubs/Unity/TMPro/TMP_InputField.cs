@@ -11,15 +11,7 @@ namespace TMPro
         public enum ContentType
         {
             Standard,
-            Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
-            Password,
-            Pin,
-            Custom
+            Password
         }
 
         [Serializable]
@@ -29,18 +21,27 @@ namespace TMPro
 
         private string content = "";
         private int limit;
-        private ContentType kind = ContentType.Standard;
-        private bool rich = true;
         private OnChangeEvent changed = new OnChangeEvent();
 
         /// <summary>Setting a different text fires onValueChanged; characterLimit cuts it, null gives "".</summary>
         public string text
         {
             get => content;
-            set => SetText(value, true);
+            set
+            {
+                string next = (value ?? "").Replace("\0", "");
+                if (limit > 0 && next.Length > limit)
+                {
+                    next = next.Substring(0, limit);
+                }
+                if (next == content)
+                {
+                    return;
+                }
+                content = next;
+                changed.Invoke(content);
+            }
         }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         public int characterLimit
         {
@@ -48,45 +49,15 @@ namespace TMPro
             set => limit = Math.Max(0, value);
         }
 
-        public ContentType contentType
-        {
-            get => kind;
-            set => kind = value;
-        }
+        public ContentType contentType { get; set; } = ContentType.Standard;
 
-        public bool richText
-        {
-            get => rich;
-            set => rich = value;
-        }
+        public bool richText { get; set; } = true;
 
-        public OnChangeEvent onValueChanged
-        {
-            get => changed;
-            set => changed = value;
-        }
+        public OnChangeEvent onValueChanged => changed;
 
         /// <summary>No caret or selection is modelled, so there is nothing to move.</summary>
         public void MoveToEndOfLine(bool shift, bool ctrl)
         {
-        }
-
-        private void SetText(string input, bool notify)
-        {
-            string next = (input ?? "").Replace("\0", "");
-            if (limit > 0 && next.Length > limit)
-            {
-                next = next.Substring(0, limit);
-            }
-            if (next == content)
-            {
-                return;
-            }
-            content = next;
-            if (notify)
-            {
-                changed.Invoke(content);
-            }
         }
     }
 }

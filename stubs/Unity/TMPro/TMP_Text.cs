@@ -3,7 +3,6 @@
 // <link="id"> tags are parsed when rich text is on.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,10 +11,6 @@ namespace TMPro
 {
     public struct TMP_LinkInfo
     {
-        /// <summary>Index of the link's first visible character and its length, tags not counted.</summary>
-        public int linkTextfirstCharacterIndex;
-        public int linkTextLength;
-
         internal string linkId;
 
         public string GetLinkID() => linkId ?? "";
@@ -31,9 +26,11 @@ namespace TMPro
     {
         private static readonly Regex Tag = new Regex(@"<(/?)([a-zA-Z#][^<>]*)>", RegexOptions.Compiled);
 
+        /// <summary>TextMeshPro's default font size, in points.</summary>
+        private const float FontSize = 36f;
+
         private string content = "";
         private bool rich = true;
-        private float size = 36f;
 
         [NonSerialized] private TMP_TextInfo info;
         [NonSerialized] private string parsedText;
@@ -50,12 +47,6 @@ namespace TMPro
         {
             get => rich;
             set => rich = value;
-        }
-
-        public float fontSize
-        {
-            get => size;
-            set => size = value;
         }
 
         /// <summary>Refreshed from the text whenever the text or richText changed since the last read.</summary>
@@ -77,19 +68,9 @@ namespace TMPro
                 float widest = 0f;
                 foreach (string line in visibleText.Split('\n'))
                 {
-                    widest = Mathf.Max(widest, line.Length * size * 0.5f);
+                    widest = Mathf.Max(widest, line.Length * FontSize * 0.5f);
                 }
                 return widest;
-            }
-        }
-
-        /// <summary>An estimate: each line 1.2 em high.</summary>
-        public float preferredHeight
-        {
-            get
-            {
-                Parse();
-                return visibleText.Length == 0 ? 0f : visibleText.Split('\n').Length * size * 1.2f;
             }
         }
 
@@ -110,41 +91,16 @@ namespace TMPro
             }
 
             var links = new List<TMP_LinkInfo>();
-            var visible = new StringBuilder();
-            int open = -1;
-            int last = 0;
             foreach (Match tag in Tag.Matches(source))
             {
-                visible.Append(source, last, tag.Index - last);
-                last = tag.Index + tag.Length;
                 string body = tag.Groups[2].Value;
-                bool closing = tag.Groups[1].Value == "/";
-                if (!closing && body.StartsWith("link", StringComparison.OrdinalIgnoreCase))
+                if (tag.Groups[1].Value != "/" && body.StartsWith("link", StringComparison.OrdinalIgnoreCase))
                 {
                     string id = body.Length > 4 && body[4] == '=' ? body.Substring(5).Trim().Trim('"', '\'') : "";
-                    links.Add(new TMP_LinkInfo
-                    {
-                        linkTextfirstCharacterIndex = visible.Length,
-                        linkId = id
-                    });
-                    open = links.Count - 1;
-                }
-                else if (closing && body.Equals("link", StringComparison.OrdinalIgnoreCase) && open >= 0)
-                {
-                    TMP_LinkInfo link = links[open];
-                    link.linkTextLength = visible.Length - link.linkTextfirstCharacterIndex;
-                    links[open] = link;
-                    open = -1;
+                    links.Add(new TMP_LinkInfo { linkId = id });
                 }
             }
-            visible.Append(source, last, source.Length - last);
-            if (open >= 0)
-            {
-                TMP_LinkInfo link = links[open];
-                link.linkTextLength = visible.Length - link.linkTextfirstCharacterIndex;
-                links[open] = link;
-            }
-            visibleText = visible.ToString();
+            visibleText = Tag.Replace(source, "");
             info.linkCount = links.Count;
             info.linkInfo = links.ToArray();
         }

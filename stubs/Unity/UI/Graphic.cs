@@ -6,35 +6,10 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        private static Material defaultUiMaterial;
+        public virtual Color color { get; set; } = Color.white;
 
-        private Color graphicColor = Color.white;
-        private Material graphicMaterial;
-
-        /// <summary>The canvas default material, made on first use.</summary>
-        public static Material defaultGraphicMaterial
-        {
-            get
-            {
-                if (defaultUiMaterial == null)
-                {
-                    defaultUiMaterial = Canvas.GetDefaultCanvasMaterial();
-                }
-                return defaultUiMaterial;
-            }
-        }
-
-        public virtual Color color
-        {
-            get => graphicColor;
-            set => graphicColor = value;
-        }
-
-        public virtual Material material
-        {
-            get => graphicMaterial != null ? graphicMaterial : defaultGraphicMaterial;
-            set => graphicMaterial = value;
-        }
+        /// <summary>The canvas default material (nothing assigns another here).</summary>
+        public virtual Material material => Canvas.GetDefaultCanvasMaterial();
 
         /// <summary>The material after the object's modifiers; with no masks here, the material itself.</summary>
         public virtual Material materialForRendering => material;

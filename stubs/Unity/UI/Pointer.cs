@@ -8,45 +8,15 @@ namespace UnityStandIn
 {
     public static class Pointer
     {
-        /// <summary>Event data as a raycast at that screen position would give it (null camera: overlay canvas).</summary>
-        public static PointerEventData Event(Vector2 position, Camera pressEventCamera = null,
-            PointerEventData.InputButton button = PointerEventData.InputButton.Left)
-        {
-            return new PointerEventData(EventSystem.current)
-            {
-                position = position,
-                button = button,
-                pressCamera = pressEventCamera
-            };
-        }
+        /// <summary>Event data as a raycast at that screen position would give it (on an overlay canvas; there is no event system).</summary>
+        public static PointerEventData Event(Vector2 position) => new PointerEventData(null) { position = position };
 
-        /// <summary>Clicks the nearest object, from target up its parents, with an active click handler; false if none.</summary>
-        public static bool Click(GameObject target, PointerEventData data)
-            => Bubble<IPointerClickHandler>(target, handler => handler.OnPointerClick(data));
-
+        /// <summary>Drags the nearest object, from target up its parents, with an active drag handler; false if none.</summary>
         public static bool BeginDrag(GameObject target, PointerEventData data)
             => Bubble<IBeginDragHandler>(target, handler => handler.OnBeginDrag(data));
 
         public static bool Drag(GameObject target, PointerEventData data)
             => Bubble<IDragHandler>(target, handler => handler.OnDrag(data));
-
-        /// <summary>The pointer comes over target from outside: target and each of its parents get OnPointerEnter.</summary>
-        public static void Enter(GameObject target, PointerEventData data)
-        {
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                Send<IPointerEnterHandler>(t.gameObject, handler => handler.OnPointerEnter(data));
-            }
-        }
-
-        /// <summary>The pointer leaves target for outside: target and each of its parents get OnPointerExit.</summary>
-        public static void Exit(GameObject target, PointerEventData data)
-        {
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                Send<IPointerExitHandler>(t.gameObject, handler => handler.OnPointerExit(data));
-            }
-        }
 
         private static bool Bubble<T>(GameObject target, Action<T> call) where T : class, IEventSystemHandler
         {

@@ -5,33 +5,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    /// <summary>The tint colours are left out: nothing draws them here.</summary>
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor { get; set; }
-
-        public Color highlightedColor { get; set; }
-
-        public Color pressedColor { get; set; }
-
-        public Color selectedColor { get; set; }
-
-        public Color disabledColor { get; set; }
-
-        public float colorMultiplier { get; set; }
-
         public float fadeDuration { get; set; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = new Color32(255, 255, 255, 255),
-            highlightedColor = new Color32(245, 245, 245, 255),
-            pressedColor = new Color32(200, 200, 200, 255),
-            selectedColor = new Color32(245, 245, 245, 255),
-            disabledColor = new Color32(200, 200, 200, 128),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f
-        };
     }
 
     public class Selectable : UIBehaviour
@@ -39,23 +17,13 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
-        private bool interactableFlag = true;
-
-        public bool interactable
-        {
-            get => interactableFlag;
-            set => interactableFlag = value;
-        }
+        public bool interactable { get; set; } = true;
 
         public Transition transition { get; set; } = Transition.ColorTint;
 
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-
-        public virtual bool IsInteractable() => interactableFlag;
+        public ColorBlock colors { get; set; } = new ColorBlock { fadeDuration = 0.1f };
     }
 }

@@ -17,11 +17,7 @@ namespace UnityEngine.UI
         private float current;
         private SliderEvent changed = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get => changed;
-            set => changed = value;
-        }
+        public SliderEvent onValueChanged => changed;
 
         /// <summary>Changing a bound re-clamps the value, firing onValueChanged if that moves it.</summary>
         public float minValue
@@ -32,7 +28,7 @@ namespace UnityEngine.UI
                 if (min != value)
                 {
                     min = value;
-                    Set(current, true);
+                    Set(current);
                 }
             }
         }
@@ -45,7 +41,7 @@ namespace UnityEngine.UI
                 if (max != value)
                 {
                     max = value;
-                    Set(current, true);
+                    Set(current);
                 }
             }
         }
@@ -54,12 +50,10 @@ namespace UnityEngine.UI
         public virtual float value
         {
             get => current;
-            set => Set(value, true);
+            set => Set(value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool notify)
+        private void Set(float input)
         {
             float next = Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
             if (current == next)
@@ -67,10 +61,7 @@ namespace UnityEngine.UI
                 return;
             }
             current = next;
-            if (notify)
-            {
-                changed.Invoke(next);
-            }
+            changed.Invoke(next);
         }
     }
 
