@@ -14,7 +14,7 @@ namespace Host
 {
     public static class Program
     {
-        public const string DefaultApiUrl = "http://127.0.0.1:5080/api/";
+        public const string DefaultApiUrl = WebApiServer.DefaultUrl + "/api/";
 
         public static int Main(string[] args)
         {

@@ -57,12 +57,6 @@ namespace Device
             set { lock (gate) { force = (float[])value.Clone(); } }
         }
 
-        /// <summary>The app's last frame (35 floats), null before the first.</summary>
-        public float[] LastReceived
-        {
-            get { lock (gate) { return lastReceived == null ? null : (float[])lastReceived.Clone(); } }
-        }
-
         public float InitializationStatus => Received(0);
 
         public float ManualMode => Received(10);
@@ -73,10 +67,13 @@ namespace Device
 
         public float SelectedArm => Received(31);
 
+        /// <summary>A value of the app's last frame (35 floats), NaN before the first.</summary>
         private float Received(int index)
         {
-            float[] frame = LastReceived;
-            return frame == null ? float.NaN : frame[index];
+            lock (gate)
+            {
+                return lastReceived == null ? float.NaN : lastReceived[index];
+            }
         }
 
         public void Start()

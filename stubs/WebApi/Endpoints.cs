@@ -23,7 +23,6 @@ namespace WebApi
 
         private readonly Store store;
         private readonly string encryptionKey;
-        private bool changed;
         private readonly Dictionary<string, Func<Dictionary<string, string>, string>> handlers;
         private StoreData data => store.Data;
 
@@ -61,7 +60,7 @@ namespace WebApi
         }
 
         /// <summary>
-        /// Answers one request ("name.php" or "name"); null for an unknown endpoint. Saves the data file after a change.
+        /// Answers one request ("name.php" or "name"); null for an unknown endpoint.
         /// </summary>
         public string Handle(string endpoint, Dictionary<string, string> form)
         {
@@ -72,13 +71,7 @@ namespace WebApi
             }
             lock (store.Sync)
             {
-                changed = false;
-                string reply = handler(form);
-                if (changed)
-                {
-                    store.Save();
-                }
-                return reply;
+                return handler(form);
             }
         }
 
@@ -149,7 +142,6 @@ namespace WebApi
             };
             Store.SetPassword(c, password);
             data.Clinicians.Add(c);
-            changed = true;
             return "0";
         }
 
@@ -179,7 +171,6 @@ namespace WebApi
             }
             p.Id = Store.NextId(data.Patients, r => r.Id);
             data.Patients.Add(p);
-            changed = true;
             return "0";
         }
 
@@ -197,7 +188,6 @@ namespace WebApi
                 return error;
             }
             data.Patients[data.Patients.IndexOf(p)] = updated;
-            changed = true;
             return "0";
         }
 
@@ -212,7 +202,6 @@ namespace WebApi
             data.TherapyPrograms.RemoveAll(r => r.PatientId == p.Id);
             data.TherapySessions.RemoveAll(r => r.PatientId == p.Id);
             data.AssessmentSessions.RemoveAll(r => r.PatientId == p.Id);
-            changed = true;
             return "0";
         }
 
@@ -285,7 +274,6 @@ namespace WebApi
             }
             program.Id = Store.NextId(data.TherapyPrograms, r => r.Id);
             data.TherapyPrograms.Add(program);
-            changed = true;
             return program.Id.ToString();
         }
 
@@ -307,7 +295,6 @@ namespace WebApi
                 return "Error: no changes made";
             }
             data.TherapyPrograms[data.TherapyPrograms.IndexOf(program)] = updated;
-            changed = true;
             return "0";
         }
 
@@ -319,7 +306,6 @@ namespace WebApi
                 return error;
             }
             data.TherapyPrograms.Remove(program);
-            changed = true;
             return "0";
         }
 
@@ -448,7 +434,6 @@ namespace WebApi
                 RomY = n["rom_y"],
                 SecondSetting = n["second_setting"]
             });
-            changed = true;
             return "0";
         }
 
@@ -528,7 +513,6 @@ namespace WebApi
                 DateTime = dateTime,
                 ResultData = Get(f, "result_data", false)
             });
-            changed = true;
             return "0";
         }
 
@@ -563,7 +547,6 @@ namespace WebApi
                 return DeviceNotFound;
             }
             device.AppVersion = Clean(Get(f, "version"));
-            changed = true;
             return "0";
         }
 
@@ -587,7 +570,6 @@ namespace WebApi
                 data.Devices.Add(device);
             }
             device.ServiceRequested = flag;
-            changed = true;
             return "0";
         }
 
@@ -605,7 +587,6 @@ namespace WebApi
                 Description = Clean(Get(f, "description", false)),
                 DateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)
             });
-            changed = true;
             return "0";
         }
 
@@ -619,18 +600,13 @@ namespace WebApi
         /// <summary>
         /// AES-256-CBC, PKCS7; key = SHA-256 of the UTF-8 key string; output Base64(random 16-byte IV || ciphertext).
         /// </summary>
-        public static string Encrypt(string plain, string key)
+        private string Encrypt(string plain)
         {
             using Aes aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key ?? ""));
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(encryptionKey ?? ""));
             byte[] iv = RandomNumberGenerator.GetBytes(16);
             byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plain ?? ""), iv, PaddingMode.PKCS7);
             return Convert.ToBase64String(iv.Concat(cipher).ToArray());
-        }
-
-        private string Encrypt(string plain)
-        {
-            return Encrypt(plain, encryptionKey);
         }
 
         private static string Get(Dictionary<string, string> f, string name, bool trim = true)

@@ -4,10 +4,7 @@
 //   urls            --urls, WEBAPI_URLS, ASPNETCORE_URLS      default http://127.0.0.1:5080; loopback only
 //                                                             (localhost is bound as 127.0.0.1); port 0 picks a free port
 //   encryption key  --encryptionKey, WEBAPI_ENCRYPTION_KEY    default "YOUR_ENCRYPTION_KEY" (the key Institution.cs passes)
-//   data file       --dataFile, WEBAPI_DATA_FILE              default none: data kept in memory only; with a file, the data
-//                                                             is loaded from it when it exists and saved to it after each change
-//   seed file       --seedFile, WEBAPI_SEED_FILE              default none: only the built-in seed (one institution, one app
-//                                                             version); a seed file (JSON, the data file's shape) adds rows
+// Data: kept in memory, from the built-in seed (one institution, one app version); see Store.cs.
 // Endpoints: POST http://127.0.0.1:PORT/api/<name>.php, url-encoded form; replies 200 text/plain utf-8 (see Endpoints.cs).
 //
 // In-process start (tests):
@@ -18,13 +15,11 @@
 
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -42,13 +37,11 @@ namespace WebApi
             IConfiguration config = new ConfigurationBuilder().AddEnvironmentVariables().AddCommandLine(args).Build();
             string url = Setting(config, "urls", "WEBAPI_URLS", "ASPNETCORE_URLS");
             string key = Setting(config, "encryptionKey", "WEBAPI_ENCRYPTION_KEY");
-            string dataFile = Setting(config, "dataFile", "WEBAPI_DATA_FILE");
-            string seedFile = Setting(config, "seedFile", "WEBAPI_SEED_FILE");
 
             RunningServer server;
             try
             {
-                server = Start(url, key, dataFile, seedFile);
+                server = Start(url, key);
             }
             catch (Exception e)
             {
@@ -67,10 +60,10 @@ namespace WebApi
         /// <summary>
         /// Builds and starts the server; returns once it listens. Null arguments take the defaults above.
         /// </summary>
-        public static RunningServer Start(string url = null, string encryptionKey = null, string dataFile = null, string seedFile = null)
+        public static RunningServer Start(string url = null, string encryptionKey = null)
         {
             List<string> urls = CheckUrls(string.IsNullOrWhiteSpace(url) ? DefaultUrl : url);
-            Store store = Store.Open(dataFile, seedFile);
+            Store store = new Store();
             Endpoints endpoints = new Endpoints(store, string.IsNullOrEmpty(encryptionKey) ? DefaultEncryptionKey : encryptionKey);
 
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions
@@ -101,9 +94,10 @@ namespace WebApi
             app.StartAsync().GetAwaiter().GetResult();
 
             string bound = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-            return new RunningServer(app, bound.Replace("localhost", "127.0.0.1"), store);
+            return new RunningServer(app, bound, store);
         }
 
+        /// <summary>The url-encoded form UnityWebRequest.Post sends; a request without a form content type is an empty form.</summary>
         private static async System.Threading.Tasks.Task<Dictionary<string, string>> ReadForm(HttpRequest request)
         {
             Dictionary<string, string> form = new Dictionary<string, string>();
@@ -111,15 +105,6 @@ namespace WebApi
             {
                 IFormCollection collection = await request.ReadFormAsync();
                 foreach (KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> pair in collection)
-                {
-                    form[pair.Key] = pair.Value.ToString();
-                }
-            }
-            else
-            {
-                // A body without a form content type is read as url-encoded; an empty body is an empty form.
-                string body = await new StreamReader(request.Body).ReadToEndAsync();
-                foreach (KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> pair in QueryHelpers.ParseQuery(body))
                 {
                     form[pair.Key] = pair.Value.ToString();
                 }

@@ -1,5 +1,5 @@
 // Small working replacement of the app's web API server, for running and testing the app on this machine (not the real server).
-// The server's own data: tables kept in memory, seeded at start, optionally saved to a JSON file.
+// The server's own data: tables kept in memory, seeded at start.
 
 using System;
 using System.Collections.Generic;
@@ -7,9 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Encodings.Web;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace WebApi
 {
@@ -32,8 +29,7 @@ namespace WebApi
     {
         public int Id;
         public string Username = "";
-        /// <summary>Seed files only: a plain password, hashed at load and then cleared.</summary>
-        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+        /// <summary>Seeds only: a plain password, hashed when the seed is added and then cleared.</summary>
         public string Password;
         public string PasswordHash = "", PasswordSalt = "";
         public string Name = "", Surname = "", Title = "";
@@ -83,10 +79,7 @@ namespace WebApi
         public string Version = "", DownloadLink = "";
     }
 
-    /// <summary>
-    /// All tables; this is also the shape of the data file and of a seed file (snake_case names, e.g.
-    /// {"clinicians":[{"username":"jdoe1","password":"Secret123","institution_id":1}]}).
-    /// </summary>
+    /// <summary>All tables; this is also the shape of a seed that Store.Add adds.</summary>
     public class StoreData
     {
         public List<InstitutionRow> Institutions = new List<InstitutionRow>();
@@ -102,52 +95,13 @@ namespace WebApi
     }
 
     /// <summary>
-    /// The data and its file. Endpoints.Handle holds the lock while a request reads or changes it; a test that touches
-    /// Data directly while the server runs should lock Sync too.
+    /// The data, from the built-in seed. Endpoints.Handle holds the lock while a request reads or changes it; a test
+    /// that touches Data directly while the server runs should lock Sync too.
     /// </summary>
     public class Store
     {
-        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions
-        {
-            IncludeFields = true,
-            WriteIndented = true,
-            PropertyNameCaseInsensitive = true,
-            PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower,
-            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
-        };
-
         public readonly object Sync = new object();
-        public StoreData Data { get; private set; }
-        public string DataFile { get; }
-
-        private Store(string dataFile)
-        {
-            DataFile = string.IsNullOrWhiteSpace(dataFile) ? null : dataFile;
-        }
-
-        /// <summary>
-        /// Loads the data file when it exists; otherwise starts from the built-in seed plus the seed file.
-        /// </summary>
-        public static Store Open(string dataFile = null, string seedFile = null)
-        {
-            Store store = new Store(dataFile);
-            if (store.DataFile != null && File.Exists(store.DataFile))
-            {
-                store.Data = Read(store.DataFile);
-                foreach (ClinicianRow c in store.Data.Clinicians.Where(c => c.Password != null))
-                {
-                    SetPassword(c, c.Password);
-                }
-                return store;
-            }
-            store.Data = BuiltInSeed();
-            if (!string.IsNullOrWhiteSpace(seedFile))
-            {
-                store.Add(Read(seedFile));
-            }
-            store.Save();
-            return store;
-        }
+        public StoreData Data { get; } = BuiltInSeed();
 
         public static StoreData BuiltInSeed()
         {
@@ -199,20 +153,6 @@ namespace WebApi
             }
         }
 
-        /// <summary>Writes the data file, if there is one (through a temporary file, so a crash leaves the old one).</summary>
-        public void Save()
-        {
-            if (DataFile == null)
-            {
-                return;
-            }
-            string folder = Path.GetDirectoryName(Path.GetFullPath(DataFile));
-            Directory.CreateDirectory(folder);
-            string temporary = DataFile + ".tmp";
-            File.WriteAllText(temporary, JsonSerializer.Serialize(Data, Json), new UTF8Encoding(false));
-            File.Move(temporary, DataFile, true);
-        }
-
         public static int NextId<T>(List<T> rows, Func<T, int> id)
         {
             return rows.Count == 0 ? 1 : rows.Max(id) + 1;
@@ -259,12 +199,6 @@ namespace WebApi
                 }
                 table.Add(row);
             }
-        }
-
-        private static StoreData Read(string path)
-        {
-            StoreData data = JsonSerializer.Deserialize<StoreData>(File.ReadAllText(path), Json) ?? new StoreData();
-            return data;
         }
     }
 }

@@ -26,7 +26,6 @@ namespace QuestPDF.Drawing
             {
                 throw new DocumentLayoutException("The document has no pages.");
             }
-            FontResolver.Install();
             using var pdf = new PdfDocument();
             int pageNumber = 0;
             try

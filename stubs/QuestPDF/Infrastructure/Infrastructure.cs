@@ -72,46 +72,31 @@ namespace QuestPDF.Infrastructure
         }
     }
 
-    /// <summary>An ARGB colour.</summary>
+    /// <summary>An opaque RGB colour.</summary>
     public readonly struct Color
     {
-        public byte Alpha { get; }
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
 
-        Color(byte alpha, byte red, byte green, byte blue)
+        Color(byte red, byte green, byte blue)
         {
-            Alpha = alpha;
             Red = red;
             Green = green;
             Blue = blue;
         }
 
-        /// <summary>Parses #RGB, #ARGB, #RRGGBB or #AARRGGBB (the # is optional).</summary>
+        /// <summary>Parses #RRGGBB (the # is optional), the form the scripts write.</summary>
         public static Color FromHex(string hex)
         {
             string h = (hex ?? "").Trim().TrimStart('#');
-            if (h.Length == 3 || h.Length == 4)
-            {
-                var expanded = new char[h.Length * 2];
-                for (int i = 0; i < h.Length; i++)
-                {
-                    expanded[2 * i] = expanded[2 * i + 1] = h[i];
-                }
-                h = new string(expanded);
-            }
-            if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v))
+            if (h.Length != 6 || !uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint v))
             {
                 throw new ArgumentException($"The colour '{hex}' is not a valid hex colour.", nameof(hex));
             }
-            if (h.Length == 6)
-            {
-                v |= 0xFF000000;
-            }
-            return new Color((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+            return new Color((byte)(v >> 16), (byte)(v >> 8), (byte)v);
         }
 
-        internal XColor ToXColor() => XColor.FromArgb(Alpha, Red, Green, Blue);
+        internal XColor ToXColor() => XColor.FromArgb(Red, Green, Blue);
     }
 }

@@ -10,7 +10,7 @@ namespace QuestPDF.Infrastructure
 {
     /// <summary>
     /// An SVG picture. Supported: the root's width, height and viewBox; circle and path
-    /// elements (path commands M, L, A, Z, absolute); fill (a #hex colour or none, black when
+    /// elements (path commands M, L, A, Z, absolute); fill (#RRGGBB or none, black when
     /// absent), stroke and stroke-width.
     /// </summary>
     public sealed class SvgImage
@@ -154,7 +154,6 @@ namespace QuestPDF.Infrastructure
                         points.Add(current);
                         break;
                     case 'Z':
-                    case 'z':
                         path.CloseFigure();
                         current = start;
                         break;
@@ -231,12 +230,7 @@ namespace QuestPDF.Infrastructure
             {
                 return null;
             }
-            return value.Trim() switch
-            {
-                "black" => XColors.Black,
-                "white" => XColors.White,
-                _ => Color.FromHex(value).ToXColor(),
-            };
+            return Color.FromHex(value).ToXColor();
         }
 
         static double? Length(string value)
@@ -245,12 +239,7 @@ namespace QuestPDF.Infrastructure
             {
                 return null;
             }
-            string number = value.Trim();
-            if (number.EndsWith("px", StringComparison.Ordinal))
-            {
-                number = number.Substring(0, number.Length - 2);
-            }
-            return double.Parse(number, CultureInfo.InvariantCulture);
+            return double.Parse(value.Trim(), CultureInfo.InvariantCulture);
         }
 
         static double[] Numbers(string value)
