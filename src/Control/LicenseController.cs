@@ -194,10 +194,10 @@ namespace Control
         /// </summary>
         private static DBManager.AppVersionStatus ReadVersion(string reply)
         {
-            string[] fields = reply != null ? reply.Split('|') : new string[0];
+            string[] fields = reply?.Split('|');
             Version latest;
             Version current;
-            if (fields.Length < 1 || !Version.TryParse(fields[0], out latest) || !Version.TryParse(DBManager.AppCurrentVersion, out current))
+            if (fields == null || !Version.TryParse(fields[0], out latest) || !Version.TryParse(DBManager.AppCurrentVersion, out current))
             {
                 Debug.LogError("LicenseController: version check failed: " + reply);
                 return DBManager.AppVersionStatus.Error_VersionCheckFailed;

@@ -157,12 +157,7 @@ namespace Main.Reporting
                 }
             }
 
-            if (beginAtZero)
-            {
-                ConfigureAxisValues(_dynamicChartOptionsComponent, _dynamicChartDataComponent, false, 0, maxVal);
-                ConfigureAxisValues(_staticChartOptionsComponent, _staticChartDataComponent, false, 0, maxVal);
-            }
-            else if (!valueFoundInChart)
+            if (!valueFoundInChart)
             {
                 // With no visible data, a fixed range of 0 to 1 avoids an empty or degenerate
                 // axis.
@@ -176,6 +171,11 @@ namespace Main.Reporting
                 ConfigureAxisValues(_dynamicChartOptionsComponent, _dynamicChartDataComponent, false, 0, maxVal + 0.1f);
                 ConfigureAxisValues(_staticChartOptionsComponent, _staticChartDataComponent, false, 0, maxVal + 0.1f);
 
+            }
+            else if (beginAtZero)
+            {
+                ConfigureAxisValues(_dynamicChartOptionsComponent, _dynamicChartDataComponent, false, 0, maxVal);
+                ConfigureAxisValues(_staticChartOptionsComponent, _staticChartDataComponent, false, 0, maxVal);
             }
             else
             {
