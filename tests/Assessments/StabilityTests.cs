@@ -27,7 +27,7 @@ namespace Tests.Assessments
 
         private Camera view;
         private GameObject setup, circle, endScreen;
-        private Button centerButton, startButton, finishButton;
+        private Button continueButton, centerButton, startButton, finishButton;
 
         /// <summary>
         /// 15 s each: near the centre (neutral zone), up right inside the circle, down left at
@@ -43,7 +43,7 @@ namespace Tests.Assessments
             StartAssessment(assessment, () => BuildScene(assisted));
             Assert.Equal(DeviceMode.SupportSphere, LocationPointer.handMovementScript.deviceModeValue);
             Assert.Equal(assisted ? 2.5f : 3.3f, circle.transform.localScale.x, 4);
-            Press(setup, "Continue");
+            continueButton.onClick.Invoke();
             Assert.False(setup.activeSelf);
             // The patient rests on the sphere, the clinician centres the device there and starts.
             centerButton.onClick.Invoke();
@@ -80,11 +80,6 @@ namespace Tests.Assessments
             Engine.Step(frames);
         }
 
-        private static void Press(GameObject parent, string button)
-        {
-            parent.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        }
-
         /// <summary>
         /// The Stability scene: its orthographic camera, the centre and the target circle (a sprite
         /// one unit across), the cursor, the setup panel with its video, the Center, Start, Back,
@@ -119,7 +114,7 @@ namespace Tests.Assessments
 
             setup = Child(canvas, "Setup");
             StabilitySetup panel = Wire(setup.AddComponent<StabilitySetup>(), "_videoPlayer", Ui<VideoPlayer>(setup, "Video"), "stabilityController", controller);
-            Wired(setup, "Continue", panel.ButtonContinue);
+            continueButton = Wired(setup, "Continue", panel.ButtonContinue);
             Wired(setup, "Return", panel.ButtonReturn);
         }
     }

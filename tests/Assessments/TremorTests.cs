@@ -28,8 +28,8 @@ namespace Tests.Assessments
         private TremorMain main;
         private LineRenderer reference;
         private CircleCollider2D cursorCollider, startCollider;
-        private GameObject setup, rom, reportCard, graphParent;
-        private Button startButton, saveButton;
+        private GameObject rom, reportCard, graphParent;
+        private Button continueButton, startButton, saveButton;
 
         /// <summary>
         /// How far below the spiral the hand draws at sample k: 0.4 on average, with a 6 Hz tremor
@@ -43,7 +43,7 @@ namespace Tests.Assessments
             StartAssessment(global::Assessments.Tremor, BuildScene);
             Assert.Equal(DeviceMode.PadUnimanual, LocationPointer.handMovementScript.deviceModeValue);
             Assert.InRange(reference.GetPosition(Points - 1).magnitude, Radius - 0.03f, Radius);
-            Press(setup, "Continue");
+            continueButton.onClick.Invoke();
             Assert.True(rom.activeSelf);
             Fields.Get<Button>(rom.GetComponent<RangeOfMotionSetter>(), "_forwardButton").onClick.Invoke();
             Assert.False(rom.activeSelf);
@@ -109,11 +109,6 @@ namespace Tests.Assessments
             return sum.Select((s, hz) => s / bins[hz]).ToArray();
         }
 
-        private static void Press(GameObject parent, string button)
-        {
-            parent.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        }
-
         /// <summary>
         /// The Tremor scene: the setup panel and the range-of-motion screen, the reference and drawn
         /// spirals with the Start and End marks and the reference cursor, the patient's cursor
@@ -149,9 +144,9 @@ namespace Tests.Assessments
             rom = Hidden(canvas, "ROM");
             RangeOfMotionSetter romSetter = Wire(rom.AddComponent<RangeOfMotionSetter>(), "_positionRomSetter", Child(rom, "Position"),
                 "_rotationSetter", Child(rom, "Rotation"), "_backButton", Ui<Button>(rom, "Back"), "_forwardButton", Ui<Button>(rom, "Forward"));
-            setup = Child(canvas, "Setup");
+            GameObject setup = Child(canvas, "Setup");
             DrawReference draw = canvas.AddComponent<DrawReference>();
-            Wired(setup, "Continue", draw.OpenROM);
+            continueButton = Wired(setup, "Continue", draw.OpenROM);
             Wire(draw, "_tremorMain", main, "referenceSpiral", reference, "motionSetter", romSetter, "_setupImage", setup, "_romSet", rom);
         }
     }

@@ -85,10 +85,7 @@ namespace Tests.Games
             {
                 bool leave = leaveHalfway && i == 5;
                 Vector3 at = Vector3.Lerp(from, to, i / 10f) + (leave ? new Vector3(to.y - from.y, from.x - to.x, 0f).normalized * 0.5f : Vector3.zero);
-                Hand(at.x / Gain, at.y / Gain);
-                Engine.Step(2);
-                Assert.Equal(at.x, cursor.transform.position.x, 0.01f);
-                Assert.Equal(at.y, cursor.transform.position.y, 0.01f);
+                CursorTo(cursor, at, Gain, within: 0.01f);
                 if (i == 0)
                 {
                     Send(cursor, "OnTriggerStay2D", start);
@@ -128,7 +125,7 @@ namespace Tests.Games
             game.cursor = cursorObject;
             game.correctClip = Clip("Correct");
             game.segmentComplete = Clip("Segment");
-            game.mainMixerGroup = Media.MixerGroup(Media.Mixer("Main"), "Games");
+            game.mainMixerGroup = MixerGroup();
             Wire(game, "_lettersHolder", holder);
             cursor.MainScript = game.gameObject;
         }

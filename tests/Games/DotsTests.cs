@@ -67,11 +67,7 @@ namespace Tests.Games
         /// <summary>Moves the hand so the cursor is on the dot, and reports the contact as physics would.</summary>
         private void Touch(DotsPoint dot)
         {
-            Vector3 at = dot.transform.position;
-            Hand(at.x / Gain, at.y / Gain);
-            Engine.Step(2);
-            Assert.Equal(at.x, cursor.transform.position.x, 0.01f);
-            Assert.Equal(at.y, cursor.transform.position.y, 0.01f);
+            CursorTo(cursor, dot.transform.position, Gain, within: 0.01f);
             Send(cursor, "OnTriggerEnter2D", dot.GetComponent<Collider2D>());
             Engine.Step();
         }

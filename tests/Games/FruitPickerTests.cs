@@ -21,7 +21,7 @@ namespace Tests.Games
         /// <summary>The cursor's gain: hand position -1..1 to world units.</summary>
         private const float Gain = 1.2f;
 
-        private static readonly AudioMixerGroup Mixer = Media.MixerGroup(Media.Mixer("MainMixer"), "Game");
+        private static readonly AudioMixerGroup Mixer = MixerGroup();
 
         private FruitPickerMain main;
         private CursorFPScript cursor;

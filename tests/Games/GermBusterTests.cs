@@ -90,7 +90,7 @@ namespace Tests.Games
             }).ToArray();
             game.VirusParticlePrefab = particle;
             game.VirusParticleFinalPrefab = Engine.Prefab("Final Particles", p => p.AddComponent<ParticleSystem>());
-            game.mainMixerGroup = Media.MixerGroup(Media.Mixer("MainMixer"), "Game");
+            game.mainMixerGroup = MixerGroup();
             game.laser_short = Clip("Laser");
         }
 

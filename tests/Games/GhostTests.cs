@@ -113,7 +113,7 @@ namespace Tests.Games
                     "Howl", Child(p, "Howl"), "Cap", Child(p, "Cap"), "Glasses", Child(p, "Glasses"), "Skate", Child(p, "Skate"),
                     "Leaves", Child(p, "Leaves"), "Leaves2", Child(p, "Leaves 2"), "Bush", Child(p, "Bush"));
                 dog.animBeagle = p.AddComponent<Animator>();
-                dog.mainMixerGroup = Media.MixerGroup(Media.Mixer("MainMixer"), "Game");
+                dog.mainMixerGroup = MixerGroup();
                 dog.barkClip = Clip("Bark");
                 dog.howlClip = Clip("Howl");
                 dog.meowClip = Clip("Meow");

@@ -82,11 +82,7 @@ namespace Tests.Games
         /// <summary>The hand moved onto the piece, and the piece's collider touched, as the physics engine would report.</summary>
         private void Touch(GameObject piece)
         {
-            Vector3 at = piece.transform.position;
-            Hand(at.x / Gain, at.y / Gain);
-            Engine.Step();
-            Assert.Equal(at.x, hand.transform.position.x, 0.001f);
-            Assert.Equal(at.y, hand.transform.position.y, 0.001f);
+            CursorTo(hand, piece.transform.position, Gain, frames: 1);
             Send(hand, "OnTriggerEnter", piece.GetComponent<Collider>());
             Engine.Step();
         }

@@ -39,11 +39,12 @@ namespace Tests.Games
         private RectTransform killedBoard;
 
         [Fact]
-        public void RowsAndColumnsOfThreeAreClearedButPairsStay()
+        public void RowsAndColumnsOfThreeAreClearedButPairsStayThenTheBoardRefillsAndTheRoundIsSaved()
         {
             NodePiece[,] pieces = StartWithLayout();
             Press(pieces[1, 2]);
             Press(pieces[2, 2]);
+            Assert.True(cursor.moving);
             Assert.True(Engine.RunUntil(() => main.score > 0));
 
             // The first clearing, before anything falls: six pieces, thrown from their cells.
@@ -52,16 +53,6 @@ namespace Tests.Games
             var thrownFrom = killedBoard.GetComponentsInChildren<KilledPiece>()
                 .Select(k => CellAt(k.GetComponent<RectTransform>().anchoredPosition));
             Assert.Equal(cleared.OrderBy(c => c), thrownFrom.OrderBy(c => c));
-            Assert.Empty(Logs.Errors);
-        }
-
-        [Fact]
-        public void SwapThatMatchesScoresAndRefills()
-        {
-            NodePiece[,] pieces = StartWithLayout();
-            Press(pieces[1, 2]);
-            Press(pieces[2, 2]);
-            Assert.True(cursor.moving);
             Assert.True(Engine.RunUntil(() => !cursor.moving));
 
             // Every cell holds a piece again, standing on it, and no row or column of three is left.

@@ -75,11 +75,7 @@ namespace Tests.Games
         /// </summary>
         private void Turn(MemoryCard card)
         {
-            Vector3 at = card.transform.position;
-            Hand(at.x / Gain, at.y / Gain);
-            Engine.Step(2);
-            Assert.Equal(at.x, cursor.transform.position.x, 0.001f);
-            Assert.Equal(at.y, cursor.transform.position.y, 0.001f);
+            CursorTo(cursor.transform, card.transform.position, Gain);
             Collider2D touch = cursor.GetComponent<Collider2D>();
             Send(card, "OnTriggerEnter2D", touch);
             RunUntil(() => card.isShowed(), "the card to turn", 5f);

@@ -66,11 +66,7 @@ namespace Tests.Games
         /// </summary>
         private void Choose(PuzzleAnswer answer)
         {
-            Vector3 at = answer.transform.position;
-            Hand(at.x / Gain, at.y / Gain);
-            Engine.Step(2);
-            Assert.Equal(at.x, cursor.transform.position.x, 0.001f);
-            Assert.Equal(at.y, cursor.transform.position.y, 0.001f);
+            CursorTo(cursor.transform, answer.transform.position, Gain);
             Collider2D touch = cursor.GetComponent<Collider2D>();
             Send(answer, "OnTriggerEnter2D", touch);
             RunUntil(() => !main.canScore, "the answer to be taken", 2f);
@@ -99,7 +95,7 @@ namespace Tests.Games
             game.qImageBacklight = backlight;
             game.backlightSprites = Sprites(2);
             game.blankSprites = Sprites(2);
-            game.mainMixerGroup = Media.MixerGroup(Media.Mixer("Mixer"), "Main");
+            game.mainMixerGroup = MixerGroup();
             Fields.Set(game, "_guessHolder", Child(photo, "Guess Holder"));
             (game.answerEasyObjects, game.answerEasySprites) = CutOuts(game, -0.5f, 0.5f);
             (game.answerNormalObjects, game.answerNormalSprites) = CutOuts(game, -0.75f, -0.45f, -0.15f, 0.15f, 0.45f, 0.75f);

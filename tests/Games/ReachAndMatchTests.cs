@@ -46,10 +46,7 @@ namespace Tests.Games
                     ? board.First(c => c.GetComponent<SpriteRenderer>().sprite != face && c.GetComponent<Collider2D>().enabled)
                     : board.Single(c => c.GetComponent<SpriteRenderer>().sprite == face);
                 Assert.True(pick.GetComponent<Collider2D>().enabled);
-                Vector3 at = pick.transform.position;
-                Hand(at.x / Gain, at.y / Gain);
-                Engine.Step(2);
-                Assert.Equal(at.x, cursor.transform.position.x, 0.001f);
+                CursorTo(cursor, pick.transform.position, Gain);
                 Send(pick, "OnTriggerEnter2D", cursor);
                 Engine.Step();
                 Send(pick, "OnTriggerExit2D", cursor);

@@ -117,7 +117,7 @@ namespace Tests.Games
             game.uniReleaseObj = release;
             game.phoneSprites = Sprites(23);
             game.phoneCheckout = Sprites(1)[0];
-            game.mainMixerGroup = Media.MixerGroup(Media.Mixer("Mixer"), "Main");
+            game.mainMixerGroup = MixerGroup();
             foreach (string product in new[] { "avocado", "carrot", "eggplant", "gapple", "kaki", "paprika", "peach", "pear", "potato", "rapple",
                 "tangerine", "tomato", "watermelon", "zucchini", "beans", "cereal", "eggs", "fluor", "jam", "juice", "milk", "pasta", "chips" })
             {

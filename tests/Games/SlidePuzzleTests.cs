@@ -52,9 +52,7 @@ namespace Tests.Games
                 int from = Clockwise[System.Array.IndexOf(layout, 0)];
                 Puzzle tile = game.puzzles[layout[from]].GetComponent<Puzzle>();
                 Assert.True(tile.isEnabled());
-                Hand(Slots[from].x / Gain, Slots[from].y / Gain);
-                Engine.Step(2);
-                Assert.Equal(Slots[from].x, player.transform.position.x, 0.001f);
+                CursorTo(player, Slots[from], Gain);
                 Send(tile, "OnTriggerStay2D", player.GetComponent<Collider2D>());
                 RunUntil(() => Layout(game)[from] == 0, "the tile to slide", 3f);
                 Engine.Step();

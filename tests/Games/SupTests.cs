@@ -25,11 +25,7 @@ namespace Tests.Games
 
             // The hand takes the board to the first piece; the contact the physics would report.
             SupObject first = holder.GetComponentInChildren<SupObject>();
-            Vector3 at = first.transform.position;
-            Hand(at.x, at.y);
-            Engine.Step(2);
-            Assert.Equal(at.x, board.transform.position.x, 0.001f);
-            Assert.Equal(at.y, board.transform.position.y, 0.001f);
+            CursorTo(board, first.transform.position, 1f);
             Send(board, "OnTriggerEnter", first.GetComponent<Collider>());
             Assert.Equal(25, game.score);
             Assert.Equal(board.basket.transform, first.transform.parent);

@@ -2,7 +2,6 @@ using System.Linq;
 using Control;
 using Main;
 using Tests.Support;
-using TMPro;
 using UnityStandIn;
 using WebApi;
 using Xunit;
@@ -17,8 +16,6 @@ namespace Tests.Menus
             PatientId = patient, InstitutionId = 1, ScenarioId = (int)scenario, DateTime = date, TimePlayed = seconds, SetTime = seconds, Difficulty = 1
         };
 
-        private static string Text(PatientInformation info, string field) => Fields.Get<TextMeshProUGUI>(info, field).text;
-
         /// <summary>Selects the patient's tile on the list, as its button does, and opens Main.</summary>
         private PatientInformation Select(string name)
         {
@@ -29,7 +26,7 @@ namespace Tests.Menus
             }
             MenuFixture.RunUntil(() => App.Screen<PatientList>().GetComponentsInChildren<PatientButton>().Length == 2, "the patients");
             App.Screen<PatientList>().GetComponentsInChildren<PatientButton>()
-                .Single(b => Fields.Get<TextMeshProUGUI>(b, "nameSurname").text == name).SelectPatient();
+                .Single(b => Text(b, "nameSurname") == name).SelectPatient();
             PatientInformation info = App.GoTo<PatientInformation>(MenusList.Main);
             MenuFixture.RunUntil(() => App.Popup<LoadingTextController>() == null, "the sessions");
             return info;

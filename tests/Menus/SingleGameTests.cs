@@ -24,8 +24,6 @@ namespace Tests.Menus
 
         private TherapyScenariosList List => App.Screen<TherapyScenariosList>();
 
-        private static string Text(Component owner, string field) => Fields.Get<TMP_Text>(owner, field).text;
-
         /// <summary>Opens a mode popup with its button's handler and presses the picker for the value.</summary>
         private void Pick<T>(System.Action open, System.Func<T, bool> which) where T : Component
         {

@@ -7,8 +7,14 @@ namespace Tests.Rules
     public class GameElementTests : EngineTest
     {
         [Fact]
-        public void DurationReadsMinutesAndADotAddsHalfAMinute()
+        public void StringsMapToScenarioDifficultyAndJointAndADotInTheMinutesAddsHalfAMinute()
         {
+            var element = new GameElement("18", "5", "2", "3", "0");
+
+            Assert.Equal((TherapyScenarios)18, element.scenario);
+            Assert.Equal(Difficulty.Hard, element.difficulty);
+            Assert.Equal(JointType.ElbowFlexionExtension, element.jointType);
+            Assert.Equal(0, element.secondSetting);
             Assert.Equal(120, new GameElement("4", "2", "1", "8", "-1").duration);
             Assert.Equal(150, new GameElement("4", "2.", "1", "8", "-1").duration);
             Assert.Equal(30, new GameElement("4", ".5", "1", "8", "-1").duration);
@@ -24,17 +30,6 @@ namespace Tests.Rules
             Assert.Equal(Difficulty.Medium, element.difficulty);
             Assert.Equal(JointType.None, element.jointType);
             Assert.Equal(-1, element.secondSetting);
-        }
-
-        [Fact]
-        public void StringsMapToScenarioDifficultyAndJoint()
-        {
-            var element = new GameElement("18", "5", "2", "3", "0");
-
-            Assert.Equal((TherapyScenarios)18, element.scenario);
-            Assert.Equal(Difficulty.Hard, element.difficulty);
-            Assert.Equal(JointType.ElbowFlexionExtension, element.jointType);
-            Assert.Equal(0, element.secondSetting);
         }
     }
 }

@@ -40,6 +40,9 @@ namespace Tests.Support
 
         protected static StoreData Data => WebApiFixture.Data;
 
+        /// <summary>The text of a screen's label, found by its serialized field name.</summary>
+        protected static string Text(Component owner, string field) => Fields.Get<TMP_Text>(owner, field).text;
+
         public override void Dispose()
         {
             base.Dispose();
@@ -59,7 +62,10 @@ namespace Tests.Support
     {
         public const string InstitutionId = "1";
         public const string InstitutionName = "Rehab Clinic North";
-        /// <summary>The string table of the form dropdowns' options (prefab data; English values as the code stores them).</summary>
+        /// <summary>
+        /// The string table of the prefab-only labels: the form dropdowns' options (English values as
+        /// the code stores them) and the report's "All" difficulties.
+        /// </summary>
         public const string OptionTable = "FormOptions";
 
         public static readonly string DefaultTables = LocalizationTables.Folder;
@@ -129,6 +135,12 @@ namespace Tests.Support
             return Screen<T>();
         }
 
+        /// <summary>Adds a screen to the menu mappings, with the menu its back button goes to.</summary>
+        public void AddMenu(MenusList menu, MenusList back, Action<GameObject> build)
+        {
+            Fields.Get<List<MenuMapping>>(Menu, "menuMappings").Add(Map(menu, back, build));
+        }
+
         /// <summary>The first active T under the MenuController (popups are instantiated there).</summary>
         public T Popup<T>() where T : Component => Menu.GetComponentInChildren<T>();
 
@@ -189,7 +201,7 @@ namespace Tests.Support
             return target;
         }
 
-        private static MenuMapping Map(MenusList menu, MenusList back, Action<GameObject> build)
+        public static MenuMapping Map(MenusList menu, MenusList back, Action<GameObject> build)
         {
             return new MenuMapping { menuType = menu, customBackTarget = back, menuPrefab = Engine.Prefab(menu.ToString(), build) };
         }
@@ -276,7 +288,8 @@ namespace Tests.Support
             return dropdown;
         }
 
-        private static void TherapyProgramList(GameObject go)
+        /// <summary>The TherapyPrograms screen: the patient's program cards in columns, search and Add.</summary>
+        public static void TherapyProgramList(GameObject go)
         {
             go.AddComponent<NewTherapyPrgoram>();
             Wire(go.AddComponent<TherapyProgramList>(),
@@ -291,15 +304,16 @@ namespace Tests.Support
                 "loading", Child(go, "Loading"));
         }
 
-        private static List<LocalizedString> ModeNames(int count)
+        /// <summary>The device modes' names in DeviceMode order, the first count of them.</summary>
+        public static List<LocalizedString> ModeNames(int count)
         {
             string[] modes = { "Bimanual_Pad", "Unimanual_Pad", "Bimanual_Vertical", "Unimanual_Vertical", "Support_Sphere", "Isolated_Joint", "Mixed" };
             return modes.Take(count).Select(m => Key("Galterio_Mode_" + m)).ToList();
         }
 
         /// <summary>
-        /// The program's tables plus the option table the form prefabs' dropdowns point at, in a
-        /// folder of this test run.
+        /// The program's tables plus the option table the prefabs' dropdowns point at, in a folder
+        /// of this test run.
         /// </summary>
         private static string WriteTables()
         {
@@ -312,7 +326,7 @@ namespace Tests.Support
             string[] values =
             {
                 "Male", "Female", "Other", "Left", "Right", "Both", "Cerebrovascular Accident (CVA)", "Traumatic brain injury (TBI)",
-                "Spinal cord injury (SCI)", "Amyotrophic lateral sclerosis (ALS)", "Multiple sclerosis (MS)", "General traumatic injury"
+                "Spinal cord injury (SCI)", "Amyotrophic lateral sclerosis (ALS)", "Multiple sclerosis (MS)", "General traumatic injury", "All"
             };
             File.WriteAllText(Path.Combine(folder, OptionTable + ".en.json"),
                 System.Text.Json.JsonSerializer.Serialize(values.ToDictionary(v => v, v => v)));

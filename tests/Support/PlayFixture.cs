@@ -5,10 +5,10 @@ using Control;
 using Control.Games;
 using Control.Positioning;
 using Games;
-using Host;
 using Main;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 using UnityStandIn;
 using WebApi;
@@ -26,26 +26,21 @@ namespace Tests.Support
     /// arm. Device frames are the test's: Hand, Turn and Squeeze set what MatlabCommunication would
     /// store. Games start as GameSettingsPicker starts them and end on the overlay's timer.
     /// </summary>
-    public abstract class PlayTest : EngineTest
+    public abstract class PlayTest : HostTest
     {
         public const int PatientId = 1;
         public const int ClinicianId = 1;
 
-        private readonly RunningServer server;
-
         protected PlayTest()
         {
-            ClearStatics();
-            server = WebApiFixture.Fresh();
             WebApiFixture.Seed(new StoreData
             {
                 Clinicians = { new ClinicianRow { Id = ClinicianId, Username = "mnovak", Password = "Secret123", Name = "Maja", Surname = "Novak", Title = "Dr.", InstitutionId = 1 } },
                 Patients = { new PatientRow { Id = PatientId, InstitutionId = 1, Name = "Ana", Surname = "Kranjc", DateOfBirth = "1985-03-07", Gender = "Female", Height = "168", Injury = "Other", Arm = "Right" } }
             });
-            MainMenuScene.Register();
             // The test gives the device frames' values, so the device link is taken out before it opens
             // its UDP port: a device on the loopback port (another run's) would overwrite them.
-            Object.DestroyImmediate(BootScene.Create().GetComponent<MatlabCommunication>());
+            Object.DestroyImmediate(Boot().GetComponent<MatlabCommunication>());
             RunUntil(() => Menus != null && LocationPointer.handMovementScript != null, "the MainMenu scene");
             // The MAC of a device frame lets the licence check ask; the replacement refuses every device.
             LocationPointer.dataFromMatlab.macAddress = 0x00A1B2C3D4E5;
@@ -67,26 +62,14 @@ namespace Tests.Support
             AddMenu(MenusList.TherapyScenarios, null);
         }
 
-        public override void Dispose()
-        {
-            base.Dispose();
-            ClearStatics();
-            DBManager.CurrentLicenseStatus = DBManager.AppLicenseStatus.Unchecked;
-            DBManager.CurrentVersionStatus = DBManager.AppVersionStatus.Unchecked;
-        }
-
-        protected static MenuController Menus => LocationPointer.menuController;
-
-        protected static MenusList ActiveMenu => Fields.Get<MenusList>(Menus, "activeMenuEnum");
-
         /// <summary>The therapy sessions the server has stored, oldest first.</summary>
         protected List<TherapySessionRow> Sessions
         {
             get
             {
-                lock (server.Store.Sync)
+                lock (Server.Store.Sync)
                 {
-                    return new List<TherapySessionRow>(WebApiFixture.Data.TherapySessions);
+                    return new List<TherapySessionRow>(Server.Store.Data.TherapySessions);
                 }
             }
         }
@@ -103,10 +86,7 @@ namespace Tests.Support
         /// <summary>Adds a screen to the MainMenu's menu mappings: one the host's scene leaves out.</summary>
         protected static void AddMenu(MenusList menu, Action<GameObject> build)
         {
-            Fields.Get<List<MenuMapping>>(Menus, "menuMappings").Add(new MenuMapping
-            {
-                menuType = menu, menuPrefab = Engine.Prefab(menu.ToString(), build), customBackTarget = MenusList.Main
-            });
+            Fields.Get<List<MenuMapping>>(Menus, "menuMappings").Add(Map(menu, MenusList.Main, build));
         }
 
         /// <summary>
@@ -168,7 +148,7 @@ namespace Tests.Support
         /// The in-game UI prefab: the overlay (time, score, pause and end windows) and the
         /// range-of-motion screen with its two setters and two buttons.
         /// </summary>
-        protected static GameObject GameUIPrefab()
+        private static GameObject GameUIPrefab()
         {
             return Engine.Prefab("GameUI", ui =>
             {
@@ -201,6 +181,18 @@ namespace Tests.Support
         }
 
         /// <summary>
+        /// Device frames with the hand where a cursor that moves gain world units per unit of hand
+        /// position is on the point (x and y); runs the frames and checks the cursor is there.
+        /// </summary>
+        protected static void CursorTo(Component cursor, Vector3 point, float gain, int frames = 2, float within = 0.001f)
+        {
+            Hand(point.x / gain, point.y / gain);
+            Engine.Step(frames);
+            Assert.Equal(point.x, cursor.transform.position.x, within);
+            Assert.Equal(point.y, cursor.transform.position.y, within);
+        }
+
+        /// <summary>
         /// Device frames with the hand turned about the device's z axis, the vertical modes'
         /// rotation: normalizedRotation reads -degrees / 45 with the default half angle.
         /// </summary>
@@ -224,6 +216,9 @@ namespace Tests.Support
         {
             receiver.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(receiver, arguments);
         }
+
+        /// <summary>The game mixer group a scene's audio sources are routed to.</summary>
+        protected static AudioMixerGroup MixerGroup() => Media.MixerGroup(Media.Mixer("MainMixer"), "Game");
 
         /// <summary>A silent clip of that length (some games wait out a clip's length).</summary>
         protected static AudioClip Clip(string name, float seconds = 0.1f) => AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);

@@ -42,9 +42,10 @@ namespace Tests.Support
 
         protected AbstractReachingController Controller;
         protected GameObject Centre, FinalResult;
-        protected Button StartButton, FinishButton;
+        protected Button FinishButton;
         protected AbstractParametersCard FinalCard;
         private GameObject player;
+        private Button startButton;
         private readonly List<GameObject> setups = new List<GameObject>();
         private readonly HashSet<Collider2D> touching = new HashSet<Collider2D>();
         private float centreTouched;
@@ -97,7 +98,7 @@ namespace Tests.Support
             GameObject setup = setups.Single(s => s.activeSelf);
             setup.GetComponentInChildren<Button>().onClick.Invoke();
             Assert.False(setup.activeSelf);
-            StartButton.onClick.Invoke();
+            startButton.onClick.Invoke();
         }
 
         /// <summary>
@@ -275,7 +276,7 @@ namespace Tests.Support
             GameObject canvas = new GameObject("Canvas");
             canvas.AddComponent<Canvas>();
             TextMeshProUGUI countdown = Hidden(canvas, "Countdown").AddComponent<TextMeshProUGUI>();
-            StartButton = Ui<Button>(canvas, "Start");
+            startButton = Ui<Button>(canvas, "Start");
             FinalResult = Hidden(canvas, "Final Result");
 
             GameObject go = new GameObject(typeof(T).Name);
@@ -301,9 +302,9 @@ namespace Tests.Support
                 p.AddComponent<AudioSource>();
                 Wire(p.AddComponent<TargetScript>(), "_exitingColliderRadious", 0.7f, "_successSprite", Sprites(1)[0]);
             });
-            StartButton.onClick.AddListener(controller.ButtonStartStage);
+            startButton.onClick.AddListener(controller.ButtonStartStage);
             Wire(controller, "_targetPrefab", target, "_centerObject", Centre, "_placeHolders", places, "_player", player,
-                "_finalResult", FinalResult, "_audioListener", go.AddComponent<AudioListener>(), "_startButton", StartButton, "_countdownText", countdown);
+                "_finalResult", FinalResult, "_audioListener", go.AddComponent<AudioListener>(), "_startButton", startButton, "_countdownText", countdown);
             Controller = controller;
             wire(controller, canvas);
         }

@@ -24,21 +24,16 @@ namespace Tests.Support
     /// </summary>
     public abstract class ReportTest : WebTest
     {
-        /// <summary>The string table of the prefab-only labels ("All" of the difficulty dropdown).</summary>
-        public const string OptionTable = "ReportOptions";
-
         protected ReportTest()
         {
             PatientSessionManager.InvalidateCache();
-            File.WriteAllText(Path.Combine(LocalizationTables.Folder, OptionTable + ".en.json"), "{\"All\":\"All\"}");
             WebApiFixture.Seed(new StoreData
             {
                 Patients = { new PatientRow { Id = 1, InstitutionId = 1, Name = "Ana", Surname = "Novak", DateOfBirth = "1985-03-07", Gender = "Female",
                     Height = "168", Injury = "Cerebrovascular Accident (CVA)", Arm = "Left" } }
             });
-            List<MenuMapping> menus = Fields.Get<List<MenuMapping>>(App.Menu, "menuMappings");
-            menus.Add(new MenuMapping { menuType = MenusList.Report, customBackTarget = MenusList.Main, menuPrefab = Engine.Prefab("Report", ReportsScreen) });
-            menus.Add(new MenuMapping { menuType = MenusList.Graph, customBackTarget = MenusList.Report, menuPrefab = Engine.Prefab("Graph", GraphScreen) });
+            App.AddMenu(MenusList.Report, MenusList.Main, ReportsScreen);
+            App.AddMenu(MenusList.Graph, MenusList.Report, GraphScreen);
             LocationPointer.currentPatient.SelectPatient(new Patient("1", "Ana", "Novak", "1985-03-07", "Female", "168", "Cerebrovascular Accident (CVA)", "Left", ""));
         }
 
@@ -62,8 +57,6 @@ namespace Tests.Support
         };
 
         public ReportButton[] ReportButtons() => App.Menu.GetComponentsInChildren<ReportsList>().Last().GetComponentsInChildren<ReportButton>();
-
-        public static string Text(Component owner, string field) => Fields.Get<TextMeshProUGUI>(owner, field).text;
 
         /// <summary>Goes to the Reports screen as the Reports card does and waits for its buttons.</summary>
         public ReportsList OpenReports()
@@ -138,8 +131,7 @@ namespace Tests.Support
                 "_oldChart", Child(templates, "TremorChart").AddComponent<Chart>().gameObject,
                 "_oldChartGrid", Child(templates, "ReachingChart").AddComponent<Chart>().gameObject,
                 "_oldGraph", Hidden(go, "Graphs"),
-                "GalterioDropdownOptions", new[] { "Bimanual_Pad", "Unimanual_Pad", "Bimanual_Vertical", "Unimanual_Vertical", "Support_Sphere", "Isolated_Joint" }
-                    .Select(m => Key("Galterio_Mode_" + m)).ToList(),
+                "GalterioDropdownOptions", ModeNames(6),
                 "GalterioDropdown", LocalizedDropdown(go, "Mode"),
                 "DifficultyDropdownOptions", new List<LocalizedString> { new LocalizedString(OptionTable, "All"), Key("Difficulty_Easy"), Key("Difficulty_Medium"), Key("Difficulty_Hard") },
                 "DifficultyDropdown", LocalizedDropdown(go, "Difficulty"),

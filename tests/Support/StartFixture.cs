@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Control;
 using Device;
 using Host;
@@ -12,35 +11,56 @@ using Xunit;
 namespace Tests.Support
 {
     /// <summary>
-    /// The program as the host starts it: the web API replacement on a free loopback port, the
-    /// device stand-in, the MainMenu scene registered and the boot scene loaded.
+    /// Base of the tests that run the program as the host starts it: project statics cleared, the
+    /// web API replacement back on its seed, and Boot for the host's MainMenu and boot scenes.
     /// </summary>
-    public abstract class StartTest : EngineTest
+    public abstract class HostTest : EngineTest
     {
         protected readonly RunningServer Server;
+
+        protected HostTest()
+        {
+            MenuFixture.ClearStatics();
+            Server = WebApiFixture.Fresh();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            MenuFixture.ClearStatics();
+        }
+
+        protected static MenuController Menus => LocationPointer.menuController;
+
+        protected static MenusList Active => Fields.Get<MenusList>(Menus, "activeMenuEnum");
+
+        /// <summary>Registers the host's MainMenu scene and loads its boot scene; returns the boot scene's object.</summary>
+        protected static GameObject Boot()
+        {
+            MainMenuScene.Register();
+            return BootScene.Create();
+        }
+    }
+
+    /// <summary>
+    /// The program as the host starts it, with the device stand-in sending its frames: the
+    /// MainMenu scene registered and the boot scene loaded.
+    /// </summary>
+    public abstract class StartTest : HostTest
+    {
         protected readonly DeviceStandIn Device = new DeviceStandIn();
 
         protected StartTest()
         {
-            ClearStatics();
-            Server = WebApiServer.Start("http://127.0.0.1:0");
-            Environment.SetEnvironmentVariable("API_BASE_URL", Server.ApiUrl);
             Device.Start();
-            MainMenuScene.Register();
-            BootScene.Create();
+            Boot();
         }
 
         public override void Dispose()
         {
             base.Dispose();
             Device.Dispose();
-            Server.Dispose();
-            ClearStatics();
         }
-
-        protected static MenuController Menus => LocationPointer.menuController;
-
-        protected static MenusList Active => Fields.Get<MenusList>(Menus, "activeMenuEnum");
 
         /// <summary>A component of the active menu, or of its child of that name.</summary>
         protected static T Screen<T>(string child = null)
@@ -75,25 +95,6 @@ namespace Tests.Support
             StartingMenuChecked().offlineModeButton.onClick.Invoke();
             RunUntil(() => Active == MenusList.Main, "the Main menu");
             return Screen<MainCards>();
-        }
-
-        /// <summary>Forgets what the program put in LocationPointer and DBManager.</summary>
-        private static void ClearStatics()
-        {
-            foreach (FieldInfo slot in typeof(LocationPointer).GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                slot.SetValue(null, null);
-            }
-            DBManager.LogOut();
-            DBManager.IsOfflineModeActive = false;
-            DBManager.HasInternetConnection = true;
-            DBManager.CurrentLicenseStatus = DBManager.AppLicenseStatus.Unchecked;
-            DBManager.CurrentVersionStatus = DBManager.AppVersionStatus.Unchecked;
-            DBManager.DeviceMacAddress = null;
-            DBManager.MacAddressForPopup = null;
-            DBManager.DeviceVersionFromDB = null;
-            DBManager.LatestVersionOnline = null;
-            DBManager.DownloadLink = null;
         }
     }
 }

@@ -9,7 +9,6 @@ using Tests.Support;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using UnityStandIn;
 using WebApi;
 using Xunit;
@@ -33,7 +32,7 @@ namespace Tests.Therapy
             WebApiFixture.Seed(new StoreData { TherapyPrograms = { Program("In order", "0"), Program("Shuffled", "1") } });
             Scenes.Register(SceneNames.Dots, DotsScene);
             Scenes.Register(SceneNames.GermBuster, GermBusterScene);
-            AddMenu(MenusList.TherapyPrograms, ProgramList);
+            AddMenu(MenusList.TherapyPrograms, MenuFixture.TherapyProgramList);
             Menus.ButtonNextMenu(MenusList.TherapyPrograms);
             TherapyProgramButton[] cards = null;
             RunUntil(() => (cards = Menus.GetComponentsInChildren<TherapyProgramButton>()).Length == 2, "the program list");
@@ -55,7 +54,7 @@ namespace Tests.Therapy
             Assert.All(new[] { first, second }, s => Assert.Equal((PatientId, ClinicianId, 30, 30, 0, (int)DeviceMode.VerticalUnimanual),
                 (s.PatientId, s.ClinicianId, s.SetTime, s.TimePlayed, s.Score, s.DeviceMode)));
             RunUntil(() => Menus.gameObject.activeSelf && !Fields.Get<bool>(Menus, "actionInProgress"), "the menu");
-            Assert.Equal(MenusList.TherapyPrograms, ActiveMenu);
+            Assert.Equal(MenusList.TherapyPrograms, Active);
             Assert.Equal(1, SceneManager.sceneCount);
 
             // Shuffled: the same two games, each played once, each saved.
@@ -70,18 +69,6 @@ namespace Tests.Therapy
         }
 
         private static GameOverlay Overlay(AbstractGameController game) => game.GetComponentInChildren<GameUI>().gameOverlay;
-
-        /// <summary>The TherapyPrograms screen: the patient's program cards in columns.</summary>
-        private static void ProgramList(GameObject go)
-        {
-            string[] modes = { "Bimanual_Pad", "Unimanual_Pad", "Bimanual_Vertical", "Unimanual_Vertical", "Support_Sphere", "Isolated_Joint" };
-            Wire(go.AddComponent<TherapyProgramList>(),
-                "therapyProgram", Engine.Prefab("TherapyProgram", p => Wire(p.AddComponent<TherapyProgramButton>(), "tName", Ui<TextMeshProUGUI>(p, "Name"),
-                    "galterioMode", Ui<TextMeshProUGUI>(p, "Mode"), "galterioModeIcon", Ui<Image>(p, "Icon"), "galterioIcons", new Sprite[6],
-                    "startTherapyProgramButton", Ui<Button>(p, "Start"), "galterioModeText", modes.Select(m => Key("Galterio_Mode_" + m)).ToList())),
-                "therapyProgramColumn", Engine.Prefab("TherapyProgramColumn", null), "_noTherapyProgrammsText", Hidden(go, "NoPrograms"),
-                "verticalTpLayout", Child(go, "Columns"), "searchField", Ui<TMP_InputField>(go, "Search"), "addTherapyProgramButton", Ui<Button>(go, "Add"));
-        }
 
         /// <summary>The Dots scene: the cursor (trail, sound, DotsCursor) and the dot prefab.</summary>
         private static void DotsScene()

@@ -21,8 +21,6 @@ namespace Tests.Web
 
         private PatientButton[] Buttons() => App.Screen<PatientList>().GetComponentsInChildren<PatientButton>();
 
-        private static string Text(Component owner, string field) => Fields.Get<TextMeshProUGUI>(owner, field).text;
-
         /// <summary>Opens the patient list, selects the first patient and opens the edit form.</summary>
         private EditPatient EditFirstPatient()
         {

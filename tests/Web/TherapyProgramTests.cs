@@ -34,8 +34,6 @@ namespace Tests.Web
 
         private TherapyProgramButton[] Cards() => App.Screen<TherapyProgramList>().GetComponentsInChildren<TherapyProgramButton>();
 
-        private static string Text(Component owner, string field) => Fields.Get<TextMeshProUGUI>(owner, field).text;
-
         [Fact]
         public void ProgramListShowsThePatientsProgramsAndSearchFiltersThem()
         {
