@@ -27,8 +27,9 @@ namespace Host
             managers.AddComponent<DatabaseConnection>();
             Fields.Set(managers.AddComponent<ConnectionTimeoutHandler>(), "loadingPopupPrefab", LoadingPopup());
             managers.AddComponent<CurrentPatient>();
-            managers.AddComponent<ScenarioInformation>();
-            managers.AddComponent<AssessmentInformation>();
+            // The game and assessment icons: blank placeholders for the art.
+            Fields.Set(managers.AddComponent<ScenarioInformation>(), "_scenarioIcons", BlankIcons(23));
+            Fields.Set(managers.AddComponent<AssessmentInformation>(), "_assessmentIcons", BlankIcons(10));
             managers.AddComponent<ResourceLoader>();
             GameObject movement = Engine.Prefab("Movement Object", go => go.AddComponent<HandMovementScript>());
             Fields.Set(managers.AddComponent<ScenarioLoader>(), "_movementObjectPrefab", movement);
@@ -179,6 +180,16 @@ namespace Host
             Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             sprite.name = name;
             return sprite;
+        }
+
+        private static Texture[] BlankIcons(int count)
+        {
+            Texture[] icons = new Texture[count];
+            for (int i = 0; i < count; i++)
+            {
+                icons[i] = new Texture2D(1, 1);
+            }
+            return icons;
         }
 
         private static GameObject Child(GameObject parent, string name)

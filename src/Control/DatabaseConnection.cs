@@ -315,18 +315,10 @@ namespace Control
         /// </summary>
         private static string StoreClinician(Clinician clinician, string reply)
         {
-            if (reply == null)
-            {
-                return "Error: No connection";
-            }
             string[] fields = reply.Split('|');
             if (fields[0] != "0")
             {
                 return reply;
-            }
-            if (fields.Length < 7)
-            {
-                return "Error: Malformed login reply";
             }
             DBManager.username = clinician.username;
             DBManager.clinicianID = fields[1];

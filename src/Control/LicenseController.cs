@@ -116,15 +116,7 @@ namespace Control
             DBManager.CurrentVersionStatus = versionStatus;
             if (LocationPointer.menuController != null)
             {
-                try
-                {
-                    LocationPointer.menuController.ShowLicenseStatusPopup(licenseStatus, numericStatus);
-                }
-                catch (Exception e)
-                {
-                    // The popup only informs; the start buttons still have to be released.
-                    Debug.LogException(e);
-                }
+                LocationPointer.menuController.ShowLicenseStatusPopup(licenseStatus, numericStatus);
             }
 
             checkRunning = false;

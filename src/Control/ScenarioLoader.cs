@@ -251,11 +251,12 @@ namespace Control
             _currentGame = _games[0];
             _games.RemoveAt(0);
 
-            // In JointMode each game may use a different joint, so it is sent to the device and
-            // HandMovementScript is refreshed before the scene loads.
+            // In JointMode each game may use a different joint, so it is sent to the device, kept for
+            // the session result, and HandMovementScript is refreshed before the scene loads.
             if (_movementSettings.deviceModeValue == DeviceMode.JointMode)
             {
                 LocationPointer.dataToMatlab.jointOfInterest = _currentGame.jointType;
+                _movementSettings.jointTypeValue = _currentGame.jointType;
                 if (_handMovement != null)
                 {
                     _handMovement.UpdateValues();

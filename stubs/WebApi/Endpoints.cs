@@ -16,11 +16,6 @@ namespace WebApi
         private const string DeviceNotFound = "Device not found!";
         private const string UserExists = "User already exists!";
 
-        private static readonly string[] DateTimeFormats =
-        {
-            "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-dd HH.mm.ss", "yyyy-MM-dd"
-        };
-
         private readonly Store store;
         private readonly string encryptionKey;
         private readonly Dictionary<string, Func<Dictionary<string, string>, string>> handlers;
@@ -642,14 +637,10 @@ namespace WebApi
             return (text ?? "").Replace("\t", "").Replace("|", "");
         }
 
+        /// <summary>The text when it is a yyyy-MM-dd HH:mm:ss date and time, else null.</summary>
         private static string NormalDateTime(string text)
         {
-            if (DateTime.TryParseExact(text, DateTimeFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime t)
-                || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out t))
-            {
-                return t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-            }
-            return null;
+            return DateTime.TryParseExact(text, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out _) ? text : null;
         }
 
         private static string Join(params object[] fields)

@@ -1,7 +1,7 @@
 // Small working replacement of the app's web API server, for running and testing the app on this machine (not the real server).
 //
 // Settings: environment variable, or command-line argument `--name value` (the command line wins).
-//   urls            --urls, WEBAPI_URLS, ASPNETCORE_URLS      default http://127.0.0.1:5080; loopback only
+//   url             --url, WEBAPI_URL                         default http://127.0.0.1:5080; loopback only
 //                                                             (localhost is bound as 127.0.0.1); port 0 picks a free port
 //   encryption key  --encryptionKey, WEBAPI_ENCRYPTION_KEY    default "YOUR_ENCRYPTION_KEY" (the key Institution.cs passes)
 // Data: kept in memory, from the built-in seed (one institution, one app version); see Store.cs.
@@ -35,7 +35,7 @@ namespace WebApi
         public static int Main(string[] args)
         {
             IConfiguration config = new ConfigurationBuilder().AddEnvironmentVariables().AddCommandLine(args).Build();
-            string url = Setting(config, "urls", "WEBAPI_URLS", "ASPNETCORE_URLS");
+            string url = Setting(config, "url", "WEBAPI_URL");
             string key = Setting(config, "encryptionKey", "WEBAPI_ENCRYPTION_KEY");
 
             RunningServer server;
@@ -62,7 +62,7 @@ namespace WebApi
         /// </summary>
         public static RunningServer Start(string url = null, string encryptionKey = null)
         {
-            List<string> urls = CheckUrls(string.IsNullOrWhiteSpace(url) ? DefaultUrl : url);
+            string bind = CheckUrl(string.IsNullOrWhiteSpace(url) ? DefaultUrl : url);
             Store store = new Store();
             Endpoints endpoints = new Endpoints(store, string.IsNullOrEmpty(encryptionKey) ? DefaultEncryptionKey : encryptionKey);
 
@@ -77,10 +77,7 @@ namespace WebApi
 
             WebApplication app = builder.Build();
             app.Urls.Clear();
-            foreach (string u in urls)
-            {
-                app.Urls.Add(u);
-            }
+            app.Urls.Add(bind);
             app.MapPost("/api/{endpoint}", async (HttpContext context, string endpoint) =>
             {
                 Dictionary<string, string> form = await ReadForm(context.Request);
@@ -112,27 +109,18 @@ namespace WebApi
             return form;
         }
 
-        private static List<string> CheckUrls(string setting)
+        private static string CheckUrl(string setting)
         {
-            List<string> urls = new List<string>();
-            foreach (string part in setting.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            if (!Uri.TryCreate(setting.Trim(), UriKind.Absolute, out Uri uri) || uri.Scheme != "http")
             {
-                if (!Uri.TryCreate(part, UriKind.Absolute, out Uri uri) || uri.Scheme != "http")
-                {
-                    throw new ArgumentException("Not an http URL: " + part);
-                }
-                string host = uri.Host == "localhost" ? "127.0.0.1" : uri.Host;
-                if (host != "127.0.0.1")
-                {
-                    throw new ArgumentException("The web API replacement binds 127.0.0.1 only, not " + uri.Host);
-                }
-                urls.Add("http://127.0.0.1:" + uri.Port);
+                throw new ArgumentException("Not an http URL: " + setting);
             }
-            if (urls.Count == 0)
+            string host = uri.Host == "localhost" ? "127.0.0.1" : uri.Host;
+            if (host != "127.0.0.1")
             {
-                throw new ArgumentException("No URL to bind");
+                throw new ArgumentException("The web API replacement binds 127.0.0.1 only, not " + uri.Host);
             }
-            return urls;
+            return "http://127.0.0.1:" + uri.Port;
         }
 
         private static string Setting(IConfiguration config, params string[] names)

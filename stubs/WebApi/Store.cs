@@ -19,8 +19,6 @@ namespace WebApi
     public class DeviceRow
     {
         public string MacAddress = "";
-        public int InstitutionId;
-        public string ExpirationDate = "";
         public string AppVersion = "";
         public int ServiceRequested;
     }
@@ -117,7 +115,8 @@ namespace WebApi
                 InstitutionType = "Hospital",
                 Description = "Outpatient rehab"
             });
-            data.AppVersion = new AppVersionRow { Version = "1.5.0", DownloadLink = "https://downloads.rehabclinic.example/app/1.5.0" };
+            // The app's own version (the engine stand-in's Application.version), so a start is up to date.
+            data.AppVersion = new AppVersionRow { Version = "1.0.0", DownloadLink = "https://downloads.rehabclinic.example/app/1.5.0" };
             return data;
         }
 

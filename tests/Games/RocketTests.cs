@@ -1,7 +1,9 @@
 using System.Linq;
 using Control;
 using Control.Games;
+using Games;
 using Games.Rocket;
+using TMPro;
 using Tests.Support;
 using UnityEngine;
 using UnityStandIn;
@@ -47,19 +49,39 @@ namespace Tests.Games
             Assert.True(Vector3.Distance(package.transform.position, Rocket().transform.position) > 1f);
             Deliver(() => Squeeze());
             Assert.Equal(30, main.score);
-            Assert.Equal(30, (int)main.GetComponentInChildren<GameUI>().gameOverlay.score);
 
+            // A package handed over in the round's last moments would finish shrinking during the
+            // end window: it is not scored, and the round saves what the end window shows.
+            GameOverlay overlay = main.GetComponentInChildren<GameUI>().gameOverlay;
+            (PackageController last, PlanetController planet) = Carry(() => Squeeze());
+            RunUntil(() => overlay.seconds > 59.8f, "the round's last moments");
+            Send(planet, "OnTriggerStay", last.GetComponent<Collider>());
+            RunUntil(() => Fields.Get<GameObject>(overlay, "_gameOverScreenBlocker").activeSelf, "the end window");
+            Engine.Step(60);
+            Assert.Equal("30", Fields.Get<TextMeshProUGUI>(overlay, "_endWindowScoreTMP").text);
             TherapySessionRow session = EndRound();
             Assert.Equal(((int)TherapyScenarios.RocketDelivery, (int)Difficulty.Medium, 30, 60, 60, -1),
                 (session.ScenarioId, session.Difficulty, session.Score, session.TimePlayed, session.SetTime, session.SecondSetting));
             Assert.Empty(Logs.Errors);
         }
 
-        /// <summary>
-        /// Flies to the package, touches it (grasp() first: the squeeze with force input), flies to
-        /// the marked planet with the package in tow, and waits for the delivery and new planets.
-        /// </summary>
+        /// <summary>Carries a package to the marked planet, hands it over, and waits for the delivery and new planets.</summary>
         private void Deliver(System.Action grasp)
+        {
+            (PackageController package, PlanetController planet) = Carry(grasp);
+            Send(planet, "OnTriggerStay", package.GetComponent<Collider>());
+            int score = main.score;
+            RunUntil(() => main.score > score, "the delivery", 3f);
+            Assert.DoesNotContain(planet, Planets());
+            Squeeze(false);
+            RunUntil(() => Package() != null && Package() != package, "the next package", 3f);
+        }
+
+        /// <summary>
+        /// Flies to the package, touches it (grasp() first: the squeeze with force input), and flies
+        /// to the marked planet with the package in tow.
+        /// </summary>
+        private (PackageController, PlanetController) Carry(System.Action grasp)
         {
             PackageController package = Package();
             Fly(package.transform.position);
@@ -71,12 +93,7 @@ namespace Tests.Games
             RunUntil(() => Vector3.Distance(planet.transform.position, mark.position) < 0.01f, "the planet at its mark", 3f);
             Fly(planet.transform.position);
             RunUntil(() => Vector3.Distance(package.transform.position, Rocket().transform.position) < 0.05f, "the package to follow", 3f);
-            Send(planet, "OnTriggerStay", package.GetComponent<Collider>());
-            int score = main.score;
-            RunUntil(() => main.score > score, "the delivery", 3f);
-            Assert.DoesNotContain(planet, Planets());
-            Squeeze(false);
-            RunUntil(() => Package() != null && Package() != package, "the next package", 3f);
+            return (package, planet);
         }
 
         /// <summary>Moves the hand until the rocket is at the point.</summary>

@@ -18,8 +18,6 @@ namespace Tests.Start
         [Fact]
         public void S1_StartRefusesTheLicenceShowsThePopupAndEnablesOnlyOffline()
         {
-            // Up to date, so the popup tells the licence rather than an update.
-            Server.Store.Data.AppVersion.Version = DBManager.AppCurrentVersion;
             Engine.Step(2);
             Assert.Equal(MenusList.Starting, Active);
             StartingMenuUIManager starting = Screen<StartingMenuUIManager>();

@@ -16,9 +16,9 @@ namespace Tests.Support
 {
     /// <summary>
     /// Base of the assessment tests (Tremor, ROM, Stability): the program online as PlayTest leaves
-    /// it, with the Assessments screen (AssessmentsList and its cards) among the menus and the
-    /// assessment icons on AssessmentInformation. StartAssessment opens an assessment from its card
-    /// as the clinician does; Saved waits for its scene to close and returns the stored session.
+    /// it, with the Assessments screen (AssessmentsList and its cards) among the menus.
+    /// StartAssessment opens an assessment from its card as the clinician does; Saved waits for its
+    /// scene to close and returns the stored session.
     /// </summary>
     public abstract class AssessmentTest : PlayTest
     {
@@ -27,8 +27,6 @@ namespace Tests.Support
 
         protected AssessmentTest()
         {
-            Fields.Set(LocationPointer.assessmentInformation, "_assessmentIcons",
-                Enumerable.Range(0, 10).Select(i => (Texture)new Texture2D(8, 8)).ToArray());
             AddMenu(MenusList.Assessments, AssessmentList);
         }
 

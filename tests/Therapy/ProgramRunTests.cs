@@ -19,17 +19,17 @@ namespace Tests.Therapy
     /// <summary>T4: a therapy program started from the program list runs its games and returns to the list.</summary>
     public class ProgramRunTests : PlayTest
     {
-        /// <summary>Dots (Easy) then GermBuster (Hard, circle pattern), 30 s each, vertical unimanual.</summary>
-        private static ProgramRow Program(string name, string random) => new ProgramRow
+        /// <summary>Dots (Easy) then GermBuster (Hard, circle pattern), 30 s each, in the device mode with the games' joints.</summary>
+        private static ProgramRow Program(string name, string random, string mode, string joints) => new ProgramRow
         {
-            PatientId = PatientId, Name = name, Scenarios = "7,12", Difficulties = "0,2", Times = "0.,0.", SecondSettings = "-1,2", Joints = "8,8",
-            GalterioMode = "3", Random = random, Pause = "0"
+            PatientId = PatientId, Name = name, Scenarios = "7,12", Difficulties = "0,2", Times = "0.,0.", SecondSettings = "-1,2", Joints = joints,
+            GalterioMode = mode, Random = random, Pause = "0"
         };
 
         [Fact]
         public void ProgramRunsItsGamesInOrderSavesEachResultAndReturnsToTheList()
         {
-            WebApiFixture.Seed(new StoreData { TherapyPrograms = { Program("In order", "0"), Program("Shuffled", "1") } });
+            WebApiFixture.Seed(new StoreData { TherapyPrograms = { Program("In order", "0", "3", "8,8"), Program("Shuffled joints", "1", "5", "3,6") } });
             Scenes.Register(SceneNames.Dots, DotsScene);
             Scenes.Register(SceneNames.GermBuster, GermBusterScene);
             AddMenu(MenusList.TherapyPrograms, MenuFixture.TherapyProgramList);
@@ -57,13 +57,14 @@ namespace Tests.Therapy
             Assert.Equal(MenusList.TherapyPrograms, Active);
             Assert.Equal(1, SceneManager.sceneCount);
 
-            // Shuffled: the same two games, each played once, each saved.
+            // Shuffled, isolated joints: the same two games, each played once, each saved with its own joint.
             cards[1].StartTrainingProgram();
             StartRound(LoadedGame<AbstractGameController>());
             EndRound();
             LoadedGame<AbstractGameController>();
             EndRound();
-            Assert.Equal(new[] { (int)TherapyScenarios.Dots, (int)TherapyScenarios.GermBuster }, Sessions.Skip(2).Select(s => s.ScenarioId).OrderBy(id => id));
+            Assert.Equal(new[] { ((int)TherapyScenarios.Dots, 3), ((int)TherapyScenarios.GermBuster, 6) },
+                Sessions.Skip(2).Select(s => (s.ScenarioId, s.JointMode)).OrderBy(s => s.ScenarioId));
             RunUntil(() => Menus.gameObject.activeSelf, "the menu");
             Assert.Empty(Logs.Errors);
         }

@@ -21,8 +21,6 @@ namespace Tests.Web
         {
             // As device frames would: the MAC the licence check waits for.
             App.Device.macAddress = 0xA4B2C3D4E5F6;
-            // The app is up to date, so the popup shows the licence message rather than the update.
-            Data.AppVersion.Version = AppCurrentVersion;
             LicenseController license = null;
             Engine.Build(() => license = new GameObject("LicenseController").AddComponent<LicenseController>());
             List<(AppLicenseStatus, AppVersionStatus)> results = new List<(AppLicenseStatus, AppVersionStatus)>();

@@ -26,6 +26,7 @@ namespace Games.Rocket
 
         void Update()
         {
+            if (RocketLocationPointer.mainScript.gamePaused) return;
             // Without force input the grab happens on contact; with it, the player must squeeze.
             autograsping = !RocketLocationPointer.mainScript.forceEnabled;
             // Objects other than the plain package prefab, such as the coloured variants, are

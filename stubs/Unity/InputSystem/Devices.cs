@@ -2,11 +2,10 @@
 using System;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.Utilities;
-using UnityStandIn;
 
 namespace UnityEngine.InputSystem
 {
-    /// <summary>The keyboard; always present here, driven through UnityStandIn.InputState.</summary>
+    /// <summary>The keyboard; always present here, with no key pressed.</summary>
     public class Keyboard
     {
         private readonly KeyControl[] keys;
@@ -20,7 +19,7 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public static Keyboard current => InputState.keyboard;
+        public static Keyboard current { get; } = new Keyboard((int)Key.Numpad9);
 
         public KeyControl this[Key key]
         {
@@ -68,19 +67,12 @@ namespace UnityEngine.InputSystem
         public KeyControl leftAltKey => this[Key.LeftAlt];
 
         public KeyControl rightAltKey => this[Key.RightAlt];
-
-        internal KeyControl[] Keys => keys;
     }
 
-    /// <summary>The mouse; always present here, driven through UnityStandIn.InputState.</summary>
+    /// <summary>The mouse; always present here, at rest.</summary>
     public class Mouse
     {
-        internal Mouse()
-        {
-            Buttons = new[] { leftButton, rightButton, middleButton, forwardButton, backButton };
-        }
-
-        public static Mouse current => InputState.mouse;
+        public static Mouse current { get; } = new Mouse();
 
         /// <summary>Position in screen pixels.</summary>
         public Vector2Control position { get; } = new Vector2Control();
@@ -94,11 +86,9 @@ namespace UnityEngine.InputSystem
         public ButtonControl forwardButton { get; } = new ButtonControl();
 
         public ButtonControl backButton { get; } = new ButtonControl();
-
-        internal ButtonControl[] Buttons { get; }
     }
 
-    /// <summary>The touchscreen, with Unity's ten touch slots; always present here, driven through UnityStandIn.InputState.</summary>
+    /// <summary>The touchscreen, with Unity's ten touch slots; always present here, with no touch.</summary>
     public class Touchscreen
     {
         private readonly TouchControl[] slots;
@@ -112,10 +102,8 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public static Touchscreen current => InputState.touchscreen;
+        public static Touchscreen current { get; } = new Touchscreen(10);
 
         public ReadOnlyArray<TouchControl> touches => new ReadOnlyArray<TouchControl>(slots);
-
-        internal TouchControl[] Slots => slots;
     }
 }
