@@ -12,7 +12,8 @@ namespace Tests.Games
 {
     /// <summary>
     /// G6 Fog: the hand flies the drone up and down (and, on Medium and Hard, sideways between
-    /// the lines) to the highlighted fog strip; each strip blown away scores 25, and the photo
+    /// the lines) to the highlighted fog strip; each strip blown away (hovered over, not flown
+    /// through) scores 25, and the photo
     /// taken once the picture is clear 50, after which a new picture of the chosen theme comes.
     /// </summary>
     public class FogTests : PlayTest
@@ -35,12 +36,18 @@ namespace Tests.Games
             string picture = background.sprite.name;
             Assert.StartsWith("Nature_0", picture);
 
-            // Medium: eight strips, one highlighted at a time.
+            // Flown straight through, sideways at 5 units a second, a strip does not clear.
+            FogSegment first = Highlighted();
+            FlyThrough(first);
+            Assert.Equal(0, main.score);
+            Assert.Same(first, Highlighted(wait: false));
+
+            // Medium: eight strips, one highlighted at a time, each cleared by hovering over it.
             for (int strip = 1; strip <= 8; strip++)
             {
                 FogSegment segment = Highlighted();
                 Fly(0f, segment.transform.position.y);
-                Send(segment, "OnTriggerStay2D", drone.droneCollider);
+                RunUntil(() => { Touch(segment); return main.score > 25 * (strip - 1); }, "the strip to clear", 3f);
                 Assert.Equal(25 * strip, main.score);
             }
             RunUntil(() => photo.gameObject.activeInHierarchy, "the photo button", 3f);
@@ -75,6 +82,31 @@ namespace Tests.Games
                 RunUntil(() => Lit() != null, "a highlighted strip", 5f);
             }
             return Lit();
+        }
+
+        /// <summary>The engine's OnTriggerStay2D for a frame where the drone overlaps the strip's enabled circle.</summary>
+        private void Touch(FogSegment segment)
+        {
+            CircleCollider2D circle = segment.GetComponent<CircleCollider2D>();
+            if (circle.enabled && Vector2.Distance(drone.transform.position, segment.transform.position) < circle.radius + drone.droneCollider.radius)
+            {
+                Send(segment, "OnTriggerStay2D", drone.droneCollider);
+            }
+        }
+
+        /// <summary>
+        /// Flies from the left edge to the right one along the strip at 5 units a second, the hand's
+        /// position changing with each 50 Hz device frame and repeated in the frames between.
+        /// </summary>
+        private void FlyThrough(FogSegment segment)
+        {
+            Fly(-GainX, segment.transform.position.y);
+            float start = Time.time;
+            for (float x = -GainX; x < GainX; Engine.Step(), Touch(segment))
+            {
+                x = -GainX + 5f * Mathf.Floor((Time.time - start) * 50f) / 50f;
+                Hand(x / GainX, segment.transform.position.y / GainY);
+            }
         }
 
         /// <summary>Moves the hand so the drone hovers at (x, y).</summary>

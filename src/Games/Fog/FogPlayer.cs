@@ -134,6 +134,15 @@ namespace Games.Fog
         private void Update()
         {
             this.CanPlayerMove();
+            // Velocity in units per second over each whole second of game time, so repeated
+            // device positions between frames do not read as standing still.
+            int time = (int)Time.time;
+            if (time != this.oldTime)
+            {
+                this.droneVelocity = ((Vector2)this.transform.position - this.oldPosition) / (time - this.oldTime);
+                this.oldPosition = this.transform.position;
+                this.oldTime = time;
+            }
         }
 
         private void CanPlayerMove()
