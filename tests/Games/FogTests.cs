@@ -13,8 +13,8 @@ namespace Tests.Games
     /// <summary>
     /// G6 Fog: the hand flies the drone up and down (and, on Medium and Hard, sideways between
     /// the lines) to the highlighted fog strip; each strip blown away (hovered over, not flown
-    /// through) scores 25, and the photo
-    /// taken once the picture is clear 50, after which a new picture of the chosen theme comes.
+    /// through) scores 25, and the photo taken once the picture is clear 50, after which a new
+    /// picture of the chosen theme comes.
     /// </summary>
     public class FogTests : PlayTest
     {
