@@ -20,7 +20,7 @@ namespace Tests.Games
         private const float Gain = 1.3f;
 
         private DotsMain main;
-        private DotsCursor cursor;
+        private DotsCursor cursor => main.cursor.GetComponent<DotsCursor>();
 
         [Fact]
         public void DotsTouchedInOrderScoreAndTheRoundIsSaved()
@@ -74,9 +74,10 @@ namespace Tests.Games
 
         /// <summary>
         /// The Dots scene: the controller with the dot prefab (a numbered sprite, a trigger collider,
-        /// tag "Point") and the cursor with its trail, sound and collider.
+        /// tag "Point") and the cursor with its trail, sound and collider. The therapy program test
+        /// builds it too.
         /// </summary>
-        private void BuildScene()
+        internal static void BuildScene()
         {
             GameObject dot = Engine.Prefab("Point", p =>
             {
@@ -89,7 +90,7 @@ namespace Tests.Games
             cursorObject.AddComponent<TrailRenderer>();
             cursorObject.AddComponent<AudioSource>();
             cursorObject.AddComponent<CircleCollider2D>();
-            cursor = cursorObject.AddComponent<DotsCursor>();
+            DotsCursor cursor = cursorObject.AddComponent<DotsCursor>();
             cursor.correctClip = Clip("Correct");
             cursor.incorrectClip = Clip("Incorrect");
 

@@ -19,7 +19,6 @@ namespace Tests.Games
         private const float Gain = 1.3f;
 
         private GermBusterMain main;
-        private GameObject particle;
 
         [Fact]
         public void TheCursorOnTheGermScoresEverySecondByDistance()
@@ -29,7 +28,7 @@ namespace Tests.Games
             // On the germ: 10 a second, each with a burst of particles.
             RunUntil(() => Follow(0f) && main.score >= 30, "three scored seconds", 5f);
             Assert.Equal(30, main.score);
-            Assert.Equal(3, main.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith(particle.name)));
+            Assert.Equal(3, main.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith(main.VirusParticlePrefab.name)));
             // Set off the germ (outwards from the circle's centre): 5, then 1, then nothing.
             Assert.Equal(5, NextPoints(0.22f));
             Assert.Equal(1, NextPoints(0.3f));
@@ -66,11 +65,11 @@ namespace Tests.Games
 
         /// <summary>
         /// The GermBuster scene: the germ, the cursor and the pattern's background with their
-        /// sprites, the four background germs and the particle prefabs.
+        /// sprites, the four background germs and the particle prefabs. The therapy program test
+        /// builds it too.
         /// </summary>
-        private void BuildScene()
+        internal static void BuildScene()
         {
-            particle = Engine.Prefab("Virus Particles", p => p.AddComponent<ParticleSystem>());
             GermBusterMain game = GameController<GermBusterMain>("GermBuster");
             game.target = Sprited("Germ");
             game.cursor = Sprited("Cursor");
@@ -88,7 +87,7 @@ namespace Tests.Games
                 pulse.z_rotation = 30f;
                 return germ;
             }).ToArray();
-            game.VirusParticlePrefab = particle;
+            game.VirusParticlePrefab = Engine.Prefab("Virus Particles", p => p.AddComponent<ParticleSystem>());
             game.VirusParticleFinalPrefab = Engine.Prefab("Final Particles", p => p.AddComponent<ParticleSystem>());
             game.mainMixerGroup = MixerGroup();
             game.laser_short = Clip("Laser");

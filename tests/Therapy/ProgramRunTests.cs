@@ -5,6 +5,7 @@ using Games;
 using Games.Dots;
 using Games.GermBuster;
 using Main;
+using Tests.Games;
 using Tests.Support;
 using TMPro;
 using UnityEngine;
@@ -30,8 +31,8 @@ namespace Tests.Therapy
         public void ProgramRunsItsGamesInOrderSavesEachResultAndReturnsToTheList()
         {
             WebApiFixture.Seed(new StoreData { TherapyPrograms = { Program("In order", "0", "3", "8,8"), Program("Shuffled joints", "1", "5", "3,6") } });
-            Scenes.Register(SceneNames.Dots, DotsScene);
-            Scenes.Register(SceneNames.GermBuster, GermBusterScene);
+            Scenes.Register(SceneNames.Dots, DotsTests.BuildScene);
+            Scenes.Register(SceneNames.GermBuster, GermBusterTests.BuildScene);
             AddMenu(MenusList.TherapyPrograms, MenuFixture.TherapyProgramList);
             Menus.ButtonNextMenu(MenusList.TherapyPrograms);
             TherapyProgramButton[] cards = null;
@@ -70,43 +71,5 @@ namespace Tests.Therapy
         }
 
         private static GameOverlay Overlay(AbstractGameController game) => game.GetComponentInChildren<GameUI>().gameOverlay;
-
-        /// <summary>The Dots scene: the cursor (trail, sound, DotsCursor) and the dot prefab.</summary>
-        private static void DotsScene()
-        {
-            DotsMain dots = GameController<DotsMain>("Dots");
-            dots.cursor = new GameObject("Cursor");
-            dots.cursor.AddComponent<TrailRenderer>();
-            dots.cursor.AddComponent<AudioSource>();
-            Fields.Set(dots.cursor.AddComponent<DotsCursor>(), "_dotsMain", dots);
-            dots.pointPrefab = Engine.Prefab("Point", p =>
-            {
-                p.AddComponent<SpriteRenderer>();
-                p.AddComponent<DotsPoint>();
-            });
-        }
-
-        /// <summary>The GermBuster scene: target, cursor and background sphere sprites, the four background viruses.</summary>
-        private static void GermBusterScene()
-        {
-            GermBusterMain germs = GameController<GermBusterMain>("GermBuster");
-            germs.target = SpriteObject("Target");
-            germs.cursor = SpriteObject("Cursor");
-            germs.backsphere = SpriteObject("Sphere");
-            germs.target_sprites = Sprites(2);
-            germs.cursor_sprites = Sprites(2);
-            germs.backsphere_sprites = Sprites(5);
-            germs.backViruses = new GameObject("Viruses");
-            germs.backVirus = Enumerable.Range(0, 4).Select(i => Child(germs.backViruses, "Virus " + i)).ToArray();
-            germs.VirusParticlePrefab = Engine.Prefab("Particles", null);
-            germs.VirusParticleFinalPrefab = Engine.Prefab("Final Particles", null);
-        }
-
-        private static GameObject SpriteObject(string name)
-        {
-            GameObject go = new GameObject(name);
-            go.AddComponent<SpriteRenderer>();
-            return go;
-        }
     }
 }
