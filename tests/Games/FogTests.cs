@@ -36,7 +36,8 @@ namespace Tests.Games
             string picture = background.sprite.name;
             Assert.StartsWith("Nature_0", picture);
 
-            // Flown straight through, sideways at 5 units a second, a strip does not clear.
+            // Held still beside it for over a second, then flown straight through at 10 units a
+            // second, a strip does not clear.
             FogSegment first = Highlighted();
             FlyThrough(first);
             Assert.Equal(0, main.score);
@@ -85,28 +86,35 @@ namespace Tests.Games
         }
 
         /// <summary>The engine's OnTriggerStay2D for a frame where the drone overlaps the strip's enabled circle.</summary>
-        private void Touch(FogSegment segment)
+        private bool Touch(FogSegment segment)
         {
             CircleCollider2D circle = segment.GetComponent<CircleCollider2D>();
-            if (circle.enabled && Vector2.Distance(drone.transform.position, segment.transform.position) < circle.radius + drone.droneCollider.radius)
+            bool touching = circle.enabled && Vector2.Distance(drone.transform.position, segment.transform.position) < circle.radius + drone.droneCollider.radius;
+            if (touching)
             {
                 Send(segment, "OnTriggerStay2D", drone.droneCollider);
             }
+            return touching;
         }
 
         /// <summary>
-        /// Flies from the left edge to the right one along the strip at 5 units a second, the hand's
-        /// position changing with each 50 Hz device frame and repeated in the frames between.
+        /// Holds the drone still at x = -2 in the strip's row until 0.05 s past the second whole
+        /// second of game time, then flies it to x = 2 at 10 units a second, the hand's position
+        /// changing with each 50 Hz device frame and repeated in the frames between.
         /// </summary>
         private void FlyThrough(FogSegment segment)
         {
-            Fly(-GainX, segment.transform.position.y);
-            float start = Time.time;
-            for (float x = -GainX; x < GainX; Engine.Step(), Touch(segment))
+            float y = segment.transform.position.y;
+            Fly(-2f, y);
+            float start = Mathf.Floor(Time.time) + 2.05f;
+            RunUntil(() => { Touch(segment); return Time.time >= start; }, "the drone to hover", 3f);
+            int touched = 0;
+            for (float x = -2f; x < 2f; Engine.Step(), touched += Touch(segment) ? 1 : 0)
             {
-                x = -GainX + 5f * Mathf.Floor((Time.time - start) * 50f) / 50f;
-                Hand(x / GainX, segment.transform.position.y / GainY);
+                x = -2f + 10f * Mathf.Floor((Time.time - start) * 50f) / 50f;
+                Hand(x / GainX, y / GainY);
             }
+            Assert.True(touched > 0);
         }
 
         /// <summary>Moves the hand so the drone hovers at (x, y).</summary>

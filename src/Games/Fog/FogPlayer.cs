@@ -134,12 +134,13 @@ namespace Games.Fog
         private void Update()
         {
             this.CanPlayerMove();
-            // Velocity in units per second over each whole second of game time, so repeated
-            // device positions between frames do not read as standing still.
-            int time = (int)Time.time;
+            // Velocity in units per second over each tenth of a second of game time: short enough
+            // to follow the drone, long enough that repeated device positions between frames do
+            // not read as standing still.
+            int time = (int)(Time.time * 10f);
             if (time != this.oldTime)
             {
-                this.droneVelocity = ((Vector2)this.transform.position - this.oldPosition) / (time - this.oldTime);
+                this.droneVelocity = ((Vector2)this.transform.position - this.oldPosition) / ((time - this.oldTime) / 10f);
                 this.oldPosition = this.transform.position;
                 this.oldTime = time;
             }
