@@ -247,9 +247,8 @@ namespace Assessmnets.Reaching
                 bimanualVerticalTrials = GetAverage(ReachingStages.BimanualVertical);
             }
 
-            // Equality rather than >=, so when reached through End the unimanual vertical entry
-            // stays null.
-            if (_reachingStage == ReachingStages.UnimanualVertical)
+            // Also counted when reached through End, so the unimanual vertical entry is kept.
+            if (_reachingStage >= ReachingStages.UnimanualVertical)
             {
                 unimanualVerticalTrials = GetAverage(ReachingStages.UnimanualVertical);
             }
