@@ -87,6 +87,26 @@ namespace Tests.Assessments
         }
 
         /// <summary>
+        /// Smoothness reads the step lengths of the whole recorded path: a reach that stops and
+        /// goes on scores the same wherever it is made, and in a reach of 300 samples a halt after
+        /// the 200th still changes the score.
+        /// </summary>
+        [Fact]
+        public void SmoothnessReadsTheStepLengthsOfTheWholePath()
+        {
+            static List<Vector2> Path(Vector2 from, int samples, int haltFrom, int haltFrames) => Enumerable.Range(0, samples).Select(i =>
+            {
+                float t = Mathf.Clamp01(Mathf.Max(Mathf.Min(i, haltFrom), i - haltFrames) / (float)(samples - 1 - haltFrames));
+                float s = t * t * t * (10 - 15 * t + 6 * t * t);
+                return from + new Vector2(s, 0.2f * Mathf.Sin(Mathf.PI * s));
+            }).ToList();
+            ReachingEstimation estimation = new ReachingEstimation();
+
+            Assert.Equal(estimation.GetSmoothnes(Path(Vector2.zero, 120, 40, 20), 2f), estimation.GetSmoothnes(Path(new Vector2(-0.5f, 0.5f), 120, 40, 20), 2f), 3);
+            Assert.NotEqual(estimation.GetSmoothnes(Path(Vector2.zero, 300, 300, 40), 5f), estimation.GetSmoothnes(Path(Vector2.zero, 300, 220, 40), 5f), 2);
+        }
+
+        /// <summary>
         /// The Reaching scene's own objects: the stage label, four setup panels, the live card, the
         /// force meter, the results table (four columns of eight values, Stop, Repeat, Continue,
         /// Finish) and the save popup.

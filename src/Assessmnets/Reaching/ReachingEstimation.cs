@@ -233,8 +233,12 @@ namespace Assessmnets.Reaching
 
         private List<float> GetVelocityList(List<Vector2> handPosition, float dT)
         {
-            var magnitudeList = GetMagnitudesList(handPosition);
-            var magnitudeDiff = MagnitudeDiff(magnitudeList);
+            var magnitudeDiff = new List<float>();
+            for (int i = 1; i < handPosition.Count; i++)
+            {
+                magnitudeDiff.Add((handPosition[i] - handPosition[i - 1]).magnitude);
+            }
+
             for (int i = 0; i < magnitudeDiff.Count; i++)
             {
                 magnitudeDiff[i] = magnitudeDiff[i] / dT;
@@ -256,8 +260,8 @@ namespace Assessmnets.Reaching
 
         private int CalculateNFFT(List<float> velocityList)
         {
-            // Example: 60 speed samples gives ceil(log2 60 + 4) = 10, then 10 squared = 100.
-            return (int)Mathf.Pow((int)Mathf.Ceil(Mathf.Log(velocityList.Count, 2) + 4), 2);
+            // Example: 60 speed samples gives ceil(log2 60 + 4) = 10, then 2 to the 10th = 1024.
+            return (int)Mathf.Pow(2, (int)Mathf.Ceil(Mathf.Log(velocityList.Count, 2) + 4));
         }
 
         private int CalculateKC(int NFFT, float dT)
