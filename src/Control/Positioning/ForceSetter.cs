@@ -82,7 +82,7 @@ namespace Control.Positioning {
                 LocationPointer.handMovementScript.forceTreshold = _currentIncrement * _rawForceIncrement;
             } else {
                 // Any other device mode, or a scenario without force, leaves force disabled here;
-                // Update below re-enables it whenever the increment is above 0.
+                // Update below keeps it disabled in those cases.
                 LocationPointer.handMovementScript.forceEnabled = false;
             }
         }
@@ -123,8 +123,10 @@ namespace Control.Positioning {
             LocationPointer.handMovementScript.forceTreshold = _currentIncrement * _rawForceIncrement;
         }
         void Update() {
-            // Set every frame, so this overrides the mode-based value chosen in Awake.
-            LocationPointer.handMovementScript.forceEnabled = _currentIncrement > 0;
+            // Set every frame from the increment, keeping the mode-based rule chosen in Awake.
+            LocationPointer.handMovementScript.forceEnabled = _currentIncrement > 0
+                && LocationPointer.handMovementScript.deviceModeValue == DeviceMode.VerticalBimanual
+                && ScenarioHasForceFunctionality();
             HandleSquezeForce();
             // The gauge color is changed only when force is in use, and stays dim when the
             // increment is 0 or the scenario has no force.
@@ -182,9 +184,9 @@ namespace Control.Positioning {
         /// <param name="value"> the value saved by the previous user </param>
         public void RestoreForce(float value) {
             LocationPointer.handMovementScript.forceTreshold = value;
-            // This inverse subtracts one step, unlike the forward rule of step times 2.4; for
-            // example 7.2 restores step 2, not 3. Inputs below 2.4 give a negative step.
-            _currentIncrement = (int)((value / _rawForceIncrement) - 1);
+            // This inverse matches the forward rule of step times 2.4; for example 7.2 restores
+            // step 3.
+            _currentIncrement = Mathf.RoundToInt(value / _rawForceIncrement);
             _whiteIndicator.localPosition = new Vector2(_whiteIndicator.localPosition.x, _minWhitePosition + _currentIncrement * _incrementValue);
         }
     }
