@@ -66,6 +66,21 @@ public class ForceCursor : MonoBehaviour
         }
         else
         {
+            if (timer > 0)
+            {
+                indicatorColor[1] = 255;
+                indicatorColor[2] = 255;
+
+                foreach (var forceIndicator in forceIndicators)
+                {
+                    forceIndicator.color = new Color32(indicatorColor[0], indicatorColor[1], indicatorColor[2], indicatorColor[3]);
+                }
+
+                foreach (var overForceIndicator in overForceIndicators)
+                {
+                    overForceIndicator.SetActive(false);
+                }
+            }
             timer = 0;
         }
     }
