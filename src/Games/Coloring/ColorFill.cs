@@ -115,7 +115,7 @@ namespace Games.Coloring
 
             // Only a first fill of a white region scores. Recolouring an already painted region
             // gives no points.
-            if (oldColor == Color.white)
+            if (oldColor == Color.white && !ColorCompare(oldColor, newColor))
             {
                 _score += 10;
                 main.UpdateScore(_score);
