@@ -34,7 +34,7 @@ namespace Games.Memory
 
         private void Start()
         {
-            initScale = transform.localScale.x;
+            initScale = transform.localScale.y;
             
             initLoadingBarScale = loadingBar.transform.localScale.x;
         }
