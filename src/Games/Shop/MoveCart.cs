@@ -34,12 +34,12 @@ namespace Games.Shop
             if (transform.position.z < (referencePos - 0.1))
             {
                 rigidCart.MovePosition(transform.position + transform.forward * Time.deltaTime * 3f);
-                Cursor.transform.position.Set(Cursor.transform.position.x, Cursor.transform.position.y, transform.position.z);
+                Cursor.transform.position = new Vector3(Cursor.transform.position.x, Cursor.transform.position.y, transform.position.z);
             }
             else if (transform.position.z < (referencePos - 0.01))
             {
                 rigidCart.MovePosition(transform.position + transform.forward * Time.deltaTime * 0.5f);
-                Cursor.transform.position.Set(Cursor.transform.position.x, Cursor.transform.position.y, transform.position.z);
+                Cursor.transform.position = new Vector3(Cursor.transform.position.x, Cursor.transform.position.y, transform.position.z);
             }
         }
 
