@@ -358,6 +358,7 @@ public class SpaceMain : AbstractGameController
             }
         }
 
+        goldTimer -= Time.deltaTime;
         if (goldTimer < 0)
         {
             newGold();
