@@ -25,7 +25,7 @@ namespace Games.Tilt_Table
         {
             var audioSource = GetComponent<AudioSource>();
             audioSource.clip = starSound;
-            audioSource.Play();
+            AudioSource.PlayClipAtPoint(starSound, transform.position);
             Destroy(gameObject);
             // This call still runs because Destroy only takes effect at the end of the frame. Any
             // collider entering is worth 100 points.
