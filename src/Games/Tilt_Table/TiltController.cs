@@ -150,9 +150,9 @@ namespace Games.Tilt_Table
             // Tilts of ±_maxRotation degrees give forces of ±_maxForce. The axes swap: the table's
             // z tilt drives world x force and its x tilt drives z force. The z angle is negated.
             var gravityZ =
-                EllevikMathf.TranslateRange(Trigonometry.GetSignedValueDeg(-rotation.z), -_maxRotation, _maxRotation,
+                EllevikMathf.TranslateRange(-Trigonometry.GetSignedValueDeg(rotation.eulerAngles.z), -_maxRotation, _maxRotation,
                     -_maxForce, _maxForce);
-            var gravityX = EllevikMathf.TranslateRange(Trigonometry.GetSignedValueDeg(rotation.x), -_maxRotation,
+            var gravityX = EllevikMathf.TranslateRange(Trigonometry.GetSignedValueDeg(rotation.eulerAngles.x), -_maxRotation,
                 _maxRotation, -_maxForce, _maxForce);
             return new Vector3(gravityZ, 0, gravityX);
         }
