@@ -252,10 +252,16 @@ public static class InputHelper
         if (keyCode == KeyCode.Return)
             return keyboard.enterKey.wasReleasedThisFrame || keyboard.numpadEnterKey.wasReleasedThisFrame;
 
-        // Only Return and Shift are merged here. Control and Alt fall through to KeyMap and stay
-        // side-specific on release.
+        // The sides are merged as in GetKey and GetKeyDown, so a release on one side reports for
+        // both side-specific codes.
         if (keyCode == KeyCode.LeftShift || keyCode == KeyCode.RightShift)
             return keyboard.leftShiftKey.wasReleasedThisFrame || keyboard.rightShiftKey.wasReleasedThisFrame;
+
+        if (keyCode == KeyCode.LeftControl || keyCode == KeyCode.RightControl)
+            return keyboard.leftCtrlKey.wasReleasedThisFrame || keyboard.rightCtrlKey.wasReleasedThisFrame;
+
+        if (keyCode == KeyCode.LeftAlt || keyCode == KeyCode.RightAlt)
+            return keyboard.leftAltKey.wasReleasedThisFrame || keyboard.rightAltKey.wasReleasedThisFrame;
 
         // Standard key mapping
         if (KeyMap.TryGetValue(keyCode, out Key mappedKey))
