@@ -58,6 +58,11 @@ public class LocalizeCustomDropdown : MonoBehaviour
         LocalizationSettings.SelectedLocaleChanged += ChangedLocale;
     }
 
+    private void OnDestroy()
+    {
+        LocalizationSettings.SelectedLocaleChanged -= ChangedLocale;
+    }
+
     //Returns selected language string in default locale(english)
     public string DefaultLocaleOfSelected()
     {
@@ -65,10 +70,14 @@ public class LocalizeCustomDropdown : MonoBehaviour
         {
             tmpDropdown = GetComponent<TMP_Dropdown>();
         }
-        // The English override is set on the selected entry and stays set, so later lookups of
-        // that entry also return English.
-        dropdownOptions[tmpDropdown.value].LocaleOverride = LocalizationSettings.AvailableLocales.GetLocale(SystemLanguage.English);
-        return dropdownOptions[tmpDropdown.value].GetLocalizedString();
+        // The English override is set on the selected entry only for this lookup, then the
+        // previous override is put back.
+        var selectedOption = dropdownOptions[tmpDropdown.value];
+        var previousOverride = selectedOption.LocaleOverride;
+        selectedOption.LocaleOverride = LocalizationSettings.AvailableLocales.GetLocale(SystemLanguage.English);
+        var result = selectedOption.GetLocalizedString();
+        selectedOption.LocaleOverride = previousOverride;
+        return result;
     }
 
 }
