@@ -49,17 +49,18 @@ namespace Main
             }
             else
             {
+                JointType storedJoint = LocationPointer.menuController.previousSelectedJointType;
                 ChangeGalterioMode(LocationPointer.menuController.previousSelectedDeviceMode);
                 
                 if (LocationPointer.menuController.previousSelectedDeviceMode == DeviceMode.JointMode)
                 {
-                    if (LocationPointer.menuController.previousSelectedJointType == JointType.None)
+                    if (storedJoint == JointType.None)
                     {
                         ChangeJointMode(JointType.ShoulderFlexionExtension); // Default if stored mode is JointMode but no joint
                     }
                     else
                     { 
-                        ChangeJointMode(LocationPointer.menuController.previousSelectedJointType);
+                        ChangeJointMode(storedJoint);
                     }
                 }
             }

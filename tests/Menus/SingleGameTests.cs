@@ -73,6 +73,14 @@ namespace Tests.Menus
             Assert.Equal("Wrist Ulnar/Radial Deviation", modes.GetComponentsInChildren<TextMeshProUGUI>().Last().text);
             Assert.Null(List.GetComponentInChildren<JointModePicker>());
 
+            // Out to the main menu and in again: the screen opens in the mode and joint picked.
+            App.GoTo<Transform>(MenusList.Main);
+            modes = App.GoTo<TherapyScenariosList>(MenusList.TherapyScenarios).GetComponentInChildren<BMButtonController>();
+            Assert.Equal((DeviceMode.JointMode, JointType.WristUlnarRadialDeviation), (App.Menu.previousSelectedDeviceMode, App.Menu.previousSelectedJointType));
+            Assert.Equal("Wrist Ulnar/Radial Deviation", modes.GetComponentsInChildren<TextMeshProUGUI>().Last().text);
+            // The list's own start sends elbow flexion/extension; the joint is picked again.
+            Pick<JointModePicker>(modes.ShowChangeJointMode, p => p.mode == JointType.WristUlnarRadialDeviation);
+
             Pick<GalterioModePicker>(modes.ShowChangeGalterioMode, p => p.mode == DeviceMode.VerticalUnimanual);
             Assert.Equal(DeviceMode.VerticalUnimanual, device.deviceMode);
             Assert.Equal(names, Enabled());
