@@ -455,11 +455,11 @@ namespace Main
                 float baseStability = GetStabilityScore(basStabTiz, basStabSmooth, basStabDev, basMqi);
                 float baseSpeed = GetSpeedScore(basSpdVel, basSpdPerf, basSpdSupp, basMqi);
 
-                // Bump based on the number of parsed records
-                float tremorPenalty = Mathf.Min(10f, parsedRecords * 0.5f);
-                targetMobility += tremorPenalty;
-                targetStability += tremorPenalty;
-                targetSpeed += tremorPenalty;
+                // Penalise based on the latest tremor peak
+                float tremorPenalty = Mathf.Min(10f, latTrem * 0.5f);
+                targetMobility -= tremorPenalty;
+                targetStability -= tremorPenalty;
+                targetSpeed -= tremorPenalty;
 
                 // Only gains over the baseline are amplified, and only when the baseline is
                 // nonzero. For example, target 60 and base 50 become 63; a target below its

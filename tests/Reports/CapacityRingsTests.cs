@@ -32,7 +32,8 @@ namespace Tests.Reports
                     Assessment(global::Assessments.Stability_Unassisted, "2025-03-01 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(50, 2, 25, 25, 25, 25) }),
                     Assessment(global::Assessments.ROM_Elbow_Flexion_Extension, "2025-03-10 09:30:00", new AssessmentROMData(120f, 3f)),
                     Assessment(global::Assessments.Reaching, "2025-03-10 10:00:00", Reaching(6, 7, 5, 8, 9, 7, 7)),
-                    Assessment(global::Assessments.Stability_Unassisted, "2025-03-10 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1, 25, 25, 25, 25) })
+                    Assessment(global::Assessments.Stability_Unassisted, "2025-03-10 11:00:00", new List<StabilityEstimation> { new StabilityEstimation(70, 1, 25, 25, 25, 25) }),
+                    Assessment(global::Assessments.Tremor, "2025-03-10 12:00:00", new { data = new[] { new { value = 1f }, new { value = 4f } } })
                 }
             });
             GameObject go = null;
@@ -48,9 +49,9 @@ namespace Tests.Reports
             Assert.True(go.transform.Find("Loading").gameObject.activeSelf);
 
             // Newest day: ROM 120/150 = 80, optimality 60 -> mobility (2*80 + 60) / 3; stability (2*70 + 70 + 50) / 4 = 65;
-            // speed (80 + 90 + 70) / 3 = 80. Baselines (mean of both days): 65, 57.5, 75. Six records add 3, and
-            // the gain over the baseline is amplified by 0.3.
-            float[] expected = { 220f / 3 + 3 + (220f / 3 + 3 - 65) * 0.3f, 68 + (68 - 57.5f) * 0.3f, 83 + (83 - 75) * 0.3f };
+            // speed (80 + 90 + 70) / 3 = 80. Baselines (mean of both days): 65, 57.5, 75. The tremor peak of 4
+            // takes 2 off each, and the gain over the baseline is amplified by 0.3.
+            float[] expected = { 220f / 3 - 2 + (220f / 3 - 2 - 65) * 0.3f, 63 + (63 - 57.5f) * 0.3f, 78 + (78 - 75) * 0.3f };
             Assert.True(Engine.RunUntilRealTime(() => rings.Zip(expected, (r, e) => Mathf.Abs(r.fillAmount - e / 100) < 1e-5f).All(near => near), 10),
                 "the rings fill to " + string.Join(", ", expected) + "%; they show " + string.Join(", ", rings.Select(r => r.fillAmount)));
             Assert.False(go.transform.Find("Loading").gameObject.activeSelf);
