@@ -140,7 +140,7 @@ namespace Main
             // their done flag.
             void TryComplete()
             {
-                if (therapyDone && assessmentDone)
+                if (therapyDone && assessmentDone && IsChecking && CachedPatientId == patientId)
                 {
                     CompleteCheck(patientId, hasTherapy, hasAssessment, therapyResult, assessmentResult);
                 }
