@@ -249,6 +249,7 @@ namespace Main
         public void ChangeReportMode()
         {
             if (_availableModes.Count == 0) return;
+            if (LocationPointer.currentPatient == null) return;
 
             if (reportMode != null && reportMode.value >= 0 && reportMode.value < _availableModes.Count)
             {
