@@ -37,8 +37,9 @@ namespace Main
                 _ => galterioMode.text
             };
 
-            // The icon is indexed by the numeric mode id; int.Parse throws on non-numeric text.
-            galterioModeIcon.sprite = galterioIcons[int.Parse(therapyProgram.galterioMode)];
+            // The icon is indexed by the numeric mode id; an unknown mode id keeps the previous icon.
+            if (int.TryParse(therapyProgram.galterioMode, out var modeIndex) && modeIndex >= 0 && modeIndex < galterioIcons.Length)
+                galterioModeIcon.sprite = galterioIcons[modeIndex];
             _therapyProgram = therapyProgram;
 
             // Start is enabled only when the program has at least one game.
