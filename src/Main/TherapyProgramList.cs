@@ -145,6 +145,7 @@ namespace Main
             }
             _column = new List<GameObject>();
             _columnCounter = -1;
+            int placedCards = 0;
 
             for (int i = 0; i < webResult.Length; i++)
             {
@@ -155,10 +156,9 @@ namespace Main
                     continue;
                 }
 
-                // Two cards per column: a new column starts on every even index. The index counts
-                // raw entries, so a skipped blank entry at an even index leaves the next card in
-                // the previous column, and a column may end up with three cards or one.
-                if (i % 2 == 0)
+                // Two cards per column: a new column starts whenever an even number of cards has
+                // been placed, so skipped entries do not shift the pairing.
+                if (placedCards % 2 == 0)
                 {
                     _columnCounter++;
                     if (therapyProgramColumn != null && verticalTpLayout != null)
@@ -185,7 +185,7 @@ namespace Main
                     // next card targets the previous column.
                     if (_column.Count > 0 && _columnCounter >= 0 && _columnCounter < _column.Count && _column[_columnCounter].transform.childCount == 0)
                     {
-                        if (i % 2 == 0)
+                        if (placedCards % 2 == 0)
                         {
                             Destroy(_column[_columnCounter]);
                             _column.RemoveAt(_columnCounter);
@@ -213,6 +213,7 @@ namespace Main
                     if (therapyProgram != null && _column[_columnCounter] != null)
                     {
                         GameObject instantiatedCard = Instantiate(therapyProgram, _column[_columnCounter].transform);
+                        placedCards++;
                         TherapyProgramButton tpButtonComponent = instantiatedCard.GetComponent<TherapyProgramButton>();
                         if (tpButtonComponent != null)
                         {
@@ -235,7 +236,7 @@ namespace Main
                     // card throws.
                     if (_column.Count > 0 && _columnCounter >= 0 && _columnCounter < _column.Count && _column[_columnCounter].transform.childCount == 0)
                     {
-                        if (i % 2 == 0)
+                        if (placedCards % 2 == 0)
                         {
                             Destroy(_column[_columnCounter]);
                             _column.RemoveAt(_columnCounter);
