@@ -15,11 +15,13 @@ public class PasswordShow : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         // Rich text is turned off while the password is visible so tag-like characters are shown
         // literally.
         passwordField.richText = false;
+        passwordField.ForceLabelUpdate();
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
         passwordField.contentType = TMP_InputField.ContentType.Password;
         passwordField.richText = true;
+        passwordField.ForceLabelUpdate();
     }
 }

@@ -55,6 +55,11 @@ namespace TMPro
 
         public OnChangeEvent onValueChanged => changed;
 
+        /// <summary>No label is drawn, so there is nothing to refresh.</summary>
+        public void ForceLabelUpdate()
+        {
+        }
+
         /// <summary>No caret or selection is modelled, so there is nothing to move.</summary>
         public void MoveToEndOfLine(bool shift, bool ctrl)
         {
