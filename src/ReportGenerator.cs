@@ -131,6 +131,8 @@ public class ReportGenerator : MonoBehaviour
                 // Clearing the captured fields keeps charts and measurements from an earlier
                 // patient's run out of this report.
                 ResetCapturedData();
+                _completedAssessmentReports = null; _rawAssessmentSessionData = null;
+                _parsedTotalPlaytime = "N/A"; _parsedLastSession = "N/A"; _parsedMostPlayed = "N/A";
                 byte[] galterioLogoBytesNoPatient = ReportGeneratorHelper.LoadLogo(Path.Combine(Application.streamingAssetsPath, "Logos", "galterio_logo.png"), "Galterio");
                 byte[] ellevikLogoBytesNoPatient = ReportGeneratorHelper.LoadLogo(Path.Combine(Application.streamingAssetsPath, "Logos", "ellevik_logo.png"), "Ellevik");
                 PopulateModelAndGeneratePdf(galterioLogoBytesNoPatient, ellevikLogoBytesNoPatient);
