@@ -1,5 +1,5 @@
 // The start's part of the engine: the objects of the "MainMenu" scene (managers, menu canvas, device
-// status, menu camera) and the menu prefabs, with the serialized fields the start, the device jobs and the games read.
+// status, menu camera) and the menu prefabs, with the serialized fields the start, the device link and the games read.
 using System.Collections.Generic;
 using Control;
 using Main;

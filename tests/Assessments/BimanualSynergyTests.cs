@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A7 Bimanual synergy: one round of eight reaches on the vertical bimanual device; the support
+    /// Bimanual synergy: one round of eight reaches on the vertical bimanual device; the support
     /// score comes from the device's arm power ratio; Finish saves the average as assessment 8.
     /// </summary>
     public class BimanualSynergyTests : ReachingTest

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A8 Functional speed and reaction: one round of eight reaches on the vertical unimanual
+    /// Functional speed and reaction: one round of eight reaches on the vertical unimanual
     /// device, centre and targets at 120 %, each target after a random 1-2.5 s delay at the centre;
     /// movement time counts from the target's appearance; Finish saves the average as assessment 9.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A6 Precision and motor control: one round of eight reaches on the unimanual pad, centre and
+    /// Precision and motor control: one round of eight reaches on the unimanual pad, centre and
     /// targets at 75 %, each target held for a second; Finish saves the average as assessment 7.
     /// </summary>
     public class PrecisionAndMotorControlTests : ReachingTest

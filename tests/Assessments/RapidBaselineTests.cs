@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A5 Rapid baseline: one round of eight reaches on the bimanual pad; Finish saves the round's
+    /// Rapid baseline: one round of eight reaches on the bimanual pad; Finish saves the round's
     /// average as assessment 6.
     /// </summary>
     public class RapidBaselineTests : ReachingTest

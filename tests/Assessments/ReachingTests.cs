@@ -16,7 +16,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A1 Reaching: four stages, bimanual pad, unimanual pad, bimanual vertical, unimanual
+    /// Reaching: four stages, bimanual pad, unimanual pad, bimanual vertical, unimanual
     /// vertical, one round of eight reaches each; the results table's Continue moves on, Finish
     /// and the popup's Save send the four stage averages as assessment 1.
     /// </summary>

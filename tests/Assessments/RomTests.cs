@@ -14,7 +14,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A3 ROM elbow and A4 ROM shoulder flexion/extension: GenericJointROM reads the joint's angle
+    /// ROM elbow and ROM shoulder flexion/extension: GenericJointROM reads the joint's angle
     /// from the device's joint fields (JointMode), zeroed at Start; an angle held still for 3.3 s
     /// becomes the best flexion (positive) or extension (negative), saved as AssessmentROMData.
     /// </summary>

@@ -15,7 +15,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A9 Stability assisted and A10 Stability unassisted: the support sphere's tilt moves the
+    /// Stability assisted and Stability unassisted: the support sphere's tilt moves the
     /// cursor; over 60 s the time inside the target circle (a quarter, or a third, of the view
     /// high), the time per quadrant and the mean distance from the centre are saved.
     /// </summary>

@@ -17,7 +17,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Assessments
 {
     /// <summary>
-    /// A2 Tremor: the patient traces the spiral after the countdown, sampled at 50 Hz; the
+    /// Tremor: the patient traces the spiral after the countdown, sampled at 50 Hz; the
     /// distances to the reference go through the FFT and the amplitude per whole hertz is saved.
     /// </summary>
     public class TremorTests : AssessmentTest

@@ -12,7 +12,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G1 Algebra: the hand moves the cursor along x onto an answer, a dwell on it takes the
+    /// Algebra: the hand moves the cursor along x onto an answer, a dwell on it takes the
     /// answer, the hand back at the centre brings the next equation.
     /// </summary>
     public class AlgebraTests : PlayTest

@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G2 Alphabet: the hand traces a letter segment by segment, from its start zone (tag P#)
+    /// Alphabet: the hand traces a letter segment by segment, from its start zone (tag P#)
     /// along its line (L#) to its end (E#); each segment but the last scores 25, the letter 100.
     /// </summary>
     public class AlphabetTests : PlayTest

@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G3 BlockBreaker: the hand moves the paddle along x; the ball bounced up off the paddle
+    /// BlockBreaker: the hand moves the paddle along x; the ball bounced up off the paddle
     /// scores 45, each broken block 10 and a cleared wall 150, after which a new wall comes.
     /// </summary>
     public class BlockBreakerTests : PlayTest

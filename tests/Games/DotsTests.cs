@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G4 Dots: the hand moves the cursor over numbered dots; touching them in order scores 5 each,
+    /// Dots: the hand moves the cursor over numbered dots; touching them in order scores 5 each,
     /// a finished set 10 per dot, and the next set has one dot more.
     /// </summary>
     public class DotsTests : PlayTest

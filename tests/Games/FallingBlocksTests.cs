@@ -12,7 +12,7 @@ using Blocks = Games.FallingBlocks.GameController;
 namespace Tests.Games
 {
     /// <summary>
-    /// G5 FallingBlocks: the hand steers the falling piece from lane to lane; full rows are
+    /// FallingBlocks: the hand steers the falling piece from lane to lane; full rows are
     /// cleared (one 170, two at once 425), and a stack that reaches the top wipes the board.
     /// </summary>
     public class FallingBlocksTests : PlayTest

@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G6 Fog: the hand flies the drone up and down (and, on Medium and Hard, sideways between
+    /// Fog: the hand flies the drone up and down (and, on Medium and Hard, sideways between
     /// the lines) to the highlighted fog strip; each strip blown away (hovered over, not flown
     /// through) scores 25, and the photo taken once the picture is clear 50, after which a new
     /// picture of the chosen theme comes.

@@ -13,7 +13,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G7 FruitPicker: the hand takes each fruit off the tree (a touch, or a squeeze where the
+    /// FruitPicker: the hand takes each fruit off the tree (a touch, or a squeeze where the
     /// force is on) and carries it to the basket; a cleared tree brings the next level.
     /// </summary>
     public class FruitPickerTests : PlayTest

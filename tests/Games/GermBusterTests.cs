@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.Games
 {
     /// <summary>
-    /// G8 GermBuster: the hand keeps the cursor on the germ as it moves along the chosen shape;
+    /// GermBuster: the hand keeps the cursor on the germ as it moves along the chosen shape;
     /// once a second the distance between them scores 10, 5, 1 or nothing.
     /// </summary>
     public class GermBusterTests : PlayTest

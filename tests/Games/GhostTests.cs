@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G9 Ghost: the hand moves the crosshair, the ghost floats after it, and each dog the ghost
+    /// Ghost: the hand moves the crosshair, the ghost floats after it, and each dog the ghost
     /// reaches is scared away for 30.
     /// </summary>
     public class GhostTests : PlayTest

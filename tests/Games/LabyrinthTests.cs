@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.Games
 {
     /// <summary>
-    /// G10 Labyrinth: the hand touches the start point, which builds a maze, then the mid point,
+    /// Labyrinth: the hand touches the start point, which builds a maze, then the mid point,
     /// which shows the end point; each path cell after it scores 10 and the end 30, unless a wall
     /// was touched on the way.
     /// </summary>

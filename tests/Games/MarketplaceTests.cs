@@ -12,7 +12,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G11 Marketplace: the hand carries each piece of produce on the table to the basket with its
+    /// Marketplace: the hand carries each piece of produce on the table to the basket with its
     /// sticker; a sorted table pays coins and brings new produce.
     /// </summary>
     public class MarketplaceTests : PlayTest

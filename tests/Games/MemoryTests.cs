@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G13 Memory: after the preview the hand moves the cursor onto a card and rests there until it
+    /// Memory: after the preview the hand moves the cursor onto a card and rests there until it
     /// turns over; two equal cards score and go, two different ones turn back, a cleared board
     /// pays a bonus and the next board is dealt.
     /// </summary>

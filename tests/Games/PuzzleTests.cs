@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G14 Puzzle: a photo of the chosen theme with a blank patch and four cut-outs (Medium); the
+    /// Puzzle: a photo of the chosen theme with a blank patch and four cut-outs (Medium); the
     /// hand rests the cursor on a cut-out to choose it. The right one scores, each answer lights the
     /// photo's backlight (the right or the wrong picture), and either brings the next photo.
     /// </summary>

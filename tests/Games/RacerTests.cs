@@ -10,7 +10,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G15 Racer: the hand steers the car across the road; a platform passed without hitting an
+    /// Racer: the hand steers the car across the road; a platform passed without hitting an
     /// obstacle, a coin and a ramp jump score; an obstacle slows the car and costs the platform's
     /// points.
     /// </summary>

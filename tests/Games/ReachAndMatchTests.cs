@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G23 ReachAndMatch (Medium): a dwell on the centre card turns it, a reach to the outer card
+    /// ReachAndMatch (Medium): a dwell on the centre card turns it, a reach to the outer card
     /// with the same face scores 50 (another face nothing); after eight centre cards the board
     /// scores 100 and is dealt again.
     /// </summary>

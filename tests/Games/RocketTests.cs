@@ -15,7 +15,7 @@ using RocketPlayer = Games.Rocket.PlayerController;
 namespace Tests.Games
 {
     /// <summary>
-    /// G16 RocketDelivery: the hand flies the rocket to the package, which it takes on contact
+    /// RocketDelivery: the hand flies the rocket to the package, which it takes on contact
     /// (or, with force input, while the grip is squeezed), and on to the marked planet; the
     /// delivery scores and new planets come.
     /// </summary>

@@ -12,7 +12,7 @@ using ShopCursor = Games.Shop.Cursor;
 namespace Tests.Games
 {
     /// <summary>
-    /// G17 Shop: the phone shows one listed item at a time and the cart stops at its shelf; the
+    /// Shop: the phone shows one listed item at a time and the cart stops at its shelf; the
     /// hand takes it with the cursor and lets it go over the cart (unimanual: no squeeze). An item
     /// in the cart scores, one on the floor does not; after the list the cart rolls to the
     /// checkout and a new list is set out.

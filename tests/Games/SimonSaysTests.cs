@@ -15,7 +15,7 @@ using SimonCursor = Games.SimonSays.Cursor;
 namespace Tests.Games
 {
     /// <summary>
-    /// G18 SimonSays: a dwell on the start button plays a sequence on the four pads, dwells on
+    /// SimonSays: a dwell on the start button plays a sequence on the four pads, dwells on
     /// the pads repeat it; a whole sequence scores 40, a wrong pad ends the game without points.
     /// </summary>
     public class SimonSaysTests : PlayTest

@@ -12,7 +12,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G19 SlidePuzzle (Easy, 2 x 2): a stay of a second on a tile next to the gap slides it in;
+    /// SlidePuzzle (Easy, 2 x 2): a stay of a second on a tile next to the gap slides it in;
     /// a tile first reaching its own slot scores 20, the solved puzzle 100.
     /// </summary>
     public class SlidePuzzleTests : PlayTest

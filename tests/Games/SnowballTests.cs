@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G20 Snowball (Easy, no force: a throw every 1.2 s): the hand aims the cursor, the snowball
+    /// Snowball (Easy, no force: a throw every 1.2 s): the hand aims the cursor, the snowball
     /// flies where it points; a hat knocked off scores 25, a hit snowman 10, and only once.
     /// </summary>
     public class SnowballTests : PlayTest

@@ -10,7 +10,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G21 Sup: the board follows the hand; garbage it reaches is caught and scores 25, garbage
+    /// Sup: the board follows the hand; garbage it reaches is caught and scores 25, garbage
     /// left floating sinks away without points.
     /// </summary>
     public class SupTests : PlayTest

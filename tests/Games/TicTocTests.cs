@@ -11,7 +11,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Games
 {
     /// <summary>
-    /// G22 TicToc: the paddle follows the hand along x; a ball sent back scores 10, a ball past
+    /// TicToc: the paddle follows the hand along x; a ball sent back scores 10, a ball past
     /// the opponent 150, a ball past the player nothing.
     /// </summary>
     public class TicTocTests : PlayTest

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Menus
 {
-    /// <summary>P5 selecting a patient on the list and reading their information on Main.</summary>
+    /// <summary>Selecting a patient on the list and reading their information on Main.</summary>
     public class PatientInformationTests : WebTest
     {
         private static TherapySessionRow Session(int patient, TherapyScenarios scenario, string date, int seconds) => new TherapySessionRow

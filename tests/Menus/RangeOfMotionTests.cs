@@ -15,7 +15,7 @@ using static Tests.Support.MenuFixture;
 namespace Tests.Menus
 {
     /// <summary>
-    /// T6 the range-of-motion screen a game opens before it starts: the position square and force
+    /// The range-of-motion screen a game opens before it starts: the position square and force
     /// step (hand modes) and the rotation handles (joint mode), and what the hand movement makes of them.
     /// </summary>
     public class RangeOfMotionTests : WebTest

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.Menus
 {
-    /// <summary>S5 the settings card, opened from Main in offline mode.</summary>
+    /// <summary>The settings card, opened from Main in offline mode.</summary>
     public class SettingsCardTests : WebTest
     {
         private readonly string tables = Directory.CreateTempSubdirectory("rehab-tests-locales").FullName;

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.Menus
 {
-    /// <summary>T5 a single game: mode pickers, the game list, the settings with the last session's values, start.</summary>
+    /// <summary>A single game: mode pickers, the game list, the settings with the last session's values, start.</summary>
     public class SingleGameTests : WebTest
     {
         private static TherapySessionRow Memory(string date, DeviceMode mode, int difficulty, int seconds, int theme) => new TherapySessionRow

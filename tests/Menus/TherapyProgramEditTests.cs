@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.Menus
 {
-    /// <summary>T2 a new therapy program built on the editor and saved, then opened again, changed and saved.</summary>
+    /// <summary>A new therapy program built on the editor and saved, then opened again, changed and saved.</summary>
     public class TherapyProgramEditTests : WebTest
     {
         private EditTherapyProgram Editor => App.Screen<EditTherapyProgram>();

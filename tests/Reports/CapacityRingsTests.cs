@@ -14,7 +14,7 @@ using static Tests.Support.MenuFixture;
 
 namespace Tests.Reports
 {
-    /// <summary>R5 the home screen's functional capacity rings.</summary>
+    /// <summary>The home screen's functional capacity rings.</summary>
     public class CapacityRingsTests : ReportTest
     {
         private static List<ReachingEstimation> Reaching(float opt, float smooth, float dev, float vel, float perf, float supp, float mqi) =>

@@ -17,7 +17,7 @@ using static Tests.Support.MenuFixture;
 
 namespace Tests.Reports
 {
-    /// <summary>R4 PDF progress report: ReportGenerator with the scene's ChartCaptureManager writes the patient's PDF.</summary>
+    /// <summary>PDF progress report: ReportGenerator with the scene's ChartCaptureManager writes the patient's PDF.</summary>
     public class ProgressReportTests : ReportTest
     {
         [Fact]

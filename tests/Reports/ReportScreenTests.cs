@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.Reports
 {
-    /// <summary>R1 reports list, R2 therapy report chart, R3 assessment report charts.</summary>
+    /// <summary>The reports list, the therapy report chart and the assessment report charts.</summary>
     public class ReportScreenTests : ReportTest
     {
         public ReportScreenTests()

@@ -17,7 +17,7 @@ using static Tests.Support.MenuFixture;
 
 namespace Tests.Therapy
 {
-    /// <summary>T4: a therapy program started from the program list runs its games and returns to the list.</summary>
+    /// <summary>A therapy program started from the program list runs its games and returns to the list.</summary>
     public class ProgramRunTests : PlayTest
     {
         /// <summary>Dots (Easy) then GermBuster (Hard, circle pattern), 30 s each, in the device mode with the games' joints.</summary>

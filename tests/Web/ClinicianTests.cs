@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Web
 {
-    /// <summary>C1 Register and C2 Log in / log out, behind a valid licence.</summary>
+    /// <summary>Register, and log in / log out, behind a valid licence.</summary>
     public class ClinicianTests : WebTest
     {
         public ClinicianTests()

@@ -10,7 +10,7 @@ using static Tests.Support.MenuFixture;
 
 namespace Tests.Web
 {
-    /// <summary>S6 request technical service and S7 report a bug, from the settings card.</summary>
+    /// <summary>Request technical service and report a bug, from the settings card.</summary>
     public class DeviceServiceTests : WebTest
     {
         private const string Mac = "0000A4B2C3D4E5F6";

@@ -9,7 +9,7 @@ using static Main.DBManager;
 
 namespace Tests.Web
 {
-    /// <summary>S1's licence part: LicenseController against the replacement, which always refuses.</summary>
+    /// <summary>The start's licence check: LicenseController against the replacement, which always refuses.</summary>
     public class LicenseTests : WebTest
     {
         public LicenseTests() : base(licensed: false)

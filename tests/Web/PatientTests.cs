@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Web
 {
-    /// <summary>P1 patient list and search, P2 new patient, P3 edit patient, P4 delete patient.</summary>
+    /// <summary>Patient list and search, new patient, edit patient, delete patient.</summary>
     public class PatientTests : WebTest
     {
         private static PatientRow Row(int institution, string name, string surname) => new PatientRow

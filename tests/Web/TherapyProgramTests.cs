@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Web
 {
-    /// <summary>T1 therapy program list and search, T3 deleting a program, for the selected patient.</summary>
+    /// <summary>The therapy program list and search, and deleting a program, for the selected patient.</summary>
     public class TherapyProgramTests : WebTest
     {
         private static ProgramRow Program(int patient, string name, string scenarios, string mode) => new ProgramRow
