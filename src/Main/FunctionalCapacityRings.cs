@@ -248,7 +248,6 @@ namespace Main
                 // after the third are ignored. A record with a non-numeric id or an unparsable
                 // timestamp is skipped entirely.
                 string[] lines = webResult.Split('\t');
-                int parsedRecords = 0;
                 foreach (string line in lines)
                 {
                     if (string.IsNullOrWhiteSpace(line)) continue;
@@ -273,7 +272,7 @@ namespace Main
                                 string dec = Encryption.Decrypt(parts[2], "YOUR_ENCRYPTION_KEY");
                                 // The ids that are handled are 1 reaching, 3 tremor, 4 elbow ROM,
                                 // 5 shoulder ROM, and 10/11 stability. Any other id adds an empty
-                                // day without adding to parsedRecords.
+                                // day.
                                 switch (assessId)
                                 {
                                     case 1:
@@ -281,7 +280,6 @@ namespace Main
                                         if (reachings != null)
                                         {
                                             historyMap[d].Reaching.AddRange(reachings);
-                                            parsedRecords++;
                                         }
                                         break;
 
@@ -290,7 +288,6 @@ namespace Main
                                         if (romElb != null)
                                         {
                                             historyMap[d].ROMElbow.Add(romElb);
-                                            parsedRecords++;
                                         }
                                         break;
 
@@ -299,7 +296,6 @@ namespace Main
                                         if (romShd != null)
                                         {
                                             historyMap[d].ROMShoulder.Add(romShd);
-                                            parsedRecords++;
                                         }
                                         break;
 
@@ -310,7 +306,6 @@ namespace Main
                                         if (stabs != null)
                                         {
                                             historyMap[d].Stability.AddRange(stabs);
-                                            parsedRecords++;
                                         }
                                         break;
 
@@ -329,7 +324,6 @@ namespace Main
                                                 if (val > maxTremorPeak) maxTremorPeak = val;
                                             }
                                             historyMap[d].TremorPeaks.Add(maxTremorPeak);
-                                            parsedRecords++;
                                         }
                                         break;
                                 }

@@ -23,8 +23,6 @@ namespace Games.Tilt_Table
 
         private void OnTriggerEnter(Collider other)
         {
-            var audioSource = GetComponent<AudioSource>();
-            audioSource.clip = starSound;
             AudioSource.PlayClipAtPoint(starSound, transform.position);
             Destroy(gameObject);
             // This call still runs because Destroy only takes effect at the end of the frame. Any
