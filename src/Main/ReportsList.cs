@@ -417,14 +417,14 @@ namespace Main
             {
                 if (item.value)
                 {
-                    List<string> temp0 = new List<string>(); List<string> temp1 = new List<string>(); List<string> temp2 = new List<string>();
-                    List<string> temp3 = new List<string>(); List<string> temp4 = new List<string>(); List<string> temp5 = new List<string>();
+                    List<string> localDates0 = new List<string>(); List<string> localDates1 = new List<string>(); List<string> localDates2 = new List<string>();
+                    List<string> localDates3 = new List<string>(); List<string> localDates4 = new List<string>(); List<string> localDates5 = new List<string>();
+
+                    List<int> localDifficulty0 = new List<int>(); List<int> localDifficulty1 = new List<int>(); List<int> localDifficulty2 = new List<int>();
+                    List<int> localDifficulty3 = new List<int>(); List<int> localDifficulty4 = new List<int>(); List<int> localDifficulty5 = new List<int>();
 
                     List<int> localScore0 = new List<int>(); List<int> localScore1 = new List<int>(); List<int> localScore2 = new List<int>();
                     List<int> localScore3 = new List<int>(); List<int> localScore4 = new List<int>(); List<int> localScore5 = new List<int>();
-
-                    List<int> localPoints0 = new List<int>(); List<int> localPoints1 = new List<int>(); List<int> localPoints2 = new List<int>();
-                    List<int> localPoints3 = new List<int>(); List<int> localPoints4 = new List<int>(); List<int> localPoints5 = new List<int>();
 
                     string localDate = "2001-01-01"; int localCount = 0;
 
@@ -432,23 +432,23 @@ namespace Main
                     {
                         if (string.IsNullOrWhiteSpace(line)) continue;
                         string[] parts = line.Split('|');
-                        // Fields used: 0 scenario index, 1 date, 2 score, 4 points, 5 a category
+                        // Fields used: 0 scenario index, 1 date, 2 difficulty, 4 score, 5 a category
                         // 0–5; lines that are short or fail to parse are skipped.
                         if (parts.Length >= 6 &&
                            int.TryParse(parts[0], out int dIndex) && item.i == dIndex &&
-                           int.TryParse(parts[2], out int lScore) &&
-                           int.TryParse(parts[4], out int lPoints))
+                           int.TryParse(parts[2], out int lDifficulty) &&
+                           int.TryParse(parts[4], out int lScore))
                         {
                             // A category outside "0"–"5" still counts toward localCount and the
                             // date but joins no list.
                             switch (parts[5])
                             {
-                                case "0": temp0.Add(parts[1]); localScore0.Add(lScore); localPoints0.Add(lPoints); break;
-                                case "1": temp1.Add(parts[1]); localScore1.Add(lScore); localPoints1.Add(lPoints); break;
-                                case "2": temp2.Add(parts[1]); localScore2.Add(lScore); localPoints2.Add(lPoints); break;
-                                case "3": temp3.Add(parts[1]); localScore3.Add(lScore); localPoints3.Add(lPoints); break;
-                                case "4": temp4.Add(parts[1]); localScore4.Add(lScore); localPoints4.Add(lPoints); break;
-                                case "5": temp5.Add(parts[1]); localScore5.Add(lScore); localPoints5.Add(lPoints); break;
+                                case "0": localDates0.Add(parts[1]); localDifficulty0.Add(lDifficulty); localScore0.Add(lScore); break;
+                                case "1": localDates1.Add(parts[1]); localDifficulty1.Add(lDifficulty); localScore1.Add(lScore); break;
+                                case "2": localDates2.Add(parts[1]); localDifficulty2.Add(lDifficulty); localScore2.Add(lScore); break;
+                                case "3": localDates3.Add(parts[1]); localDifficulty3.Add(lDifficulty); localScore3.Add(lScore); break;
+                                case "4": localDates4.Add(parts[1]); localDifficulty4.Add(lDifficulty); localScore4.Add(lScore); break;
+                                case "5": localDates5.Add(parts[1]); localDifficulty5.Add(lDifficulty); localScore5.Add(lScore); break;
                             }
                             // The shown date is the one from the last matching line in reply
                             // order, not the newest by value.
@@ -461,12 +461,12 @@ namespace Main
                     // empty.
                     List<Report> reportSet = new List<Report>
                             {
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 0, temp0, localScore0, localPoints0),
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 1, temp1, localScore1, localPoints1),
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 2, temp2, localScore2, localPoints2),
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 3, temp3, localScore3, localPoints3),
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 4, temp4, localScore4, localPoints4),
-                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 5, temp5, localScore5, localPoints5),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 0, localDates0, localDifficulty0, localScore0),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 1, localDates1, localDifficulty1, localScore1),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 2, localDates2, localDifficulty2, localScore2),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 3, localDates3, localDifficulty3, localScore3),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 4, localDates4, localDifficulty4, localScore4),
+                                new Report(((TherapyScenarios)item.i).ToString(), "Therapy", 5, localDates5, localDifficulty5, localScore5),
                             };
                     reportObjectsList.Add(reportSet); reportDatesList.Add(localDate); reportSortValues.Add(localCount);
                 }
