@@ -138,11 +138,11 @@ namespace Games.GermBuster {
 
             // Random starting direction; SpeedChanger flips _targetSpeed first, so the sign passed
             // here is the opposite of the one used.
-            int randomSpeed = Random.Range(0, 2) == 0 ? 1 : -1;
+            int randomDirection = Random.Range(0, 2) == 0 ? 1 : -1;
 
-            // Example: Medium and randomSpeed -1 give -0.6, and SpeedChanger then ramps toward
+            // Example: Medium and randomDirection -1 give -0.6, and SpeedChanger then ramps toward
             // +0.6.
-            _targetSpeed = _setSpeed * randomSpeed;
+            _targetSpeed = _setSpeed * randomDirection;
 
             StartCoroutine(SpeedChanger());
         }
@@ -368,7 +368,7 @@ namespace Games.GermBuster {
             float diffy = currentPosition.y - targetPosition.y;
             float distance = Mathf.Sqrt(diffx * diffx + diffy * diffy);
 
-            bool score = false;
+            bool hit = false;
 
             // Bands: under 0.2 gives 10 points, a 1 s spin and particles; under 0.25 gives 5 and a
             // 0.5 s spin; under 0.35 gives 1 and no sound.
@@ -377,12 +377,12 @@ namespace Games.GermBuster {
 
                 rotate_target_time = 1f;
                 SpawnVirusParticle();
-                score = true;
+                hit = true;
             } else if (distance < 0.25f) {
                 AddScore(5);
 
                 rotate_target_time = 0.5f;
-                score = true;
+                hit = true;
             } else if (distance < 0.35f) {
                 AddScore(1);
 
@@ -390,7 +390,7 @@ namespace Games.GermBuster {
                 current_score += 2;
             }
 
-            if (score) {
+            if (hit) {
                 // Play the laser_short sound through the script's AudioSource
                 if (audio1 != null && laser_short != null) {
                     audio1.PlayOneShot(laser_short);

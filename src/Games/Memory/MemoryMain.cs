@@ -129,9 +129,9 @@ namespace Games.Memory
 			}
 
 	        // 99 is only a placeholder until the first revealed card is found.
-	        int card1 = 99;
-	        int card2 = 99;
-	        var numberOfCurrentPairedCards = 0;
+	        int firstCardValue = 99;
+	        int firstCardSlot = 99;
+	        var numberOfRevealedCards = 0;
 	        // Starts at the full count and drops by one for each destroyed slot. Unity reports
 	        // destroyed objects as null, so reaching zero means every pair was cleared.
 	        numberOfCardsInGame = numberOfCards;
@@ -144,27 +144,27 @@ namespace Games.Memory
 			        {
 				        if (card[i].GetComponent<MemoryCard>().isShowed()) // Icon revealed
 				        {
-					        numberOfCurrentPairedCards = numberOfCurrentPairedCards + 1; // Number of Cards paired
+					        numberOfRevealedCards = numberOfRevealedCards + 1; // Number of cards revealed
 
 					        // The second revealed card in slot order triggers the comparison. Any
 					        // later revealed card falls through, since the switch has no case
 					        // beyond 2.
-					        switch (numberOfCurrentPairedCards)
+					        switch (numberOfRevealedCards)
 					        {
 						        case 1: // first found card
-							        card1 = card[i].GetComponent<MemoryCard>().getIndex(); // This it the value to compare if Icons are the same
-							        card2 = i; // Saved the GameObject index
+							        firstCardValue = card[i].GetComponent<MemoryCard>().getIndex(); // This it the value to compare if Icons are the same
+							        firstCardSlot = i; // Saved the GameObject index
 							        break;
 						        case 2:
 							        isCheckingCards = true;
-							        if (card1 == card[i].GetComponent<MemoryCard>().getIndex()) // Pair found
+							        if (firstCardValue == card[i].GetComponent<MemoryCard>().getIndex()) // Pair found
 							        {
 								        checkForPairs = false; // pause control
 								        correct += 1; // Number of correct guesses
 
 								        // Removal waits one second so the player can see the
 								        // matched pair. The coroutine turns pair checking back on.
-								        StartCoroutine(DestroyShownCards(card2, i, 1));
+								        StartCoroutine(DestroyShownCards(firstCardSlot, i, 1));
 
 								        AddScore(50);
 								        audio1.PlayOneShot(correctClip, 1);
@@ -174,7 +174,7 @@ namespace Games.Memory
 								        checkForPairs = false; // pause control
 								        incorrect += 1; // Number of wrong guesses
 
-								        StartCoroutine(HideTwoCards(card2, i, 1));
+								        StartCoroutine(HideTwoCards(firstCardSlot, i, 1));
 								        audio1.PlayOneShot(incorrectClip, 1);
 							        }
 							        break;
@@ -512,7 +512,7 @@ namespace Games.Memory
             // For counts outside 1..maxNumber the result is the single-element array {-1}.
             if (noRandomNumbers > 0 && noRandomNumbers <= maxNumber)
             {
-                int randomLimit;
+                int randomIndex;
                 arrayMaxNumber = new int[maxNumber];
                 arrayMaxRandomNumber = new int[noRandomNumbers];
 
@@ -528,13 +528,13 @@ namespace Games.Memory
                 for (int i = (maxNumber - 1); i >= 0; i--)
                 {
                     //generate a random number between 0 and i
-                    randomLimit = Mathf.RoundToInt(Random.Range(0.0f, 1.0f) * i);
+                    randomIndex = Mathf.RoundToInt(Random.Range(0.0f, 1.0f) * i);
 
                     //store random number in the array
-                    arrayMaxRandomNumber[count] = arrayMaxNumber[randomLimit];
+                    arrayMaxRandomNumber[count] = arrayMaxNumber[randomIndex];
 
                     //store value of array at index i at index random number generated
-                    arrayMaxNumber[randomLimit] = arrayMaxNumber[i];
+                    arrayMaxNumber[randomIndex] = arrayMaxNumber[i];
 
                     //increment counter
                     count++;

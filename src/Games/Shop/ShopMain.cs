@@ -287,9 +287,9 @@ namespace Games.Shop
             // slots than products.
             int[] rand = EllevikMathf.NonRepeatingRandomGenerator(23, 23); //Náhodné radenie predmetov (Prefab "hodnoty" na indexe i bude prefab v Objects na mieste rand[i])
 
-            int newPtL;
-            int newGHI;
-            int newXYZ;
+            int height;
+            int side;
+            int cartPosition;
             int product;
 
             // Easy: 8 list items from 16 slots; Medium: 12 from 32; Hard: 12 from 48.
@@ -336,27 +336,27 @@ namespace Games.Shop
                 switch (difficulty)
                 {
                     case Difficulty.Easy:
-                        newPtL = 1;
-                        newGHI = i % 2;
-                        newXYZ = (i % 36) / 2;
+                        height = 1;
+                        side = i % 2;
+                        cartPosition = (i % 36) / 2;
                         product = rand[i % 23];
                         break;
                     case Difficulty.Medium:
-                        newGHI = i % 4 / 2;
-                        newPtL = i % 2 + 1;
-                        newXYZ = (i % 36) / 4;
+                        side = i % 4 / 2;
+                        height = i % 2 + 1;
+                        cartPosition = (i % 36) / 4;
                         product = rand[i % 23];
                         break;
                     case Difficulty.Hard:
-                        newPtL = i % 3;
-                        newGHI = (i % 6) / 3;
-                        newXYZ = (i % 48) / 6;
+                        height = i % 3;
+                        side = (i % 6) / 3;
+                        cartPosition = (i % 48) / 6;
                         product = rand[i % 23];
                         break;
                     default:
-                        newPtL = i % 3;
-                        newGHI = (i % 6) / 3;
-                        newXYZ = (i % 48) / 6;
+                        height = i % 3;
+                        side = (i % 6) / 3;
+                        cartPosition = (i % 48) / 6;
                         product = rand[i % 23];
                         Debug.LogError($"Difficulty {difficulty} is not defined.");
                         break;
@@ -364,7 +364,7 @@ namespace Games.Shop
 
                 itemIsSelected = IsItemSelected(randomItems, i);
 
-                PlaceObjects(prefabObject[product], product, objectNumbers, objectDistanceZ[product], objectDistanceY[product], objectInBasket[product], newGHI, newPtL, newXYZ, itemIsSelected);
+                PlaceObjects(prefabObject[product], product, objectNumbers, objectDistanceZ[product], objectDistanceY[product], objectInBasket[product], side, height, cartPosition, itemIsSelected);
 
             }
 
@@ -425,11 +425,11 @@ namespace Games.Shop
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    int obj1 = Random.Range(0, phoneSprites.Length);
-                    int obj2 = Random.Range(0, phoneSprites.Length);
+                    int productA = Random.Range(0, phoneSprites.Length);
+                    int productB = Random.Range(0, phoneSprites.Length);
 
-                    PlaceObjects(prefabObject[obj1], obj1, objectNumbers, objectDistanceZ[obj1], objectDistanceY[obj1], objectInBasket[obj1], 2, j, 8 + i, false);
-                    PlaceObjects(prefabObject[obj2], obj2, objectNumbers, objectDistanceZ[obj2], objectDistanceY[obj2], objectInBasket[obj2], 1, j, 8 + i, false);
+                    PlaceObjects(prefabObject[productA], productA, objectNumbers, objectDistanceZ[productA], objectDistanceY[productA], objectInBasket[productA], 2, j, 8 + i, false);
+                    PlaceObjects(prefabObject[productB], productB, objectNumbers, objectDistanceZ[productB], objectDistanceY[productB], objectInBasket[productB], 1, j, 8 + i, false);
                 }
             }
         }

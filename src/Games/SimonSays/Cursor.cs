@@ -12,7 +12,7 @@ namespace Games.SimonSays
     {
         [SerializeField] private float _gainMultiplier = 1080f;
         private SimonSaysController _simonSaysController;
-        private float _indicatorTimer = 1f;
+        private float _indicatorTimer = MaxIndicatorTimer;
         private const float MaxIndicatorTimer = 1f;
         private float _gain = 50f;
         private bool _collision;
@@ -95,7 +95,7 @@ namespace Games.SimonSays
 
             // Leaving a pad resets the countdown and its fill, so the one-second hover has to
             // start over.
-            _indicatorTimer = 1f;
+            _indicatorTimer = MaxIndicatorTimer;
             GetComponent<Image>().fillAmount = 1f;
             _collision = false;
             _pressed = null;
@@ -118,7 +118,7 @@ namespace Games.SimonSays
                         if (_indicatorTimer <= 0f)
                         {
                             if (_pressed is not null) Press(_pressed);
-                            _indicatorTimer = 1f;
+                            _indicatorTimer = MaxIndicatorTimer;
                             waiting = false;
                         }
                     }
@@ -137,7 +137,7 @@ namespace Games.SimonSays
                     if (_indicatorTimer <= 0f) //time has past and the press event happens
                     {
                         Press(_pressed);
-                        _indicatorTimer = 1f;
+                        _indicatorTimer = MaxIndicatorTimer;
                         GetComponent<Image>().fillAmount = 1f;
                         _collision = false;
                     }
@@ -145,7 +145,7 @@ namespace Games.SimonSays
             }
             else
             {
-                _indicatorTimer = 1f;
+                _indicatorTimer = MaxIndicatorTimer;
                 GetComponent<Image>().fillAmount = 1f;
             }
         }

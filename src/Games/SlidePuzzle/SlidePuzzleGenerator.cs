@@ -398,7 +398,7 @@ namespace Games.SlidePuzzle
             int[] poss_index = new int[2];
             // Neighbour tables of the blank's slot, in ascending order. SetCollisions relies on
             // that order when it walks these lists.
-            if (number_of_puzzle == 4)
+            if (number_of_puzzle == NO_SIMPLE_PUZZLE)
             {
                 switch (position)
                 {
@@ -416,7 +416,7 @@ namespace Games.SlidePuzzle
                         break;
                 }
             }
-            else if (number_of_puzzle == 9)
+            else if (number_of_puzzle == NO_EASY_PUZZLE)
             {
                 switch (position)
                 {
@@ -449,7 +449,7 @@ namespace Games.SlidePuzzle
                         break;
                 }
             }
-            else if (number_of_puzzle == 16)
+            else if (number_of_puzzle == NO_HARD_PUZZLE)
             {
                 switch (position)
                 {
@@ -557,7 +557,7 @@ namespace Games.SlidePuzzle
             }
 
             int[] poss_index = new int[2];
-            if (number_of_puzzle == 4)
+            if (number_of_puzzle == NO_SIMPLE_PUZZLE)
             {
                 switch (position)
                 {
@@ -575,7 +575,7 @@ namespace Games.SlidePuzzle
                         break;
                 }
             }
-            else if (number_of_puzzle == 9)
+            else if (number_of_puzzle == NO_EASY_PUZZLE)
             {
                 switch (position)
                 {
@@ -608,7 +608,7 @@ namespace Games.SlidePuzzle
                         break;
                 }
             }
-            else if (number_of_puzzle == 16)
+            else if (number_of_puzzle == NO_HARD_PUZZLE)
             {
                 switch (position)
                 {

@@ -41,7 +41,7 @@ namespace Games.Snowball
                 posX = Random.Range(0, 5);
                 // Spawn points 0-2 and 3-5 are the two sides. For example, spawn 4 uses row 1.
                 posY = spawn % 3;
-                bool enemyInTheWay = true;
+                bool pathClear = true;
 
                 if (enemiesPositionMatrix[posY, posX] == 0)
                 {
@@ -53,11 +53,11 @@ namespace Games.Snowball
                         {
                             if (enemiesPositionMatrix[posY, i] == 1)
                             {
-                                enemyInTheWay = false;
+                                pathClear = false;
                             }
                         }
 
-                        if (enemyInTheWay)
+                        if (pathClear)
                         {
                             valid = true;
                         }
@@ -70,11 +70,11 @@ namespace Games.Snowball
                         {
                             if (enemiesPositionMatrix[posY, i] == 1)
                             {
-                                enemyInTheWay = false;
+                                pathClear = false;
                             }
                         }
 
-                        if (enemyInTheWay)
+                        if (pathClear)
                         {
                             valid = true;
                         }

@@ -114,7 +114,7 @@ public class SpaceMain : AbstractGameController
     void Move()
     {
 
-        bool isLeap;
+        bool isJointMode;
 
         // Joint mode steers by filtered rotation; other device modes steer by filtered x position.
         // Keyboard mode uses neither.
@@ -122,17 +122,17 @@ public class SpaceMain : AbstractGameController
         {
             if (LocationPointer.handMovementScript.deviceModeValue == DeviceMode.JointMode)
             {
-                isLeap = true;
+                isJointMode = true;
             }
             else
             {
-                isLeap = false;
+                isJointMode = false;
             }
 
         }
         else
         {
-            isLeap = false;
+            isJointMode = false;
         }
 
         if (_keyboardMode)
@@ -169,7 +169,7 @@ public class SpaceMain : AbstractGameController
         else
         {
             float x;
-            if (isLeap)
+            if (isJointMode)
             {
                 x = LocationPointer.handMovementScript.filteredRotation;
             }
@@ -420,7 +420,7 @@ public class SpaceMain : AbstractGameController
     {
 
         // Gold drops in at the top, y 1.8, at a random x within plus or minus 1.
-        GameObject cube = Instantiate(gold, new Vector3(Random.Range(-1.0f, 1f), 1.8f, 0f), Quaternion.identity, transform);
+        Instantiate(gold, new Vector3(Random.Range(-1.0f, 1f), 1.8f, 0f), Quaternion.identity, transform);
 
     }
 
@@ -430,12 +430,12 @@ public class SpaceMain : AbstractGameController
         // within plus or minus 1.3.
         if (gameLevel > 6)
         {
-            GameObject cube = Instantiate(enemy1, new Vector3(Random.Range(-1.3f, 1.3f), 3f, 0), Quaternion.identity, transform);
+            Instantiate(enemy1, new Vector3(Random.Range(-1.3f, 1.3f), 3f, 0), Quaternion.identity, transform);
             numberOfEnemies1++;
         }
         else
         {
-            GameObject cube = Instantiate(enemy1, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
+            Instantiate(enemy1, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
             numberOfEnemies1++;
         }
     }
@@ -446,12 +446,12 @@ public class SpaceMain : AbstractGameController
         {
             // Above level 6 this type enters from the left edge, x -3, at a random height from 0.5
             // to 1.8.
-            GameObject cube = Instantiate(enemy2, new Vector3(-3f, Random.Range(0.5f, 1.8f), 0), Quaternion.identity, transform);
+            Instantiate(enemy2, new Vector3(-3f, Random.Range(0.5f, 1.8f), 0), Quaternion.identity, transform);
             numberOfEnemies2++;
         }
         else
         {
-            GameObject cube = Instantiate(enemy2, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
+            Instantiate(enemy2, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
             numberOfEnemies2++;
         }
     }
@@ -462,12 +462,12 @@ public class SpaceMain : AbstractGameController
         {
             // Above level 6 this type enters from the right edge, x 3, at a random height from 0.5
             // to 1.8.
-            GameObject cube = Instantiate(enemy3, new Vector3(3f, Random.Range(0.5f, 1.8f), 0), Quaternion.identity, transform);
+            Instantiate(enemy3, new Vector3(3f, Random.Range(0.5f, 1.8f), 0), Quaternion.identity, transform);
             numberOfEnemies3++;
         }
         else
         {
-            GameObject cube = Instantiate(enemy3, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
+            Instantiate(enemy3, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
             numberOfEnemies3++;
         }
     }
@@ -477,12 +477,12 @@ public class SpaceMain : AbstractGameController
         if (gameLevel > 6)
         {
             // Above level 6 this type starts higher, at y 3.
-            GameObject cube = Instantiate(enemy4, new Vector3(Random.Range(-1.3f, 1.3f), 3f, 0), Quaternion.identity, transform);
+            Instantiate(enemy4, new Vector3(Random.Range(-1.3f, 1.3f), 3f, 0), Quaternion.identity, transform);
             numberOfEnemies4++;
         }
         else
         {
-            GameObject cube = Instantiate(enemy4, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
+            Instantiate(enemy4, new Vector3(Random.Range(-1.3f, 1.3f), 1.8f, 0), Quaternion.identity, transform);
             numberOfEnemies4++;
         }
     }
