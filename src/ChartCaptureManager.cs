@@ -193,7 +193,7 @@ public static class ChartConfigurationHelper {
         {
              int scenarioID = kvp.Key; List<int> scores = kvp.Value; List<float> times = timesByGame[scenarioID];
             float avgScore = scores.Count > 0 ? (float)scores.Average() : 0f;
-            float avgTime = times.Count > 0 ? (float)times.Average() : 0f;
+            float avgTime = times.Count > 0 ? times.Average() : 0f;
             string gameName = Control.ScenarioInformation.GetLocalizedScenarioName((TherapyScenarios)scenarioID);
              // A scenario without a usable localized name is still shown, labelled with its
              // numeric ID.

@@ -18,7 +18,7 @@ public class ComponentDisabler : MonoBehaviour
     /// <summary>
     /// True while the dropdown is interactable, the same meaning as the two flags above.
     /// </summary>
-    bool wasDisabledDropdown = true;
+    bool wasEnabledDropdown = true;
 
     /// <summary>
     /// Handles controls that start non-interactable; Update reacts only to a change from these
@@ -51,7 +51,7 @@ public class ComponentDisabler : MonoBehaviour
         {
             if (gameObject.GetComponent<TMP_Dropdown>().interactable == false)
             {
-                wasDisabledDropdown = false;
+                wasEnabledDropdown = false;
                 DisableChild(transform);
             }
         }
@@ -90,15 +90,15 @@ public class ComponentDisabler : MonoBehaviour
 
         if (gameObject.GetComponent<TMP_Dropdown>() != default)
         {
-            if (wasDisabledDropdown && gameObject.GetComponent<TMP_Dropdown>().interactable == false)
+            if (wasEnabledDropdown && gameObject.GetComponent<TMP_Dropdown>().interactable == false)
             {
-                wasDisabledDropdown = false;
+                wasEnabledDropdown = false;
                 DisableChild(transform);
                 return;
             }
-            else if (!wasDisabledDropdown && gameObject.GetComponent<TMP_Dropdown>().interactable == true)
+            else if (!wasEnabledDropdown && gameObject.GetComponent<TMP_Dropdown>().interactable == true)
             {
-                wasDisabledDropdown = true;
+                wasEnabledDropdown = true;
                 EnableChild(transform);
                 return;
             }

@@ -44,22 +44,22 @@ public class PillSettings : MonoBehaviour
         //Localisation
         var stringTable = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetTable("GalterioLanguagesTable");
 
-        int timeCode; string timeText;
+        int minutes; string timeText;
         
         // If there is not remainder of 60
         if (timeInSeconds % 60 == 0)   
         {
-            timeCode = timeInSeconds / 60;
+            minutes = timeInSeconds / 60;
             //Localisation
-            timeText = timeCode.ToString() + " " + stringTable.GetEntry("Minute_String").GetLocalizedString();
+            timeText = minutes.ToString() + " " + stringTable.GetEntry("Minute_String").GetLocalizedString();
         }
         // Else there is remainder
         else
         {
             // Integer division drops the remainder, for example 150 / 60 = 2.
-            timeCode = timeInSeconds / 60;
+            minutes = timeInSeconds / 60;
             //Localisation
-            timeText = timeCode.ToString() + ":30 " + stringTable.GetEntry("Minute_String").GetLocalizedString();
+            timeText = minutes.ToString() + ":30 " + stringTable.GetEntry("Minute_String").GetLocalizedString();
         }
         //Assign Pill Text
         pillText.text = timeText;

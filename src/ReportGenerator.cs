@@ -426,11 +426,11 @@ public class ReportGenerator : MonoBehaviour
                 // missing, or ')' comes before '(', the whole string is used. For example, "Stroke
                 // (Ischemic)" gives "Ischemic", which becomes "Injury_Ischemic".
                 int firstParenIndex = rawInjuryString.IndexOf('(');
-                int lastParenIndex = rawInjuryString.IndexOf(')');
+                int closeParenIndex = rawInjuryString.IndexOf(')');
 
-                if (firstParenIndex != -1 && lastParenIndex > firstParenIndex)
+                if (firstParenIndex != -1 && closeParenIndex > firstParenIndex)
                 {
-                    extractedInjuryKey = rawInjuryString.Substring(firstParenIndex + 1, lastParenIndex - firstParenIndex - 1);
+                    extractedInjuryKey = rawInjuryString.Substring(firstParenIndex + 1, closeParenIndex - firstParenIndex - 1);
                 }
                 string localizationKey;
                 // "Other" is compared without regard to case and maps to the shared "Option_Other"

@@ -556,7 +556,7 @@ static UnityEngine.Localization.Tables.StringTable _stringTable =>
         var svg = SvgPieChartMaker.GenerateFullPieChart(segments);
 
         // Get label positions using a separate method
-        var labelPositions = SvgPieChartMaker.GetFullPieChartLabelPositions(segments, 0.6f);
+        var labelPositions = SvgPieChartMaker.GetFullPieChartLabelPositions(segments, PieChartLabelRadiusRatio);
 
         container.Width(180).Height(180).Layers(layers =>
         {

@@ -47,12 +47,11 @@ public static class SvgPieChartMaker
     {
         float centerX = Size / 2f;
         float centerY = Size / 2f;
-        // Both arcs start at angle 0 of PointAt, which is the bottom of the circle, despite the
-        // variable name below.
+        // Both arcs start at angle 0 of PointAt, which is the bottom of the circle.
         float r = Radius;
 
         // Point at the bottom of the circle where both arcs start
-        var topPoint = PointAt(0, r);
+        var bottomPoint = PointAt(0, r);
 
         // End point after clockwise sweep
         var cwEndPoint = PointAt(clockwiseDegrees, r);
@@ -68,12 +67,12 @@ public static class SvgPieChartMaker
 
         // CW arc: from center → start point → along circumference → back to center
         // sweep-flag=1 means arc curves in the direction of increasing angle (clockwise on screen)
-        var cwArcPath = $"M {Fmt(centerX)},{Fmt(centerY)} L {Fmt(topPoint.x)},{Fmt(topPoint.y)} " +
+        var cwArcPath = $"M {Fmt(centerX)},{Fmt(centerY)} L {Fmt(bottomPoint.x)},{Fmt(bottomPoint.y)} " +
                         $"A {Fmt(r)},{Fmt(r)} 0 {cwLargeArc},1 {Fmt(cwEndPoint.x)},{Fmt(cwEndPoint.y)} Z";
 
         // CCW arc: from center → start point → along circumference → back to center
         // sweep-flag=0 means arc curves in the decreasing angle direction (counterclockwise on screen)
-        var ccwArcPath = $"M {Fmt(centerX)},{Fmt(centerY)} L {Fmt(topPoint.x)},{Fmt(topPoint.y)} " +
+        var ccwArcPath = $"M {Fmt(centerX)},{Fmt(centerY)} L {Fmt(bottomPoint.x)},{Fmt(bottomPoint.y)} " +
                          $"A {Fmt(r)},{Fmt(r)} 0 {ccwLargeArc},0 {Fmt(ccwEndPoint.x)},{Fmt(ccwEndPoint.y)} Z";
 
         // Short vertical tick going straight down from the bottom of the circle.

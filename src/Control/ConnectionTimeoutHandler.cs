@@ -307,10 +307,9 @@ namespace Control
                 activeLoadingPopup = Instantiate(loadingPopupPrefab, parent);
                 activeLoadingPopup.GetComponent<LoadingTextController>().BeginSequence(true);
             }
-            // Despite its name, this is the coroutine's timeout callback. It opens discard/retry,
-            // and discarding logs out if a clinician overview exists, otherwise it returns to the
-            // previous menu.
-            Action onDiscard = () =>
+            // The coroutine's timeout callback opens discard/retry, and discarding logs out if a
+            // clinician overview exists, otherwise it returns to the previous menu.
+            Action onTimeout = () =>
             {
                 ShowDiscardRetryPopup(retryAction, parent, () =>
                 {
@@ -328,7 +327,7 @@ namespace Control
             // later times out or is discarded.
             PatientSessionManager.InvalidateCache();
             // There is no result callback here; success is handled inside the coroutine.
-            StartCoroutine(LocationPointer.databaseConnection.CreateTherapySessionCoroutine(result, onDiscard, activeLoadingPopup));
+            StartCoroutine(LocationPointer.databaseConnection.CreateTherapySessionCoroutine(result, onTimeout, activeLoadingPopup));
         }
 
         public void GetLastTherapySession(string patientId, TherapyScenarios scenario, DeviceMode deviceMode, SelectedArm selectedArm, JointType selectedJoint, Action<SessionResult> setupCallback)

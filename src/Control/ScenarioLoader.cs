@@ -120,7 +120,7 @@ namespace Control
 
         private SessionResult PrepareSessionResult(int score, int level, int elapsedTime, int setTime)
         {
-            string contactPersonID = LocationPointer.currentPatient.id;
+            string patientID = LocationPointer.currentPatient.id;
             string clinicianID = DBManager.clinicianID;
             string sessionDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             int scenario = (int)_currentGame.scenario;
@@ -136,21 +136,21 @@ namespace Control
 
             float forceTreshold = _handMovement.forceTreshold;
 
-            float roms1;
-            float roms2;
+            float romX;
+            float romY;
             // JointMode saves the rotation half angle in radians; other modes save the on-screen
             // ROM value. The same value goes into both ROM fields.
             if (_movementSettings.deviceModeValue == DeviceMode.JointMode)
             {
-                roms1 = roms2 = _handMovement.maxHalfAngle;
+                romX = romY = _handMovement.maxHalfAngle;
             }
             else
             {
-                roms1 = roms2 = _handMovement.selectedRomSquare;
+                romX = romY = _handMovement.selectedRomSquare;
             }
 
             return new SessionResult(
-                contactPersonID,
+                patientID,
                 DBManager.institutionID,
                 clinicianID,
                 sessionDate,
@@ -164,8 +164,8 @@ namespace Control
                 jointType,
                 selectedArm,
                 forceTreshold,
-                roms1,
-                roms2,
+                romX,
+                romY,
                 secondSetting
             );
         }

@@ -123,7 +123,7 @@ namespace Main
                 return;
 
             // The scenario is matched by its enum integer as text, so enum value 7 matches "7".
-            string searchPrefix = ((int)scenario).ToString();
+            string scenarioIdText = ((int)scenario).ToString();
 
             // The server lists sessions oldest first, so they are read from the end.
             foreach (string session in Enumerable.Reverse(_patientSessionHistory))
@@ -135,7 +135,7 @@ namespace Main
                 if (fields.Length < 9)
                     continue;
 
-                if (fields[0] == searchPrefix)
+                if (fields[0] == scenarioIdText)
                 {
                     if (int.TryParse(fields[2], out int diffValue) && System.Enum.IsDefined(typeof(Difficulty), diffValue))
                     {

@@ -410,7 +410,7 @@ namespace Main
                     }
 
                     // Time-in-zone percentages are averaged across the day's stability records.
-                    float dayTiz = dayData.Stability.Count > 0 ? dayData.Stability.Average(s => (float)s.timeInZonePercentage) : 0;
+                    float dayTiz = dayData.Stability.Count > 0 ? dayData.Stability.Average(s => s.timeInZonePercentage) : 0;
 
                     if (dayTiz > 0)
                     {

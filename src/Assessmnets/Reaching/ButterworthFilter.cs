@@ -11,9 +11,9 @@ namespace Assessmnets.Reaching{
             // A cutoff of zero disables filtering.
             if (CutOff == 0) return indata;
 
-            // Named Nyquist but holds the sample rate; with tan(cutoff·π/rate) this is the
-            // bilinear pre-warp for a second-order low-pass (√2 damping).
-            double nyquistFreq = 1.0 / deltaTimeinsec;
+            // The sample rate; with tan(cutoff·π/rate) this is the bilinear pre-warp for a
+            // second-order low-pass (√2 damping).
+            double sampleRate = 1.0 / deltaTimeinsec;
             long Size = indata.Length - 1;
             double[] Storedata = new double[Size + 4];
             // Same array as the input, so filtering overwrites the caller's data in place.
@@ -28,7 +28,7 @@ namespace Assessmnets.Reaching{
             Storedata[1] = Storedata[0] = indata[0];
             Storedata[Size + 3] = Storedata[Size + 2] = indata[Size];
 
-            double ff = Math.Tan(CutOff * Math.PI / nyquistFreq);
+            double ff = Math.Tan(CutOff * Math.PI / sampleRate);
             double ff2 = 1.414213562 * ff;
             double ff3 = ff * ff;
             double C0 = ff3 / (1d + ff2 + ff3);

@@ -226,39 +226,39 @@ namespace Assessmnets.Reaching
         /// </summary>
         private void HandleEnd()
         {
-            ReachingEstimation bimanualPadTrials = null;
-            ReachingEstimation unimanualPadTrials = null;
-            ReachingEstimation bimanualVerticalTrials = null;
-            ReachingEstimation unimanualVerticalTrials = null;
+            ReachingEstimation bimanualPadAverage = null;
+            ReachingEstimation unimanualPadAverage = null;
+            ReachingEstimation bimanualVerticalAverage = null;
+            ReachingEstimation unimanualVerticalAverage = null;
 
             // These compare enum order, so each stage counts as reached once _reachingStage is at
             // or past it.
             if (_reachingStage >= ReachingStages.BimanualPad)
             {
-                bimanualPadTrials = GetAverage(ReachingStages.BimanualPad);
+                bimanualPadAverage = GetAverage(ReachingStages.BimanualPad);
             }
             if (_reachingStage >= ReachingStages.UnimanualPad)
             {
-                unimanualPadTrials = GetAverage(ReachingStages.UnimanualPad);
+                unimanualPadAverage = GetAverage(ReachingStages.UnimanualPad);
             }
 
             if (_reachingStage >= ReachingStages.BimanualVertical)
             {
-                bimanualVerticalTrials = GetAverage(ReachingStages.BimanualVertical);
+                bimanualVerticalAverage = GetAverage(ReachingStages.BimanualVertical);
             }
 
             // Also counted when reached through End, so the unimanual vertical entry is kept.
             if (_reachingStage >= ReachingStages.UnimanualVertical)
             {
-                unimanualVerticalTrials = GetAverage(ReachingStages.UnimanualVertical);
+                unimanualVerticalAverage = GetAverage(ReachingStages.UnimanualVertical);
             }
 
             List<ReachingEstimation> ReachingEstimationList = new()
             {
-                bimanualPadTrials,
-                unimanualPadTrials,
-                bimanualVerticalTrials,
-                unimanualVerticalTrials
+                bimanualPadAverage,
+                unimanualPadAverage,
+                bimanualVerticalAverage,
+                unimanualVerticalAverage
             };
 
             // Example shape: saving during UnimanualPad gives two averages followed by null, null.

@@ -148,11 +148,11 @@ namespace Assessmnets.Reaching
             return magnitudes;
         }
 
-        public float GetVelocity(List<Vector2> handPositions, float movementTime, float targetWaitTime)
+        public float GetVelocity(List<Vector2> handPositions, float movementTime, float maxStayTime)
         {
             float currentDistance = GetActualPath(handPositions);
             // Mean speed over the movement time minus half the stay time, times 3, capped at 10.
-            float result = 3 * (currentDistance / (movementTime - targetWaitTime / 2));
+            float result = 3 * (currentDistance / (movementTime - maxStayTime / 2));
             if (result > 10)
             {
                 result = 10;

@@ -79,7 +79,7 @@ namespace Assessmnets.Tremor
         /// The buffer length equals pointsNumber, and at most that many drawn points are compared
         /// against it; the FFT runs over the whole buffer, so unfilled slots stay zero.
         /// </summary>
-        private Complex32[] distances = new Complex32[2193];
+        private Complex32[] distances = new Complex32[pointsNumber];
 
         private bool track;
 

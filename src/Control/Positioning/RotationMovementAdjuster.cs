@@ -81,7 +81,7 @@ namespace Control.Positioning
         /// </summary>
         public float CheckMove(float newAngle, bool isTopButton)
         {
-            float otherAngle;
+            float currentAngle;
             float minAngle;
             float maxAngle;
             if (isTopButton)
@@ -93,7 +93,7 @@ namespace Control.Positioning
                 maxAngle = otherAngleDeg + this._maxButtonRotationOffset;
                 // When the move is out of range, the result is the limit closer to this handle's
                 // current position, not to the requested angle.
-                otherAngle = Trigonometry.GetCorrectAngleDeg(this._topButton.GetComponent<RectTransform>().anchoredPosition);
+                currentAngle = Trigonometry.GetCorrectAngleDeg(this._topButton.GetComponent<RectTransform>().anchoredPosition);
             }
             else
             {
@@ -102,7 +102,7 @@ namespace Control.Positioning
                 // -60..70 degrees.
                 minAngle = otherAngleDeg - this._maxButtonRotationOffset;
                 maxAngle = otherAngleDeg - this._minROMAngle;
-                otherAngle = Trigonometry.GetCorrectAngleDeg(this._lowerButton.GetComponent<RectTransform>().anchoredPosition);
+                currentAngle = Trigonometry.GetCorrectAngleDeg(this._lowerButton.GetComponent<RectTransform>().anchoredPosition);
             }
 
             // new calculated angle
@@ -115,7 +115,7 @@ namespace Control.Positioning
             { 
                 // Snapping to the nearer limit stops a drag past the edge from jumping the handle
                 // to the opposite limit.
-                finalAngle = this.ModifyButtonAngle(otherAngle, minAngle, maxAngle);
+                finalAngle = this.ModifyButtonAngle(currentAngle, minAngle, maxAngle);
             }
             return Trigonometry.GetSignedValueRad(finalAngle * 0.017453292f);
         }

@@ -602,11 +602,11 @@ namespace Main.Reporting
 
             // For both stability types, option 2 is drawn as four zone bars rather than as a
             // single measure over time.
-            bool isZoneStabilityUnassisted = (this._currentReport.type == (int)Assessments.Stability_Assisted ||
-                                              this._currentReport.type == (int)Assessments.Stability_Unassisted) &&
-                                             optionIndex == 2;
+            bool isStabilityZoneChart = (this._currentReport.type == (int)Assessments.Stability_Assisted ||
+                                         this._currentReport.type == (int)Assessments.Stability_Unassisted) &&
+                                        optionIndex == 2;
 
-            if (isZoneStabilityUnassisted)
+            if (isStabilityZoneChart)
             {
                 // Zone values are read from fixed score indices 2 to 5, and the option's own
                 // dataIndex is not used. A session with too few values gets 0.
@@ -650,11 +650,11 @@ namespace Main.Reporting
             }
             // Zone values are shown as percentages, so "%" is added to the unit unless the unit
             // already has one.
-            if (isZoneStabilityUnassisted && !string.IsNullOrEmpty(unit) && !unit.Contains("%"))
+            if (isStabilityZoneChart && !string.IsNullOrEmpty(unit) && !unit.Contains("%"))
             {
                 unit = unit.Trim() + " %";
             }
-            else if (isZoneStabilityUnassisted && string.IsNullOrEmpty(unit))
+            else if (isStabilityZoneChart && string.IsNullOrEmpty(unit))
             {
                 unit = "%";
             }
@@ -663,7 +663,7 @@ namespace Main.Reporting
             // zero.
             var beginAtZero = this._currentReport.type == (int)Assessments.Tracking || this._currentReport.type == (int)Assessments.ROM_Shoulder_Flexion_Extension ||
                               this._currentReport.type == (int)Assessments.ROM_Elbow_Flexion_Extension || this._currentReport.type == (int)Assessments.Tremor;
-            var chartType = isZoneStabilityUnassisted ? ChartUtil.ChartType.Bar : ChartUtil.ChartType.Line;
+            var chartType = isStabilityZoneChart ? ChartUtil.ChartType.Bar : ChartUtil.ChartType.Line;
 
             this._chart.gameObject.SetActive(true);
             this._chart.FillChart(unit, seriesdata.ToArray(), labels, chartType, beginAtZero);
