@@ -166,7 +166,7 @@ namespace Main {
         public string GetTimesAsString() {
             if (scenarios == null || !scenarios.Any()) return "";
             // Duration is taken as seconds and written as minutes. 300 gives "5"; 150 gives "2.",
-            // losing the fraction.
+            // which GameElement reads back as two and a half minutes.
             return string.Join(",", scenarios.Select(s => {
                 float minutes = s.duration / 60f;
                 return (minutes % 1 == 0) ? ((int)minutes).ToString() : ((int)minutes).ToString() + ".";
