@@ -343,13 +343,10 @@ namespace Games.ReachAndMatch
 
             // A set smaller than 8 is replaced by the first set that has at least 8 sprites. If
             // none has, it is padded to 8 so the generator below gets valid input.
-            if (totalSpritesInSet < _numberOfCards)
+            for (int s = 0; s < numberOfSets && totalSpritesInSet < _numberOfCards; s++)
             {
-                for (int s = 0; s < numberOfSets && totalSpritesInSet < _numberOfCards; s++)
-                {
-                    _sprite_index = s;
-                    totalSpritesInSet = GetCurrentSpriteSetLength();
-                }
+                _sprite_index = s;
+                totalSpritesInSet = GetCurrentSpriteSetLength();
             }
             if (totalSpritesInSet < _numberOfCards)
             {
