@@ -12,7 +12,7 @@ namespace Tests.Games
 {
     /// <summary>
     /// Snowball (Easy, no force: a throw every 1.2 s): the hand aims the cursor, the snowball
-    /// flies where it points; a hat knocked off scores 25, a hit snowman 10, and only once.
+    /// flies where it points; a hat knocked off scores 25, a hit snowman 10, a hit fox 30, each only once.
     /// </summary>
     public class SnowballTests : PlayTest
     {
@@ -48,10 +48,18 @@ namespace Tests.Games
             Assert.True(enemy.getDead());
             Throw(body);
             Assert.Equal(35, game.score);
-            Assert.Equal(35, (int)game.GetComponentInChildren<GameUI>().gameOverlay.score);
+
+            // A fox, standing where the snowman stood, scores 30 once, though two snowballs hit it.
+            AnimalScript fox = null;
+            RunUntil(() => (fox = spawners.GetComponentInChildren<AnimalScript>()) != null, "a fox", 15f);
+            fox.transform.position = enemy.transform.position;
+            Throw(fox.GetComponent<Collider>());
+            Throw(fox.GetComponent<Collider>());
+            Assert.Equal(65, game.score);
+            Assert.Equal(65, (int)game.GetComponentInChildren<GameUI>().gameOverlay.score);
 
             TherapySessionRow session = EndRound();
-            Assert.Equal(((int)TherapyScenarios.Snowball, (int)Difficulty.Easy, 35, 30, 30, -1),
+            Assert.Equal(((int)TherapyScenarios.Snowball, (int)Difficulty.Easy, 65, 30, 30, -1),
                 (session.ScenarioId, session.Difficulty, session.Score, session.SetTime, session.TimePlayed, session.SecondSetting));
             Assert.Empty(Logs.Errors);
         }
@@ -122,7 +130,7 @@ namespace Tests.Games
             enemies.enemies = new[] { Engine.Prefab("Snowman", Snowman) };
             SpawnAnimalsScript animals = spawners.AddComponent<SpawnAnimalsScript>();
             animals.floorSpawners = animals.airSpawners = enemies.spawnPoints;
-            animals.floorAnimals = new[] { Engine.Prefab("Fox", a => { a.AddComponent<Animator>(); a.AddComponent<AnimalScript>(); }) };
+            animals.floorAnimals = new[] { Engine.Prefab("Fox", a => { a.tag = "Animal"; a.AddComponent<Animator>(); a.AddComponent<AnimalScript>(); a.AddComponent<SphereCollider>().isTrigger = true; }) };
             animals.airAnimals = new[] { Engine.Prefab("Owl", a => a.AddComponent<AirAnimalScript>()) };
             SpawnItemsScript items = spawners.AddComponent<SpawnItemsScript>();
             items.spawnPoints = enemies.spawnPoints;

@@ -69,11 +69,17 @@ namespace Games.Snowball
         }
 
         /// <summary>
-        /// Only halts movement; the sniff and destroy timers keep running.
+        /// Halts movement and keeps further snowballs from scoring it; the sniff and destroy
+        /// timers keep running.
         /// </summary>
         public void setDead()
         {
             dead = true;
+        }
+
+        public bool getDead()
+        {
+            return dead;
         }
 
     }

@@ -126,7 +126,8 @@ namespace Games.Snowball
                 PlayHitSound(hit_hard);
             }
 
-            else if (other.CompareTag("Animal"))
+            // As with enemies, an animal already hit scores nothing again during its 2-second death.
+            else if (other.CompareTag("Animal") && !other.GetComponent<AnimalScript>().getDead())
             {
                 SnowballLocationPointer.mainScript.AddScore(30);
                 other.GetComponent<Animator>().SetTrigger("dead");
