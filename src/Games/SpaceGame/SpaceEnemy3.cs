@@ -1,4 +1,3 @@
-using Games.Rocket;
 using UnityEngine;
 
 namespace Games.SpaceGame
@@ -20,9 +19,8 @@ namespace Games.SpaceGame
         // Update is called once per frame
         void Update()
         {
-            // Reads the level from RocketMain while its speed comes from SpaceMain; above 6 it
-            // drifts left.
-            if (RocketMain.gameLevel > 6) //Wenn über Level 6, so gehen sie von rechts nach links
+            // Above level 6 it drifts left.
+            if (SpaceMain.gameLevel > 6) //Wenn über Level 6, so gehen sie von rechts nach links
             {
                 transform.Translate(new Vector3(-1, -0.15f, 0) * 0.8f * SpaceMain.enemySpeed * Time.deltaTime * .3f);
                 // Leftward movers leave at x below minus 3 or at the bottom edge.

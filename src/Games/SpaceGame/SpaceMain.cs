@@ -177,9 +177,9 @@ public class SpaceMain : AbstractGameController
             {
                 x = LocationPointer.handMovementScript.filteredPosition.x;
             }
-            // Device input is scaled by _limit, so an input of -1..1 spans -1.5..1.5. This moves
-            // the controller object, not currentPosition.
-            transform.position = new Vector3(x * _limit, transform.position.y, 0f);
+            // Device input is scaled by _limit, so an input of -1..1 spans -1.5..1.5.
+            currentPosition = new Vector3(x * _limit, transform.position.y, 0f);
+            _squeezing = LocationPointer.handMovementScript.isForcePressed;
         }
 
     }
