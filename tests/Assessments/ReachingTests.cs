@@ -107,6 +107,23 @@ namespace Tests.Assessments
         }
 
         /// <summary>
+        /// Smoothness reads the spectrum up to 20 Hz whatever the frame rate: a 2-second reach with
+        /// an 8 Hz sideways tremor scores the same recorded at 60 and at 120 frames a second.
+        /// </summary>
+        [Fact]
+        public void SmoothnessReadsTheSameBandAtAnyFrameRate()
+        {
+            static List<Vector2> Path(int samples) => Enumerable.Range(0, samples).Select(i =>
+            {
+                float t = i / (float)(samples - 1);
+                return new Vector2(t * t * t * (10 - 15 * t + 6 * t * t), 0.01f * Mathf.Sin(2 * Mathf.PI * 8 * 2 * t));
+            }).ToList();
+            ReachingEstimation estimation = new ReachingEstimation();
+
+            Assert.Equal(estimation.GetSmoothnes(Path(120), 2f), estimation.GetSmoothnes(Path(240), 2f), 0.1f);
+        }
+
+        /// <summary>
         /// The Reaching scene's own objects: the stage label, four setup panels, the live card, the
         /// force meter, the results table (four columns of eight values, Stop, Repeat, Continue,
         /// Finish) and the save popup.

@@ -270,9 +270,8 @@ namespace Assessmnets.Reaching
             int numberOfPoints = (int)(NFFT / 2f) + 1;
             var linespace = GetLinspace(0, 1, numberOfPoints);
             var f = GetF(Fs, linespace);
-            // Count of frequency bins in the first 20/50 of the spectrum, e.g. 51 points give
-            // round(50/50·20) = 20.
-            return MatlabRound(((f.Count - 1) / 50f) * 20);
+            // Count of frequency bins up to 20 Hz, e.g. 51 points at 100 Hz (1 Hz apart) give 21.
+            return f.Count(frequency => frequency <= 20);
         }
 
         private List<float> GetLinspace(float x1, float x2, int num)
